@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Attachment point for the next banner piece.
+/// </summary>
+public class BannerLocator : MonoBehaviour
+{
+	public Transform NextLocator;
+}
