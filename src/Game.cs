@@ -1855,7 +1855,7 @@ public class Game : MonoBehaviour
 			float endHeading;
 			this.trackList.GetTrackEndPositionAndRotation (out endPos, out endHeading);
 
-			if (saveData.controlMethod == CLsaveData.e_controlMethod.Buttons)
+			if (saveData.controlMethod != CLsaveData.e_controlMethod.Swipe)
 			{
 				if (CLsaveData.GetInstance().currentTrain.GetFuelPercentage() > 0 && CLsaveData.GetInstance().currentTrain.GetRepairPercentage() > 0)
 				{
@@ -2395,7 +2395,7 @@ public class Game : MonoBehaviour
 			int multiplier = CLsaveData.GetInstance().GetCoinMultiplier ();
 			int amount = (1 * multiplier);
 			gameUI_risers.AddRiser (pickup.transform.position, "$" + amount, Color.green, 20, 100, 1.0f);
-			CLsaveData.GetInstance().AddMoney (amount);
+			CLsaveData.GetInstance().AddMoney (amount, true, false);
 			moneyCollectedThisGame += amount;
 		}
 		else
@@ -2611,7 +2611,7 @@ public class Game : MonoBehaviour
 				gameUI_risers.AddRiser (pos, "$" + amount, Color.green, 20, 100, 1.0f);
 				uiAudioSource.PlayOneShot (dropOffPassengerSound);
 				CLsaveData.GetInstance().IncrementPassengerTimesDroppedOff(entry.characterID);
-				CLsaveData.GetInstance().AddMoney (amount);
+				CLsaveData.GetInstance().AddMoney (amount, true, false);
 				moneyCollectedThisGame += amount;
 				passengersDroppedOffThisGame++;
 				gameUI_game.SetPassengersText ();
@@ -3565,7 +3565,7 @@ public class Game : MonoBehaviour
 	public bool TryToShowRatingDialog()
 	{
 		// The rating prompt needs enough play, no battery saver and quality above 0.
-		if (CLsaveData.GetInstance().ratingStatus == CLsaveData.e_ratingStatus.NotSet &&
+		if (CLsaveData.GetInstance().ratingStatus == CLsaveData.e_ratingStatus.NotRated &&
 			CLsaveData.GetInstance().numGamesSinceRatingStatusSet >= GameManager.GetInstance().ratingMinGames &&
 			CLsaveData.GetInstance().totalDistanceTravelledForward >= GameManager.GetInstance().ratingMinTotalDistance &&
 			CLsaveData.GetInstance().bestScore >= GameManager.GetInstance().ratingMinBestScore &&

@@ -1,0 +1,150 @@
+// Host: plays the Unity engine's part at run time: the frame loop (fixed 1/30 s step), touch and key input from the
+// command lines, application focus and reachability, and a text read-out of the Canvas.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class Commands
+{
+	const float frameTime = 1f / 30;
+	const float swipeLength = 300;
+
+	readonly TextWriter output;
+	readonly Queue<Action> queuedInput = new Queue<Action>();		// one entry per frame
+
+	public Commands(TextWriter output)
+	{
+		this.output = output;
+	}
+
+	public void Run(TextReader input)
+	{
+		string line;
+		while (!Application.isQuitRequested && (line = input.ReadLine()) != null) {
+			line = line.Trim();
+			if (line.Length == 0 || line.StartsWith("#")) continue;
+			output.WriteLine("> " + line);
+			string[] words = line.Split(new[] { ' ', '\t' }, 3, StringSplitOptions.RemoveEmptyEntries);
+			if (!execute(words[0], words.Length > 1 ? words[1] : null, words.Length > 2 ? words[2] : null))
+				output.WriteLine("error: cannot do '" + line + "'");
+		}
+	}
+
+	bool execute(string command, string arg, string rest)
+	{
+		Vector2 centre = new Vector2(Screen.width / 2, Screen.height / 2);
+		switch (command) {
+		case "seconds":
+			float seconds;
+			if (!float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) return false;
+			frames(Mathf.RoundToInt(seconds / frameTime));
+			return true;
+		case "frames":
+			int n;
+			if (!int.TryParse(arg, out n)) return false;
+			frames(n);
+			return true;
+		case "tap":
+			queuedInput.Enqueue(() => Input.FeedTouch(TouchPhase.Began, centre));
+			queuedInput.Enqueue(() => Input.FeedTouch(TouchPhase.Ended, centre));
+			return true;
+		case "swipe":
+			Vector2 direction;
+			switch (arg) {
+			case "up": direction = Vector2.up; break;
+			case "down": direction = Vector2.down; break;
+			case "left": direction = Vector2.left; break;
+			case "right": direction = Vector2.right; break;
+			default: return false;
+			}
+			Vector2 end = centre + direction * swipeLength;
+			queuedInput.Enqueue(() => Input.FeedTouch(TouchPhase.Began, centre));
+			queuedInput.Enqueue(() => Input.FeedTouch(TouchPhase.Moved, end));
+			queuedInput.Enqueue(() => Input.FeedTouch(TouchPhase.Ended, end));
+			return true;
+		case "back":
+			queuedInput.Enqueue(() => Input.FeedKeyDown(KeyCode.Escape));
+			return true;
+		case "press":
+			return arg != null && press(arg, rest);
+		case "screen":
+			printState();
+			foreach (Transform screen in SceneBuilder.canvas.transform) printTexts(screen, screen.name);
+			return true;
+		case "state":
+			printState();
+			return true;
+		case "focus":
+			if (arg != "on" && arg != "off") return false;
+			Engine.SendApplicationFocus(arg == "on");
+			return true;
+		case "online":
+			if (arg != "on" && arg != "off") return false;
+			Engine.SetInternetReachability(arg == "on" ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable);
+			return true;
+		}
+		return false;
+	}
+
+	void frames(int n)
+	{
+		for (int i = 0; i < n && !Application.isQuitRequested; i++) {
+			if (queuedInput.Count > 0) queuedInput.Dequeue()();
+			Engine.Step(frameTime);
+			UnityEngine.Advertisements.Advertisement.Tick();
+			UnityEngine.Purchasing.UnityPurchasing.Tick();
+			ChartboostSDK.Chartboost.Tick();
+		}
+	}
+
+	void printState()
+	{
+		output.WriteLine("== " + SceneBuilder.gameManager.GetComponent<Game>().gameState);
+	}
+
+	void printTexts(Transform t, string path)
+	{
+		if (!t.gameObject.activeSelf) return;
+		foreach (Text text in t.GetComponents<Text>())
+			if (text.enabled && !string.IsNullOrEmpty(text.text)) output.WriteLine(path + ": " + text.text.Replace("\n", "\\n"));
+		for (int i = 0; i < t.childCount; i++) printTexts(t.GetChild(i), path + "/" + t.GetChild(i).name);
+	}
+
+	// What a button's onClick or an animation event would call: TypeName.Method with at most one argument
+	bool press(string target, string arg)
+	{
+		int dot = target.LastIndexOf('.');
+		string typeName = dot > 0 ? target.Substring(0, dot) : target, methodName = target.Substring(dot + 1);
+		Type type = new[] { typeof(Game).Assembly, typeof(Engine).Assembly, typeof(Commands).Assembly }
+			.Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null && typeof(Component).IsAssignableFrom(t));
+		Component component = type == null ? null : (Component)UnityEngine.Object.FindObjectOfType(type);
+		if (component == null && type != null)
+			component = new[] { SceneBuilder.gameManager, SceneBuilder.canvas }.SelectMany(g => g.GetComponentsInChildren<Component>(true)).FirstOrDefault(type.IsInstanceOfType);
+		MethodInfo method = component == null ? null : type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
+			.Where(m => m.Name == methodName && m.GetParameters().Count(p => !p.HasDefaultValue) <= (arg == null ? 0 : 1) && m.GetParameters().Length >= (arg == null ? 0 : 1))
+			.OrderBy(m => m.GetParameters().Length).FirstOrDefault();
+		if (method == null) {
+			output.WriteLine("error: " + (component == null ? "no component " + typeName : "no method " + target));
+			return true;
+		}
+		ParameterInfo[] parameters = method.GetParameters();
+		object[] args = parameters.Select((p, i) => i == 0 && arg != null ? convert(arg, p.ParameterType) : p.DefaultValue).ToArray();
+		try {
+			method.Invoke(component, args);
+		} catch (TargetInvocationException e) {
+			Debug.LogError(e.InnerException.ToString());
+		}
+		return true;
+	}
+
+	static object convert(string arg, Type type)
+	{
+		if (type.IsEnum) return Enum.Parse(type, arg, true);
+		return Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
+	}
+}

@@ -1,0 +1,128 @@
+// Host builder for the menu screens (what their Unity prefabs and scene objects hold): each screen's "...UI" root
+// with the screen's widgets below it (so hiding the root hides them), and the blank-art prefabs: coin pack panels,
+// ground type panels, language buttons, fruit machine reels, reel symbols, pay table rows, payout coins, free gifts.
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class MenuPrefabs
+{
+	public static void Build(GameObject gameManager)
+	{
+		Game game = gameManager.GetComponent<Game>();
+
+		GameUI_CoinStore coinStore = game.gameUI_coinStore;
+		coinStore.coinStoreUI = root(coinStore, "coinStoreUI");
+		coinStore.prefab_coin_pack_panel = panel("prefab_coin_pack_panel", 100, "coinsText", "priceText", "saleText", "highlightText");
+		widgets(coinStore, coinStore.coinStoreUI);
+
+		GameUI_GroundTypesScreen groundTypes = game.gameUI_groundTypesScreen;
+		groundTypes.groundTypesScreenUI = root(groundTypes, "groundTypesScreenUI");
+		groundTypes.prefab_ground_type_panel = panel("prefab_ground_type_panel", 120, "nameText", "statusText", "costText");
+		widgets(groundTypes, groundTypes.groundTypesScreenUI);
+		groundTypes.scrollViewContent = groundTypes.scrollView.content.gameObject;
+
+		GameUI_FreeGift freeGift = game.gameUI_freeGift;
+		freeGift.freeGiftUI = root(freeGift, "freeGiftUI");
+		widgets(freeGift, freeGift.freeGiftUI);
+		foreach (CLfreeGifts.FreeGift gift in gameManager.GetComponent<CLfreeGifts>().freeGifts)
+			if (gift.prefab == null) gift.prefab = image("prefab_gift_" + gift.type);
+
+		GameUI_Fruity fruity = game.gameUI_fruity;
+		fruity.fruityUI = root(fruity, "fruityUI");
+		widgets(fruity, fruity.fruityUI);
+		foreach (GameUI_Fruity.ReelSymbol symbol in fruity.symbols)
+			if (symbol.prefab == null) symbol.prefab = image("prefab_symbol_" + symbol.editorLabel);
+		if (fruity.reels == null || fruity.reels.Length == 0) {
+			fruity.reels = new FruityReel[3];
+			for (int i = 0; i < fruity.reels.Length; i++) {
+				GameObject reelObject = Engine.CreateChild(fruity.fruityUI, "reel" + (i + 1), typeof(RectTransform), typeof(FruityReel));
+				reelObject.GetComponent<RectTransform>().anchoredPosition = new Vector2((i - 1) * 130, 0);
+				FruityReel reel = reelObject.GetComponent<FruityReel>();
+				reel.content = Engine.CreateChild(reelObject, "content", typeof(RectTransform)).GetComponent<RectTransform>();
+				reel.stopSound = AudioClip.Create("stopSound", 1, 1, 44100, false);
+				fruity.reels[i] = reel;
+			}
+		}
+		fruity.prefab_payout_description = payoutDescription();
+		fruity.prefab_payout_coin = Engine.CreatePrefab("prefab_payout_coin");
+		add(fruity.prefab_payout_coin, typeof(RectTransform), typeof(Image), typeof(CLfruityPayoutCoin));
+
+		GameUI_Language language = game.gameUI_language;
+		language.languageUI = root(language, "languageUI");
+		language.prefab_language_button = panel("prefab_language_button", 80, "nameText", "selectedText");
+		widgets(language, language.languageUI);
+
+		GameUI_Credits credits = game.gameUI_credits;
+		credits.creditsUI = root(credits, "creditsUI");
+		widgets(credits, credits.creditsUI);
+
+		GameUI_DebugMenu debugMenu = game.gameUI_debugMenu;
+		debugMenu.debugMenuUI = root(debugMenu, "debugMenuUI");
+		widgets(debugMenu, debugMenu.debugMenuUI);
+	}
+
+	// The screen's root object, starting hidden as the screens' _Start leaves it
+	static GameObject root(Component screen, string name)
+	{
+		GameObject go = Engine.CreateChild(screen.gameObject, name, typeof(RectTransform));
+		go.layer = screen.gameObject.layer;
+		go.SetActive(false);
+		return go;
+	}
+
+	// A blank child of the root for each empty widget field of the screen, named after the field
+	static void widgets(Component screen, GameObject root)
+	{
+		foreach (FieldInfo field in screen.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)) {
+			Type type = field.FieldType;
+			bool widget = type == typeof(Text) || type == typeof(RectTransform) || type == typeof(Transform) || type == typeof(ScrollRect)
+				|| type == typeof(GameObject) && !field.Name.StartsWith("prefab_");
+			if (!widget || (UnityEngine.Object)field.GetValue(screen) != null) continue;
+			bool plain = type == typeof(GameObject) || type == typeof(Transform) || type == typeof(RectTransform);
+			GameObject go = Engine.CreateChild(root, field.Name, plain ? new[] { typeof(RectTransform) } : new[] { typeof(RectTransform), type });
+			go.layer = root.layer;
+			if (type == typeof(ScrollRect))
+				go.GetComponent<ScrollRect>().content = Engine.CreateChild(go, "content", typeof(RectTransform)).GetComponent<RectTransform>();
+			field.SetValue(screen, type == typeof(GameObject) ? go : type == typeof(Transform) || type == typeof(RectTransform) ? go.transform : (object)go.GetComponent(type));
+		}
+	}
+
+	// A button panel (Image + Button) with a Text child per name
+	static GameObject panel(string name, float height, params string[] texts)
+	{
+		GameObject prefab = Engine.CreatePrefab(name);
+		add(prefab, typeof(RectTransform), typeof(Image), typeof(Button));
+		prefab.GetComponent<RectTransform>().sizeDelta = new Vector2(400, height);
+		foreach (string text in texts) Engine.CreateChild(prefab, text, typeof(RectTransform), typeof(Text));
+		return prefab;
+	}
+
+	static GameObject image(string name)
+	{
+		GameObject prefab = Engine.CreatePrefab(name);
+		add(prefab, typeof(RectTransform), typeof(Image));
+		prefab.GetComponent<RectTransform>().sizeDelta = new Vector2(FruityReel.symbolSize, FruityReel.symbolSize);
+		return prefab;
+	}
+
+	static GameObject payoutDescription()
+	{
+		GameObject prefab = Engine.CreatePrefab("prefab_payout_description");
+		add(prefab, typeof(RectTransform), typeof(CLfruityPayoutDescription));
+		prefab.GetComponent<RectTransform>().sizeDelta = new Vector2(400, 50);
+		CLfruityPayoutDescription row = prefab.GetComponent<CLfruityPayoutDescription>();
+		row.spriteContainer1 = Engine.CreateChild(prefab, "spriteContainer1", typeof(RectTransform));
+		row.spriteContainer2 = Engine.CreateChild(prefab, "spriteContainer2", typeof(RectTransform));
+		row.spriteContainer3 = Engine.CreateChild(prefab, "spriteContainer3", typeof(RectTransform));
+		row.text1 = Engine.CreateChild(prefab, "text1", typeof(RectTransform), typeof(Text)).GetComponent<Text>();
+		row.text2 = Engine.CreateChild(prefab, "text2", typeof(RectTransform), typeof(Text)).GetComponent<Text>();
+		return prefab;
+	}
+
+	static void add(GameObject go, params Type[] components)
+	{
+		foreach (Type type in components) go.AddComponent(type);
+	}
+}

@@ -1,0 +1,168 @@
+// Host builder for the HUD, end-of-game and dialog UI (what their Unity prefabs and scene objects hold): the dialog
+// prefabs (one button, two buttons, rating), the text riser prefab, and the HUD and end-screen widgets that must sit
+// inside a panel or button so that hiding the parent hides them. Blank art; the rating dialog's fixed captions come
+// from localisation keys, as a localised-text component would give them.
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class UIPrefabs
+{
+	public static void Build(GameObject gameManager)
+	{
+		Game game = gameManager.GetComponent<Game>();
+
+		// Dialogs
+		GameUI_DialogManager dialogManager = game.gameUI_dialogManager;
+		dialogManager.dialogContainer = widget(dialogManager.gameObject, "dialogContainer");
+		dialogManager.prefab_dialog_1button = dialog("prefab_dialog_1button", false);
+		dialogManager.prefab_dialog_2buttons = dialog("prefab_dialog_2buttons", true);
+		dialogManager.prefab_rating_dialog = ratingDialog();
+
+		// Risers
+		GameObject riser = Engine.CreatePrefab("prefab_text_riser");
+		add(riser, typeof(RectTransform), typeof(Text), typeof(CLtextRiser));
+		// Anchored at the canvas's bottom-left corner, where viewport (0,0) lands.
+		riser.GetComponent<RectTransform>().anchorMin = Vector2.zero;
+		riser.GetComponent<RectTransform>().anchorMax = Vector2.zero;
+		riser.GetComponent<CLtextRiser>().text = riser.GetComponent<Text>();
+		game.gameUI_risers.prefab_text_riser = riser;
+
+		// HUD: the icon and the reverse bar belong to their buttons
+		GameUI_Game hud = game.gameUI_game;
+		hud.pauseButton = button(hud.gameObject, "pauseButton");
+		hud.pauseButtonImage = hud.pauseButton.GetComponent<Image>();
+		hud.goButton = button(hud.gameObject, "goButton");
+		hud.reverseBarImage = Engine.CreateChild(hud.goButton, "reverseBarImage", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+		hud.reverseBarImage.type = Image.Type.Filled;
+
+		// Game over caption inside its root
+		GameUI_GameOverText gameOverText = game.gameUI_gameOverText;
+		gameOverText.gameOverTextUI = widget(gameOverText.gameObject, "gameOverTextUI");
+		gameOverText.gameOverText = text(gameOverText.gameOverTextUI, "gameOverText");
+
+		// End screen: root, then panels (each its own Animator) holding their texts and buttons
+		GameUI_GameOverEnd end = game.gameUI_gameOverEnd;
+		end.gameOverEndUI = widget(end.gameObject, "gameOverEndUI");
+		end.resultsAnimator = panel(end, "resultsAnimator");
+		end.distanceResultText = text(end.resultsAnimator.gameObject, "distanceResultText");
+		end.coinsResultText = text(end.resultsAnimator.gameObject, "coinsResultText");
+		end.passengersResultText = text(end.resultsAnimator.gameObject, "passengersResultText");
+		end.newBestAnimator = panel(end, "newBestAnimator");
+		end.newBestText = text(end.newBestAnimator.gameObject, "newBestText");
+		end.objectiveAnimator = panel(end, "objectiveAnimator");
+		end.objectiveText = text(end.objectiveAnimator.gameObject, "objectiveText");
+		end.objectiveProgressImage = Engine.CreateChild(end.objectiveAnimator.gameObject, "objectiveProgressImage", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+		end.objectiveProgressImage.type = Image.Type.Filled;
+		end.unlockAnimator = panel(end, "unlockAnimator");
+		end.unlockText = text(end.unlockAnimator.gameObject, "unlockText");
+		end.buttonsAnimator = panel(end, "buttonsAnimator");
+		GameObject buttons = end.buttonsAnimator.gameObject;
+		button(buttons, "restartButton");
+		button(buttons, "homeButton");
+		GameObject albumButton = button(buttons, "albumButton");
+		end.albumBadge = widget(albumButton, "albumBadge");
+		end.albumBadgeText = text(end.albumBadge, "albumBadgeText");
+		end.freeGiftButton = button(buttons, "freeGiftButton");
+		end.spinButton = button(buttons, "spinButton");
+		end.leaderboardButton = button(buttons, "leaderboardButton");
+		end.achievementsButton = button(buttons, "achievementsButton");
+		end.shareButton = button(buttons, "shareButton");
+	}
+
+	// A dialog: backdrop, body text and one or two buttons with their labels
+	static GameObject dialog(string name, bool twoButtons)
+	{
+		GameObject prefab = Engine.CreatePrefab(name);
+		add(prefab, typeof(RectTransform), typeof(CLdialog));
+		CLdialog dialog = prefab.GetComponent<CLdialog>();
+		dialog.backgroundImage = Engine.CreateChild(prefab, "backgroundImage", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+		dialog.backgroundImage.color = new Color(0, 0, 0, 0.5f);
+		dialog.bodyText = text(prefab, "bodyText");
+		dialog.button1 = button(prefab, "button1").GetComponent<Button>();
+		dialog.button1Text = text(dialog.button1.gameObject, "button1Text");
+		if (twoButtons) {
+			dialog.button2 = button(prefab, "button2").GetComponent<Button>();
+			dialog.button2Text = text(dialog.button2.gameObject, "button2Text");
+		}
+		return prefab;
+	}
+
+	// The rating dialog: stars first, then one of three answers
+	static GameObject ratingDialog()
+	{
+		GameObject prefab = Engine.CreatePrefab("prefab_rating_dialog");
+		add(prefab, typeof(RectTransform), typeof(CLratingDialog));
+		CLratingDialog dialog = prefab.GetComponent<CLratingDialog>();
+		dialog.stage1UI = stage(prefab, "stage1UI", "RatingDialog.Stage1Text");
+		for (int i = 1; i <= 5; i++) button(dialog.stage1UI, "star" + i + "Button");
+		dialog.stage2UI_12star = stage(prefab, "stage2UI_12star", "RatingDialog.FeedbackText");
+		localized(button(dialog.stage2UI_12star, "feedbackAcceptButton"), "label", "RatingDialog.FeedbackAccept");
+		localized(button(dialog.stage2UI_12star, "feedbackDeclineButton"), "label", "RatingDialog.FeedbackDecline");
+		dialog.stage2UI_3star = stage(prefab, "stage2UI_3star", "RatingDialog.ThanksText");
+		dialog.stage2UI_45star = stage(prefab, "stage2UI_45star", "RatingDialog.RateText");
+		localized(button(dialog.stage2UI_45star, "rateAcceptButton"), "label", "RatingDialog.RateAccept");
+		localized(button(dialog.stage2UI_45star, "rateDeclineButton"), "label", "RatingDialog.RateDecline");
+		return prefab;
+	}
+
+	static GameObject stage(GameObject parent, string name, string key)
+	{
+		GameObject go = widget(parent, name);
+		localized(go, "text", key);
+		return go;
+	}
+
+	static void localized(GameObject parent, string name, string key)
+	{
+		text(parent, name).gameObject.AddComponent<UILocalizedText>().key = key;
+	}
+
+	// The screen's panel with its own Animator, named after the Animator field as the scene fill would name it
+	static Animator panel(GameUI_GameOverEnd end, string field)
+	{
+		GameObject go = widget(end.gameOverEndUI, field);
+		Animator animator = go.AddComponent<Animator>();
+		animator.controller = "GameUI_GameOverEnd." + field;
+		animator.updateMode = AnimatorUpdateMode.UnscaledTime;
+		return animator;
+	}
+
+	static GameObject widget(GameObject parent, string name)
+	{
+		GameObject go = Engine.CreateChild(parent, name, typeof(RectTransform));
+		go.layer = parent.layer;
+		return go;
+	}
+
+	static GameObject button(GameObject parent, string name)
+	{
+		GameObject go = Engine.CreateChild(parent, name, typeof(RectTransform), typeof(Image), typeof(Button));
+		go.layer = parent.layer;
+		return go;
+	}
+
+	static Text text(GameObject parent, string name)
+	{
+		GameObject go = Engine.CreateChild(parent, name, typeof(RectTransform), typeof(Text));
+		go.layer = parent.layer;
+		return go.GetComponent<Text>();
+	}
+
+	static void add(GameObject go, params Type[] components)
+	{
+		foreach (Type type in components) go.AddComponent(type);
+	}
+}
+
+// Host: stands in for a localised-text component on a prefab's fixed caption: the Text shows the key's text in the
+// current language whenever it is enabled.
+public class UILocalizedText : MonoBehaviour
+{
+	public string key;
+
+	void OnEnable()
+	{
+		GetComponent<Text>().text = SmartLocalization.LanguageManager.Instance.GetTextValue(key);
+	}
+}

@@ -1,0 +1,74 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// The coin packs the coin store offers: the enabled Coins IAPs of CLpurchaseManager, in their
+/// order, so the first is the Starter pack, the next Medium, and so on.
+/// </summary>
+public class CoinStoreData
+{
+	public class CoinPack
+	{
+		public enum CoinPackType
+		{
+			Starter,
+			Medium,
+			Large,
+			Huge
+		}
+
+		public CoinPackType type;
+		public CLpurchaseManager.IAPinfo iap;
+
+		public int coins { get { return iap.itemParam; } }
+	}
+
+	public CoinPack[] coinPacks;
+
+	public CoinStoreData (CLpurchaseManager.IAPinfo[] iaps)
+	{
+		List<CoinPack> packs = new List<CoinPack>();
+		foreach (CLpurchaseManager.IAPinfo iap in iaps)
+		{
+			if (iap.enabled && iap.itemType == CLpurchaseManager.e_itemType.Coins)
+			{
+				CoinPack pack = new CoinPack();
+				pack.type = (CoinPack.CoinPackType)packs.Count;
+				pack.iap = iap;
+				packs.Add(pack);
+			}
+		}
+		coinPacks = packs.ToArray();
+	}
+
+	/// <summary>
+	/// Index of the pack of that type; a type beyond the list gives the last pack.
+	/// </summary>
+	public int GetPackIndex (CoinPack.CoinPackType type)
+	{
+		return Mathf.Min((int)type, coinPacks.Length - 1);
+	}
+
+	/// <summary>
+	/// Index of the smallest pack holding at least the given coins, or of the biggest pack when none does.
+	/// </summary>
+	public int GetSmallestPackCovering (int coinsNeeded)
+	{
+		int best = -1;
+		for (int i = 0; i < coinPacks.Length; i++)
+		{
+			if (coinPacks[i].coins >= coinsNeeded && (best < 0 || coinPacks[i].coins < coinPacks[best].coins))
+			{
+				best = i;
+			}
+		}
+		if (best < 0)
+		{
+			for (int i = 0; i < coinPacks.Length; i++)
+			{
+				if (best < 0 || coinPacks[i].coins > coinPacks[best].coins) { best = i; }
+			}
+		}
+		return best;
+	}
+}

@@ -1,0 +1,74 @@
+// Stand-in for the Unity Ads service (UnityEngine.Advertisements, 1.x/2.x form): ready once initialised; a shown ad ends when the host says so.
+using System;
+
+namespace UnityEngine.Advertisements
+{
+	public enum ShowResult { Failed, Skipped, Finished }
+
+	public class ShowOptions
+	{
+		public Action<ShowResult> resultCallback { get; set; }
+	}
+
+	public static class Advertisement
+	{
+		private static Action<ShowResult> shownCallback;
+
+		public static bool isSupported { get { return true; } }
+		public static bool isInitialized { get; private set; }
+		public static bool isShowing { get; private set; }
+
+		// Host-facing: the result Tick delivers for a showing ad; null = the host calls FinishShowing itself.
+		public static ShowResult? AutoResult = ShowResult.Finished;
+
+		public static void Initialize(string appId, bool testMode = false)
+		{
+			isInitialized = true;
+		}
+
+		public static bool IsReady(string placementId = null)
+		{
+			return isInitialized && !isShowing;
+		}
+
+		public static void Show(string placementId = null, ShowOptions options = null)
+		{
+			Action<ShowResult> callback = options != null ? options.resultCallback : null;
+			if (!IsReady(placementId))
+			{
+				Debug.Log("Ad not ready: " + placementId);
+				if (callback != null) callback(ShowResult.Failed);
+				return;
+			}
+			isShowing = true;
+			shownCallback = callback;
+			Debug.Log("Ad shown: " + placementId);
+		}
+
+		// Host-facing: ends the showing ad with this result and calls its callback.
+		public static void FinishShowing(ShowResult result)
+		{
+			if (!isShowing) return;
+			Action<ShowResult> callback = shownCallback;
+			isShowing = false;
+			shownCallback = null;
+			Debug.Log("Ad result: " + result);
+			if (callback != null) callback(result);
+		}
+
+		// Host-facing, once per frame: an ad shown earlier ends with AutoResult (if set).
+		public static void Tick()
+		{
+			if (isShowing && AutoResult.HasValue) FinishShowing(AutoResult.Value);
+		}
+
+		// Host-facing: back to the start-up state, between in-process runs.
+		public static void Reset()
+		{
+			isInitialized = false;
+			isShowing = false;
+			shownCallback = null;
+			AutoResult = ShowResult.Finished;
+		}
+	}
+}

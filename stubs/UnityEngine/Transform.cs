@@ -1,0 +1,243 @@
+// Stand-in for the Unity engine (UnityEngine): Transform hierarchy and RectTransform.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum Space { World, Self }
+
+	public class Transform : Component, IEnumerable
+	{
+		internal Vector3 m_localPosition;
+		internal Quaternion m_localRotation = Quaternion.identity;
+		internal Vector3 m_localScale = Vector3.one;
+		internal Transform m_parent;
+		internal readonly List<Transform> children = new List<Transform>();
+
+		public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
+		public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
+		public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
+		public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } set { m_localRotation = Quaternion.Euler(value); } }
+
+		public Vector3 position
+		{
+			get { return (object)m_parent == null ? m_localPosition : m_parent.TransformPoint(m_localPosition); }
+			set { m_localPosition = (object)m_parent == null ? value : m_parent.InverseTransformPoint(value); }
+		}
+
+		public Quaternion rotation
+		{
+			get { return (object)m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation; }
+			set { m_localRotation = (object)m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
+		}
+
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+
+		// Scale ignoring skew from rotated parents.
+		public Vector3 lossyScale { get { return (object)m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale); } }
+
+		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
+		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
+
+		public Matrix4x4 localToWorldMatrix
+		{
+			get
+			{
+				Matrix4x4 local = Matrix4x4.TRS(m_localPosition, m_localRotation, m_localScale);
+				return (object)m_parent == null ? local : m_parent.localToWorldMatrix * local;
+			}
+		}
+
+		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
+
+		public Vector3 TransformPoint(Vector3 p)
+		{
+			Vector3 v = m_localPosition + m_localRotation * Vector3.Scale(m_localScale, p);
+			return (object)m_parent == null ? v : m_parent.TransformPoint(v);
+		}
+
+		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
+
+		public Vector3 InverseTransformPoint(Vector3 p)
+		{
+			if ((object)m_parent != null) p = m_parent.InverseTransformPoint(p);
+			Vector3 v = Quaternion.Inverse(m_localRotation) * (p - m_localPosition);
+			return new Vector3(Div(v.x, m_localScale.x), Div(v.y, m_localScale.y), Div(v.z, m_localScale.z));
+		}
+
+		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
+
+		static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
+
+		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
+		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
+		public Vector3 TransformVector(Vector3 v) { return TransformPoint(v) - TransformPoint(Vector3.zero); }
+		public Vector3 InverseTransformVector(Vector3 v) { return InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero); }
+
+		public void SetPositionAndRotation(Vector3 position, Quaternion rotation) { this.position = position; this.rotation = rotation; }
+
+		public void Translate(Vector3 translation, Space relativeTo = Space.Self)
+		{
+			position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
+		}
+
+		public void Translate(float x, float y, float z, Space relativeTo = Space.Self) { Translate(new Vector3(x, y, z), relativeTo); }
+
+		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
+		{
+			Quaternion q = Quaternion.Euler(eulers);
+			if (relativeTo == Space.Self) m_localRotation = m_localRotation * q;
+			else rotation = q * rotation;
+		}
+
+		public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) { Rotate(new Vector3(x, y, z), relativeTo); }
+
+		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
+		{
+			if (relativeTo == Space.Self) m_localRotation = m_localRotation * Quaternion.AngleAxis(angle, axis);
+			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
+		}
+
+		public void RotateAround(Vector3 point, Vector3 axis, float angle)
+		{
+			Quaternion q = Quaternion.AngleAxis(angle, axis);
+			position = point + q * (position - point);
+			rotation = q * rotation;
+		}
+
+		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
+		public void LookAt(Vector3 worldPosition, Vector3 worldUp) { rotation = Quaternion.LookRotation(worldPosition - position, worldUp); }
+		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
+		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
+
+		// ---- Hierarchy ----
+
+		public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
+
+		public Transform root
+		{
+			get
+			{
+				Transform t = this;
+				while ((object)t.m_parent != null) t = t.m_parent;
+				return t;
+			}
+		}
+
+		public int childCount { get { return children.Count; } }
+		public Transform GetChild(int index) { return children[index]; }
+		public int GetSiblingIndex() { return (object)m_parent == null ? 0 : m_parent.children.IndexOf(this); }
+
+		public void SetSiblingIndex(int index)
+		{
+			if ((object)m_parent == null) return;
+			List<Transform> list = m_parent.children;
+			list.Remove(this);
+			list.Insert(Mathf.Clamp(index, 0, list.Count), this);
+		}
+
+		public void SetAsFirstSibling() { SetSiblingIndex(0); }
+		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
+
+		public bool IsChildOf(Transform p)
+		{
+			for (Transform t = this; (object)t != null; t = t.m_parent)
+				if (ReferenceEquals(t, p)) return true;
+			return false;
+		}
+
+		// Direct child by name, or a path "a/b" below this transform; inactive children included.
+		public Transform Find(string name)
+		{
+			Transform t = this;
+			foreach (string part in name.Split('/'))
+			{
+				Transform next = null;
+				foreach (Transform c in t.children)
+					if (c.name == part) { next = c; break; }
+				if ((object)next == null) return null;
+				t = next;
+			}
+			return t;
+		}
+
+		public Transform FindChild(string name) { return Find(name); }
+
+		public void DetachChildren()
+		{
+			foreach (Transform c in children.ToArray()) c.SetParent(null, true);
+		}
+
+		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
+
+		public void SetParent(Transform p) { SetParent(p, true); }
+
+		public void SetParent(Transform p, bool worldPositionStays)
+		{
+			if (ReferenceEquals(p, m_parent)) return;
+			GameObject go = m_gameObject;
+			bool wasLive = go.IsLive;
+			Vector3 wp = position, ws = lossyScale;
+			Quaternion wr = rotation;
+			SetParentInternal(p);
+			if (worldPositionStays)
+			{
+				position = wp;
+				rotation = wr;
+				Vector3 ps = (object)p == null ? Vector3.one : p.lossyScale;
+				m_localScale = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
+			}
+			if (go.registered && (object)p != null && p.m_gameObject.isAsset != go.isAsset) go.SetSpace(p.m_gameObject.isAsset);
+			if (go.IsLive != wasLive) go.PropagateActive(!wasLive);
+		}
+
+		internal void SetParentInternal(Transform p)
+		{
+			if ((object)m_parent != null) m_parent.children.Remove(this);
+			m_parent = p;
+			if ((object)p != null) p.children.Add(this);
+		}
+	}
+
+	// UI transform. anchoredPosition is kept as the local x/y position.
+	public class RectTransform : Transform
+	{
+		internal Vector2 m_sizeDelta = new Vector2(100, 100);
+		internal Vector2 m_anchorMin = new Vector2(0.5f, 0.5f);
+		internal Vector2 m_anchorMax = new Vector2(0.5f, 0.5f);
+		internal Vector2 m_pivot = new Vector2(0.5f, 0.5f);
+
+		public Vector2 anchoredPosition
+		{
+			get { return new Vector2(m_localPosition.x, m_localPosition.y); }
+			set { m_localPosition.x = value.x; m_localPosition.y = value.y; }
+		}
+
+		public Vector3 anchoredPosition3D { get { return m_localPosition; } set { m_localPosition = value; } }
+		public Vector2 sizeDelta { get { return m_sizeDelta; } set { m_sizeDelta = value; } }
+		public Vector2 anchorMin { get { return m_anchorMin; } set { m_anchorMin = value; } }
+		public Vector2 anchorMax { get { return m_anchorMax; } set { m_anchorMax = value; } }
+		public Vector2 pivot { get { return m_pivot; } set { m_pivot = value; } }
+
+		// Size = sizeDelta plus the anchor span of the parent rect.
+		public Rect rect
+		{
+			get
+			{
+				Vector2 parentSize = m_parent is RectTransform pr ? pr.rect.size : new Vector2(Screen.width, Screen.height);
+				Vector2 size = m_sizeDelta + Vector2.Scale(m_anchorMax - m_anchorMin, parentSize);
+				return new Rect(-Vector2.Scale(m_pivot, size), size);
+			}
+		}
+
+		public void SetSizeWithCurrentAnchors(RectTransform.Axis axis, float size)
+		{
+			Vector2 parentSize = m_parent is RectTransform pr ? pr.rect.size : new Vector2(Screen.width, Screen.height);
+			int i = (int)axis;
+			m_sizeDelta[i] = size - (m_anchorMax[i] - m_anchorMin[i]) * parentSize[i];
+		}
+
+		public enum Axis { Horizontal, Vertical }
+	}
+}
