@@ -1,6 +1,7 @@
 // Host builder for the menu screens (what their Unity prefabs and scene objects hold): each screen's "...UI" root
 // with the screen's widgets below it (so hiding the root hides them), and the blank-art prefabs: coin pack panels,
-// ground type panels, language buttons, fruit machine reels, reel symbols, pay table rows, payout coins, free gifts.
+// ground type panels, language buttons, fruit machine reels, reel symbols, pay table rows, payout coins, free gifts,
+// and GameUI3D's score label if no other builder made it.
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -61,6 +62,12 @@ public static class MenuPrefabs
 		GameUI_DebugMenu debugMenu = game.gameUI_debugMenu;
 		debugMenu.debugMenuUI = root(debugMenu, "debugMenuUI");
 		widgets(debugMenu, debugMenu.debugMenuUI);
+		// The friends' score label that the debug menu's test scores add (GameUI3D.AddScore needs its Text)
+		GameUI3D gameUI3D = gameManager.GetComponent<GameUI3D>();
+		if (gameUI3D.prefab_score_text == null) {
+			gameUI3D.prefab_score_text = Engine.CreatePrefab("prefab_score_text");
+			add(gameUI3D.prefab_score_text, typeof(RectTransform), typeof(Text));
+		}
 	}
 
 	// The screen's root object, starting hidden as the screens' _Start leaves it

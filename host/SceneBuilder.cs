@@ -90,11 +90,10 @@ public static class SceneBuilder
 		}
 
 		// 4. Per-area prefab builders
-		foreach (string name in new[] { "TrainPrefabs", "GroundPrefabs", "UIPrefabs", "MenuPrefabs" }) {
-			MethodInfo build = typeof(SceneBuilder).Assembly.GetType(name)?.GetMethod("Build", new[] { typeof(GameObject) });
-			if (build == null) Debug.Log("Host: builder " + name + " not found, skipped");
-			else build.Invoke(null, new object[] { gameManager });
-		}
+		TrainPrefabs.Build(gameManager);
+		GroundPrefabs.Build(gameManager);
+		UIPrefabs.Build(gameManager);
+		MenuPrefabs.Build(gameManager);
 
 		// 5. The scene objects Game needs by kind, then placeholders for every other empty reference
 		if (game.ambienceManagers == null || game.ambienceManagers.Length == 0)

@@ -33,6 +33,7 @@ public static class UIPrefabs
 		hud.pauseButton = button(hud.gameObject, "pauseButton");
 		hud.pauseButtonImage = hud.pauseButton.GetComponent<Image>();
 		hud.goButton = button(hud.gameObject, "goButton");
+		localized(hud.goButton, "label", "Game.GoButton");
 		hud.reverseBarImage = Engine.CreateChild(hud.goButton, "reverseBarImage", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
 		hud.reverseBarImage.type = Image.Type.Filled;
 
@@ -58,16 +59,23 @@ public static class UIPrefabs
 		end.unlockText = text(end.unlockAnimator.gameObject, "unlockText");
 		end.buttonsAnimator = panel(end, "buttonsAnimator");
 		GameObject buttons = end.buttonsAnimator.gameObject;
-		button(buttons, "restartButton");
-		button(buttons, "homeButton");
-		GameObject albumButton = button(buttons, "albumButton");
+		labelled(buttons, "restartButton", "GameOverEnd.RestartButton");
+		labelled(buttons, "homeButton", "GameOverEnd.HomeButton");
+		GameObject albumButton = labelled(buttons, "albumButton", "GameOverEnd.AlbumButton");
 		end.albumBadge = widget(albumButton, "albumBadge");
 		end.albumBadgeText = text(end.albumBadge, "albumBadgeText");
-		end.freeGiftButton = button(buttons, "freeGiftButton");
-		end.spinButton = button(buttons, "spinButton");
-		end.leaderboardButton = button(buttons, "leaderboardButton");
-		end.achievementsButton = button(buttons, "achievementsButton");
-		end.shareButton = button(buttons, "shareButton");
+		end.freeGiftButton = labelled(buttons, "freeGiftButton", "GameOverEnd.FreeGiftButton");
+		end.spinButton = labelled(buttons, "spinButton", "GameOverEnd.SpinButton");
+		end.leaderboardButton = labelled(buttons, "leaderboardButton", "GameOverEnd.LeaderboardButton");
+		end.achievementsButton = labelled(buttons, "achievementsButton", "GameOverEnd.AchievementsButton");
+		end.shareButton = labelled(buttons, "shareButton", "GameOverEnd.ShareButton");
+	}
+
+	static GameObject labelled(GameObject parent, string name, string key)
+	{
+		GameObject go = button(parent, name);
+		localized(go, "label", key);
+		return go;
 	}
 
 	// A dialog: backdrop, body text and one or two buttons with their labels
@@ -95,14 +103,14 @@ public static class UIPrefabs
 		add(prefab, typeof(RectTransform), typeof(CLratingDialog));
 		CLratingDialog dialog = prefab.GetComponent<CLratingDialog>();
 		dialog.stage1UI = stage(prefab, "stage1UI", "RatingDialog.Stage1Text");
-		for (int i = 1; i <= 5; i++) button(dialog.stage1UI, "star" + i + "Button");
+		for (int i = 1; i <= 5; i++) labelled(dialog.stage1UI, "star" + i + "Button", "RatingDialog.Star" + i);
 		dialog.stage2UI_12star = stage(prefab, "stage2UI_12star", "RatingDialog.FeedbackText");
-		localized(button(dialog.stage2UI_12star, "feedbackAcceptButton"), "label", "RatingDialog.FeedbackAccept");
-		localized(button(dialog.stage2UI_12star, "feedbackDeclineButton"), "label", "RatingDialog.FeedbackDecline");
+		labelled(dialog.stage2UI_12star, "feedbackAcceptButton", "RatingDialog.FeedbackAccept");
+		labelled(dialog.stage2UI_12star, "feedbackDeclineButton", "RatingDialog.FeedbackDecline");
 		dialog.stage2UI_3star = stage(prefab, "stage2UI_3star", "RatingDialog.ThanksText");
 		dialog.stage2UI_45star = stage(prefab, "stage2UI_45star", "RatingDialog.RateText");
-		localized(button(dialog.stage2UI_45star, "rateAcceptButton"), "label", "RatingDialog.RateAccept");
-		localized(button(dialog.stage2UI_45star, "rateDeclineButton"), "label", "RatingDialog.RateDecline");
+		labelled(dialog.stage2UI_45star, "rateAcceptButton", "RatingDialog.RateAccept");
+		labelled(dialog.stage2UI_45star, "rateDeclineButton", "RatingDialog.RateDecline");
 		return prefab;
 	}
 

@@ -44,9 +44,13 @@ public class GameUI_Game : MonoBehaviour {
 		HideControls ();
 	}
 
+	/// <summary>
+	/// The saved best only changes when the game ends, so a run that beats it shows its own score as best.
+	/// </summary>
 	public void SetDistanceText () {
-		distanceText.text = CLutil.FormatInteger (Game.GetInstance().distanceTravelledThisGame);
-		bestDistanceText.text = string.Format (SmartLocalization.LanguageManager.Instance.GetTextValue ("Game.BestDistanceTextFormat"), CLutil.FormatInteger (CLsaveData.GetInstance().bestScore));
+		int distance = Game.GetInstance().distanceTravelledThisGame;
+		distanceText.text = CLutil.FormatInteger (distance);
+		bestDistanceText.text = string.Format (SmartLocalization.LanguageManager.Instance.GetTextValue ("Game.BestDistanceTextFormat"), CLutil.FormatInteger (Mathf.Max (distance, CLsaveData.GetInstance().bestScore)));
 	}
 
 	public void ShowDistance () {
