@@ -132,19 +132,19 @@ public class Commands
 			output.WriteLine("error: " + (component == null ? "no component " + typeName : "no method " + target));
 			return true;
 		}
-		ParameterInfo[] parameters = method.GetParameters();
-		object[] args = parameters.Select((p, i) => i == 0 && arg != null ? convert(arg, p.ParameterType) : p.DefaultValue).ToArray();
+		object[] args;
+		try {
+			args = method.GetParameters().Select((p, i) => i > 0 || arg == null ? p.DefaultValue
+				: p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, arg, true) : Convert.ChangeType(arg, p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+		} catch (Exception e) when (e is FormatException || e is ArgumentException || e is InvalidCastException || e is OverflowException) {
+			output.WriteLine("error: '" + arg + "' is not a " + method.GetParameters()[0].ParameterType.Name);
+			return true;
+		}
 		try {
 			method.Invoke(component, args);
 		} catch (TargetInvocationException e) {
 			Debug.LogError(e.InnerException.ToString());
 		}
 		return true;
-	}
-
-	static object convert(string arg, Type type)
-	{
-		if (type.IsEnum) return Enum.Parse(type, arg, true);
-		return Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
 	}
 }

@@ -100,6 +100,7 @@ public static class GroundPrefabs
 
 		// Leaving needs a loaded next type (GroundList) and a stay of 120 from the start or the last exit
 		GroundData.GroundPrefab exit = tile(label + " Exit", edge, E.TransitionMid, 5, ".............", "###.......###", "####.....####", ".............");
+		exit.isFunnel = true;
 		exit.tags = (t <= 7) ? new[] { Tag.T3_MajorTransition, (Tag)(100 + t) } : new[] { Tag.T3_MajorTransition };
 		exit.groundRules = new[] { rule(Rule.NextGroundTypeIsNotLoaded, 0, 0, 0), rule(Rule.LessThanZDistanceFromStart, 120, 0, 0),
 			rule(Rule.LessThanZDistanceFromTag, 120, 0, (int)Tag.T3_MajorTransition) };
@@ -119,7 +120,7 @@ public static class GroundPrefabs
 			barge.tags = new[] { Tag.T8_CrossingOrBarge };
 			barge.minZfirst = 30;
 			barge.minZbetween = 80;
-			tile(label + " Props", edge, edge, 1, "..L......K...", ".x...a.......", "...A.....M.N.", "....x........").tags = new[] { Tag.T1_Balloon };
+			tile(label + " Props", edge, edge, 1, "..L.......K..", ".....x.a.....", "......A..M.N.", "....x.a......").tags = new[] { Tag.T1_Balloon };
 		}
 		if (t == 0 || t == 3)
 			tile(label + " Mech Doors", edge, edge, (t == 3) ? 2 : 1, ".............", "#####D#D#####", ".............", "......c......").minZbetween = 40;
@@ -143,7 +144,8 @@ public static class GroundPrefabs
 	/// '.' walkable, '#' blocked, '~' water, 'c' pickup spot, 'C' coin, 'T' tutorial trigger row,
 	/// 'f' fence on the far side, 'v' fence on the right side, 'x' DestroyTrigger bush, 'a' CLaudioTrigger
 	/// (all walkable); 'G'/'g' group of 3/2, 'S' station, 'B' barge, 'D' mech door, '=' tunnel with fixed
-	/// track, 'A' AnimAndSoundTrigger, 'L' balloon, 'M' AnimSounds, 'N' AnimSoundList, 'K' CombineMeshes (blocked).
+	/// track (its first cell walkable), 'A' AnimAndSoundTrigger, 'L' balloon, 'M' AnimSounds, 'N' AnimSoundList,
+	/// 'K' CombineMeshes (blocked).
 	/// </summary>
 	static GroundData.GroundPrefab tile(string name, E start, E end, float probability, TutorialTrigger.TutorialNum tutorialNum, params string[] map)
 	{
@@ -176,7 +178,8 @@ public static class GroundPrefabs
 			{
 				char ch = line[c];
 				Vector3 pos = new Vector3(c * 2 - 12, 0, r * 2 + 1);
-				ground.walkableCells[rows - r].isWalkable[c] = ".cCTfvxa".IndexOf(ch) >= 0;
+				// The first tunnel cell stays walkable so the piece that reaches the fixed track is allowed either way
+				ground.walkableCells[rows - r].isWalkable[c] = ".cCTfvxa".IndexOf(ch) >= 0 || (ch == '=' && (r == 0 || map[rows - r][c] != '='));
 				switch (ch)
 				{
 				case 'c': pickupSpots.Add(child(root, "Pickup Spot", pos).transform); break;

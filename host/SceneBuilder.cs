@@ -102,6 +102,8 @@ public static class SceneBuilder
 				Engine.CreateChild(gameManager, "Ambience 2", typeof(AudioSource), typeof(AmbienceManager)).GetComponent<AmbienceManager>() };
 		if (game.pickupPassengerSounds == null || game.pickupPassengerSounds.Length == 0)
 			game.pickupPassengerSounds = Enumerable.Range(1, 5).Select(i => blankClip("pickupPassengerSound" + i)).ToArray();
+		if (game.gameUI_trainScreen.prefab_train_screen_panel_1 == null)
+			game.gameUI_trainScreen.prefab_train_screen_panel_1 = trainPanelPrefab();
 		foreach (Component component in gameManager.GetComponents<Component>()) fill(component, false);
 		foreach (Component screen in screens) fill(screen, true);
 
@@ -131,21 +133,24 @@ public static class SceneBuilder
 
 	// Unity's serializer never leaves a serialized array, list or [Serializable] object null; the Inspector
 	// references are placeholders unless a builder or the data set them. A screen's widgets sit in its root panel
-	// (its first xxxUI or xxxBackground object), so that hiding the panel hides them; its animators stay on the screen.
+	// (its first xxxUI or xxxBackground object) and an xxxContainer holds the widgets after it up to the next [Header],
+	// so that hiding a panel hides them; animators stay on the component's object.
 	static void fill(Component component, bool ui)
 	{
 		FieldInfo[] fields = component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)
 			.Where(f => !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false)).ToArray();
 		FieldInfo root = !screens.Contains(component) ? null : fields.FirstOrDefault(f => f.FieldType == typeof(GameObject)
 			&& !f.Name.StartsWith("prefab") && (f.Name.EndsWith("UI") || f.Name.EndsWith("Background")));
-		GameObject panel = component.gameObject;
+		GameObject panel = component.gameObject, container = null;
 		foreach (FieldInfo field in fields.OrderBy(f => f != root)) {
 			Type type = field.FieldType;
 			object value = field.GetValue(component);
+			if (field.IsDefined(typeof(HeaderAttribute), false)) container = null;
 			if (typeof(UnityEngine.Object).IsAssignableFrom(type)) {
-				GameObject parent = type == typeof(Animator) ? component.gameObject : component is Game && onCanvas(field.Name) ? canvas : panel;
+				GameObject parent = type == typeof(Animator) ? component.gameObject : component is Game && onCanvas(field.Name) ? canvas : container ?? panel;
 				if ((UnityEngine.Object)value == null) field.SetValue(component, placeholder(component, field.Name, type, ui, parent));
 				if (field == root) panel = (GameObject)field.GetValue(component);
+				if (type == typeof(GameObject) && field.Name.EndsWith("Container")) container = (GameObject)field.GetValue(component);
 			} else if (value == null) {
 				if (type.IsArray) field.SetValue(component, Array.CreateInstance(type.GetElementType(), 0));
 				else if (typeof(IList).IsAssignableFrom(type) || type.IsDefined(typeof(SerializableAttribute), false) && type.IsClass && type != typeof(string))
@@ -188,6 +193,18 @@ public static class SceneBuilder
 		if (created is ScrollRect scrollRect) scrollRect.content = (RectTransform)child(go, "content", Type.EmptyTypes).transform;
 		if (gameType) fill(created, ui);
 		return created;
+	}
+
+	// The train screen's panel: a TrainPanel (with its Animator) laid out expanded, its widgets blank children
+	static GameObject trainPanelPrefab()
+	{
+		GameObject prefab = Engine.CreatePrefab("prefab_train_screen_panel_1");
+		prefab.AddComponent<RectTransform>().sizeDelta = new Vector2(400, 400);
+		Animator animator = prefab.AddComponent<Animator>();
+		animator.controller = "TrainPanel";
+		animator.updateMode = AnimatorUpdateMode.UnscaledTime;
+		fill(prefab.AddComponent<TrainPanel>(), true);
+		return prefab;
 	}
 
 	// Game's own widgets (tutorial highlight and its locators, debug overlays) sit on the Canvas, not on Game Manager

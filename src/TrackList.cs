@@ -125,14 +125,14 @@ public class TrackList : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Centre of the last tile (one unit back from the end) and the end direction (0 up, 1 right,
-	/// 2 down, 3 left).
+	/// Centre of the tile the next piece will fill (one unit on from the end), already checked by the
+	/// move that led into it, and the end direction (0 up, 1 right, 2 down, 3 left).
 	/// </summary>
 	public void GetTrackCoordsAndDirection(out float x, out float z, out int dir)
 	{
 		dir = GetTrackEndDirection ();
-		x = endPos.x - Mathf.Sin (endHeading * Mathf.Deg2Rad);
-		z = endPos.z - Mathf.Cos (endHeading * Mathf.Deg2Rad);
+		x = endPos.x + Mathf.Sin (endHeading * Mathf.Deg2Rad);
+		z = endPos.z + Mathf.Cos (endHeading * Mathf.Deg2Rad);
 	}
 
 	public int GetTrackEndDirection()

@@ -259,7 +259,6 @@ public class Train : MonoBehaviour
 		}
 
 		placeTrain ();
-		if (Mathf.FloorToInt(Time.time*2) != Mathf.FloorToInt((Time.time-dt)*2)) Debug.Log("DBG train " + trainState + " front=" + frontDistance.ToString("F2") + " buf=" + trackList.GetBufferDistance().ToString("F2") + " end=" + trackList.GetTrackLength().ToString("F2") + " v=" + speed.ToString("F2") + " pos=" + GetFrontPos() + " seg=" + GetFrontTrackSegmentNum() + "/" + GetLookaheadTrackSegmentNum() + " look=" + GetLookaheadCollisionDistanceFromTrain() + " base=" + Game.GetInstance().GetBufferAndBaseTrainSpeed() + " tgt=" + Game.GetInstance().GetTrainTargetDistanceBehind() + " max=" + getMaxSpeed(Game.GetInstance(), Game.GetInstance().GetBufferAndBaseTrainSpeed()) + " bubble=" + bubbleType);
 	}
 
 	/// <summary>
