@@ -20,6 +20,15 @@ static class HostRun
 		return output.ToString();
 	}
 
+	// Test setup through the game's own save data: a first launch, the change, then a save as the game makes one
+	public static void Prepare(string prefs, Action<CLsaveData> change)
+	{
+		Play(prefs, "seconds 3");
+		change(CLsaveData.GetInstance());
+		CLsaveData.GetInstance().Save();
+		UnityEngine.PlayerPrefs.Save();
+	}
+
 	// The text printed after the last "> <command>" echo that matches the command
 	public static string After(string output, string command)
 	{
