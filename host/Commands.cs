@@ -6,6 +6,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -107,12 +108,21 @@ public class Commands
 		output.WriteLine("== " + SceneBuilder.gameManager.GetComponent<Game>().gameState);
 	}
 
+	// An object whose Animator the game has set "onscreen" false has been animated off screen, with its texts
 	void printTexts(Transform t, string path)
 	{
-		if (!t.gameObject.activeSelf) return;
+		Animator animator = t.GetComponent<Animator>();
+		if (!t.gameObject.activeSelf || animator != null && animator.IsParameterSet("onscreen") && !animator.GetBool("onscreen")) return;
 		foreach (Text text in t.GetComponents<Text>())
-			if (text.enabled && !string.IsNullOrEmpty(text.text)) output.WriteLine(path + ": " + text.text.Replace("\n", "\\n"));
+			if (text.enabled && visible(text.text) != "") output.WriteLine(path + ": " + visible(text.text).Replace("\n", "\\n"));
 		for (int i = 0; i < t.childCount; i++) printTexts(t.GetChild(i), path + "/" + t.GetChild(i).name);
+	}
+
+	// Rich text as shown: transparent spans (a dialog's unrevealed rest) left out, tags removed
+	static string visible(string text)
+	{
+		text = Regex.Replace(text ?? "", "<color=#[0-9A-Fa-f]{6}00>.*?</color>", "", RegexOptions.Singleline);
+		return Regex.Replace(text, "</?(b|i|size|color)(=[^>]*)?>", "");
 	}
 
 	// What a button's onClick or an animation event would call: TypeName.Method with at most one argument

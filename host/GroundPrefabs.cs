@@ -116,7 +116,7 @@ public static class GroundPrefabs
 
 		if (t == 0)
 		{
-			GroundData.GroundPrefab barge = tile(label + " Barge", edge, edge, 1, ".............", ".............", "~~~~~~~~~~~~B", "......c......");
+			GroundData.GroundPrefab barge = tile(label + " Barge", edge, edge, 1, "......X......", ".............", "~~~~~~~~~~~~B", "......c......");
 			barge.tags = new[] { Tag.T8_CrossingOrBarge };
 			barge.minZfirst = 30;
 			barge.minZbetween = 80;
@@ -141,7 +141,7 @@ public static class GroundPrefabs
 
 	/// <summary>
 	/// A tile from a map, far row first, 13 columns from x -12 to 12, two units per cell:
-	/// '.' walkable, '#' blocked, '~' water, 'c' pickup spot, 'C' coin, 'T' tutorial trigger row,
+	/// '.' walkable, '#' blocked, '~' water, 'c' pickup spot, 'C' coin, 'X' prize box, 'T' tutorial trigger row,
 	/// 'f' fence on the far side, 'v' fence on the right side, 'x' DestroyTrigger bush, 'a' CLaudioTrigger
 	/// (all walkable); 'G'/'g' group of 3/2, 'S' station, 'B' barge, 'D' mech door, '=' tunnel with fixed
 	/// track (its first cell walkable), 'A' AnimAndSoundTrigger, 'L' balloon, 'M' AnimSounds, 'N' AnimSoundList,
@@ -179,11 +179,12 @@ public static class GroundPrefabs
 				char ch = line[c];
 				Vector3 pos = new Vector3(c * 2 - 12, 0, r * 2 + 1);
 				// The first tunnel cell stays walkable so the piece that reaches the fixed track is allowed either way
-				ground.walkableCells[rows - r].isWalkable[c] = ".cCTfvxa".IndexOf(ch) >= 0 || (ch == '=' && (r == 0 || map[rows - r][c] != '='));
+				ground.walkableCells[rows - r].isWalkable[c] = ".cCXTfvxa".IndexOf(ch) >= 0 || (ch == '=' && (r == 0 || map[rows - r][c] != '='));
 				switch (ch)
 				{
 				case 'c': pickupSpots.Add(child(root, "Pickup Spot", pos).transform); break;
 				case 'C': highlights.Add(makePickup(child(root, "Coin", pos), Pickup.e_pickupType.Coin).transform); break;
+				case 'X': makePickup(child(root, "Box", pos), Pickup.e_pickupType.Box); break;
 				case 'T':
 					tutorialTriggerObj = addTrigger(child(root, "Tutorial Trigger", new Vector3(0, 0, r * 2 + 1)), new Vector3(26, 2, 1));
 					break;

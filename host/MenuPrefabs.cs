@@ -1,7 +1,7 @@
 // Host builder for the menu screens (what their Unity prefabs and scene objects hold): each screen's "...UI" root
 // with the screen's widgets below it (so hiding the root hides them), and the blank-art prefabs: coin pack panels,
 // ground type panels, language buttons, fruit machine reels, reel symbols, pay table rows, payout coins, free gifts,
-// and GameUI3D's score label if no other builder made it.
+// the album's "new" label, GameUI3D's score label if no other builder made it; the train screen's panel and its buttons.
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -17,6 +17,9 @@ public static class MenuPrefabs
 		coinStore.coinStoreUI = root(coinStore, "coinStoreUI");
 		coinStore.prefab_coin_pack_panel = panel("prefab_coin_pack_panel", 100, "coinsText", "priceText", "saleText", "highlightText");
 		widgets(coinStore, coinStore.coinStoreUI);
+
+		game.gameUI_trainScreen.prefab_train_screen_panel_1 = trainPanel();
+		game.gameUI_trainScreen.gameObject.AddComponent<TrainPanelButtons>();
 
 		GameUI_GroundTypesScreen groundTypes = game.gameUI_groundTypesScreen;
 		groundTypes.groundTypesScreenUI = root(groundTypes, "groundTypesScreenUI");
@@ -49,6 +52,11 @@ public static class MenuPrefabs
 		fruity.prefab_payout_description = payoutDescription();
 		fruity.prefab_payout_coin = Engine.CreatePrefab("prefab_payout_coin");
 		add(fruity.prefab_payout_coin, typeof(RectTransform), typeof(Image), typeof(CLfruityPayoutCoin));
+
+		GameUI_Album album = game.gameUI_album;
+		album.albumUI = root(album, "albumUI");
+		album.albumCharacterNewText = Engine.CreateChild(album.albumUI, "albumCharacterNewText", typeof(RectTransform), typeof(Text)).GetComponent<Text>();
+		album.albumCharacterNewText.gameObject.AddComponent<UILocalizedText>().key = "Album.New";
 
 		GameUI_Language language = game.gameUI_language;
 		language.languageUI = root(language, "languageUI");
@@ -106,6 +114,38 @@ public static class MenuPrefabs
 		return prefab;
 	}
 
+	// The TrainPanel prefab, laid out expanded: its widgets in the container of their [Header], a button's label inside
+	// the button (so a hidden button hides its price), blank art, and the Animator for the NeedRefuel/NeedRepair warnings
+	static GameObject trainPanel()
+	{
+		GameObject prefab = Engine.CreatePrefab("prefab_train_screen_panel_1");
+		add(prefab, typeof(RectTransform), typeof(Animator));
+		prefab.GetComponent<RectTransform>().sizeDelta = new Vector2(400, 400);
+		Animator animator = prefab.GetComponent<Animator>();
+		animator.controller = "TrainPanel";
+		animator.updateMode = AnimatorUpdateMode.UnscaledTime;
+		TrainPanel trainPanel = prefab.AddComponent<TrainPanel>();
+		GameObject container = prefab;
+		foreach (FieldInfo field in typeof(TrainPanel).GetFields(BindingFlags.Public | BindingFlags.Instance)) {
+			Type type = field.FieldType;
+			if (field.IsDefined(typeof(HeaderAttribute), false)) container = prefab;
+			if (type == typeof(Sprite)) field.SetValue(trainPanel, new Sprite(field.Name));
+			else if (type == typeof(AudioClip)) field.SetValue(trainPanel, new AudioClip(field.Name));
+			else if (field.Name.StartsWith("prefab_")) field.SetValue(trainPanel, image(field.Name));
+			else {
+				bool label = field.Name.EndsWith("ButtonText");
+				GameObject parent = label ? (GameObject)typeof(TrainPanel).GetField(field.Name.Replace("Text", "")).GetValue(trainPanel) : container;
+				GameObject go = Engine.CreateChild(parent, field.Name,
+					type == typeof(GameObject) ? new[] { typeof(RectTransform) } : new[] { typeof(RectTransform), type });
+				field.SetValue(trainPanel, type == typeof(GameObject) ? go : (object)go.GetComponent(type));
+				if (field.Name.EndsWith("Container")) container = go;
+			}
+		}
+		trainPanel.trainContainer.GetComponent<RectTransform>().sizeDelta = new Vector2(360, 60);
+		trainPanel.detailsContainer.GetComponent<RectTransform>().sizeDelta = new Vector2(400, 250);
+		return prefab;
+	}
+
 	static GameObject image(string name)
 	{
 		GameObject prefab = Engine.CreatePrefab(name);
@@ -131,5 +171,19 @@ public static class MenuPrefabs
 	static void add(GameObject go, params Type[] components)
 	{
 		foreach (Type type in components) go.AddComponent(type);
+	}
+}
+
+// The buttons of the train screen's panels, which all share one TrainPanel prefab, so that `press TrainPanel.X` would
+// reach only the first panel: `press TrainPanelButtons.Press <trainTypes index> <TrainPanel handler>` presses that
+// button on the panel of that train type.
+public class TrainPanelButtons : MonoBehaviour
+{
+	public void Press(string arg)
+	{
+		string[] words = arg.Split(' ');
+		TrainTypes.TrainType trainType = GameManager.GetInstance().trainTypes.trainTypes[int.Parse(words[0])];
+		foreach (TrainPanel panel in FindObjectsOfType<TrainPanel>())
+			if (panel.trainType == trainType) typeof(TrainPanel).GetMethod(words[1]).Invoke(panel, null);
 	}
 }

@@ -57,14 +57,11 @@ public static class SceneBuilder
 		// 2. Game Manager and the Canvas with one object per screen, both inactive until everything is wired
 		gameManager = new GameObject("Game Manager");
 		gameManager.SetActive(false);
-		foreach (string name in managerComponents) {
-			Type type = gameAssembly.GetType(name);
-			if (type == null) Debug.Log("Host: component " + name + " not found, skipped");
-			else gameManager.AddComponent(type);
-		}
+		foreach (string name in managerComponents) gameManager.AddComponent(gameAssembly.GetType(name, true));
 		canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas), typeof(CanvasScaler));
 		canvas.SetActive(false);
 		canvas.layer = LayerMask.NameToLayer("UI");
+		((RectTransform)canvas.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
 		Game game = gameManager.GetComponent<Game>();
 		screens = new List<Component>();
 		foreach (FieldInfo field in typeof(Game).GetFields(BindingFlags.Public | BindingFlags.Instance)) {
@@ -85,7 +82,7 @@ public static class SceneBuilder
 			if (name == "Animations") continue;
 			Type type = gameAssembly.GetType(name);
 			Component target = type == null ? null : findComponent(type);
-			if (target == null) Debug.Log("Host: no component for Data/" + name + ".json");
+			if (target == null) Debug.LogWarning("Host: no component for Data/" + name + ".json");
 			else JsonUtility.FromJsonOverwrite(File.ReadAllText(file), target);
 		}
 
@@ -101,9 +98,7 @@ public static class SceneBuilder
 				Engine.CreateChild(gameManager, "Ambience 1", typeof(AudioSource), typeof(AmbienceManager)).GetComponent<AmbienceManager>(),
 				Engine.CreateChild(gameManager, "Ambience 2", typeof(AudioSource), typeof(AmbienceManager)).GetComponent<AmbienceManager>() };
 		if (game.pickupPassengerSounds == null || game.pickupPassengerSounds.Length == 0)
-			game.pickupPassengerSounds = Enumerable.Range(1, 5).Select(i => blankClip("pickupPassengerSound" + i)).ToArray();
-		if (game.gameUI_trainScreen.prefab_train_screen_panel_1 == null)
-			game.gameUI_trainScreen.prefab_train_screen_panel_1 = trainPanelPrefab();
+			game.pickupPassengerSounds = Enumerable.Range(1, 5).Select(i => new AudioClip("pickupPassengerSound" + i)).ToArray();
 		foreach (Component component in gameManager.GetComponents<Component>()) fill(component, false);
 		foreach (Component screen in screens) fill(screen, true);
 
@@ -134,20 +129,31 @@ public static class SceneBuilder
 	// Unity's serializer never leaves a serialized array, list or [Serializable] object null; the Inspector
 	// references are placeholders unless a builder or the data set them. A screen's widgets sit in its root panel
 	// (its first xxxUI or xxxBackground object) and an xxxContainer holds the widgets after it up to the next [Header],
-	// so that hiding a panel hides them; animators stay on the component's object.
+	// so that hiding a panel hides them; animators stay on the component's object, and the widgets named after an
+	// animator sit in the panel that animator moves (continueCoinsText: continueCoinsAnimator; trainButtonNumberOverlay
+	// and distanceResultText, the kind a plural one names: buttonsAnimator, resultsAnimator); an xxxText is the label
+	// of its xxx or xxxUI object when there is one.
 	static void fill(Component component, bool ui)
 	{
 		FieldInfo[] fields = component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)
 			.Where(f => !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false)).ToArray();
 		FieldInfo root = !screens.Contains(component) ? null : fields.FirstOrDefault(f => f.FieldType == typeof(GameObject)
 			&& !f.Name.StartsWith("prefab") && (f.Name.EndsWith("UI") || f.Name.EndsWith("Background")));
+		FieldInfo[] animators = fields.Where(f => f.FieldType == typeof(Animator) && f.Name.EndsWith("Animator") && f.Name != "Animator").ToArray();
 		GameObject panel = component.gameObject, container = null;
 		foreach (FieldInfo field in fields.OrderBy(f => f != root)) {
 			Type type = field.FieldType;
 			object value = field.GetValue(component);
 			if (field.IsDefined(typeof(HeaderAttribute), false)) container = null;
 			if (typeof(UnityEngine.Object).IsAssignableFrom(type)) {
-				GameObject parent = type == typeof(Animator) ? component.gameObject : component is Game && onCanvas(field.Name) ? canvas : container ?? panel;
+				FieldInfo animator = type == typeof(Animator) ? null : animators.Where(a => field.Name.StartsWith(stem(a))).OrderByDescending(a => a.Name.Length)
+					.Concat(animators.Where(a => stem(a).EndsWith("s") && field.Name.ToLower().Contains(stem(a).ToLower().TrimEnd('s')))).FirstOrDefault();
+				if (animator != null && (Animator)animator.GetValue(component) == null)
+					animator.SetValue(component, placeholder(component, animator.Name, typeof(Animator), ui, component.gameObject));
+				FieldInfo owner = !field.Name.EndsWith("Text") ? null : fields.FirstOrDefault(f => f.FieldType == typeof(GameObject)
+					&& (f.Name == field.Name[..^4] || f.Name == field.Name[..^4] + "UI") && (GameObject)f.GetValue(component) != null);
+				GameObject parent = type == typeof(Animator) ? component.gameObject : component is Game && onCanvas(field.Name) ? canvas
+					: owner != null ? (GameObject)owner.GetValue(component) : animator != null ? ((Animator)animator.GetValue(component)).gameObject : container ?? panel;
 				if ((UnityEngine.Object)value == null) field.SetValue(component, placeholder(component, field.Name, type, ui, parent));
 				if (field == root) panel = (GameObject)field.GetValue(component);
 				if (type == typeof(GameObject) && field.Name.EndsWith("Container")) container = (GameObject)field.GetValue(component);
@@ -169,11 +175,11 @@ public static class SceneBuilder
 			}
 			return child(parent, name, name.StartsWith("cam_") || name.EndsWith("Camera") ? new[] { typeof(Camera) } : Type.EmptyTypes);
 		}
-		if (type == typeof(AudioClip)) return blankClip(name);
+		if (type == typeof(AudioClip)) return new AudioClip(name);
 		if (type == typeof(Sprite)) return new Sprite(name);
 		if (type == typeof(Material)) return new Material(name);
 		if (!typeof(Component).IsAssignableFrom(type)) {
-			Debug.Log("Host: no placeholder for " + owner.GetType().Name + "." + name + " (" + type.Name + ")");
+			Debug.LogWarning("Host: no placeholder for " + owner.GetType().Name + "." + name + " (" + type.Name + ")");
 			return null;
 		}
 		bool gameType = type.Assembly == gameAssembly;
@@ -195,16 +201,9 @@ public static class SceneBuilder
 		return created;
 	}
 
-	// The train screen's panel: a TrainPanel (with its Animator) laid out expanded, its widgets blank children
-	static GameObject trainPanelPrefab()
+	static string stem(FieldInfo animator)
 	{
-		GameObject prefab = Engine.CreatePrefab("prefab_train_screen_panel_1");
-		prefab.AddComponent<RectTransform>().sizeDelta = new Vector2(400, 400);
-		Animator animator = prefab.AddComponent<Animator>();
-		animator.controller = "TrainPanel";
-		animator.updateMode = AnimatorUpdateMode.UnscaledTime;
-		fill(prefab.AddComponent<TrainPanel>(), true);
-		return prefab;
+		return animator.Name.Substring(0, animator.Name.Length - "Animator".Length);
 	}
 
 	// Game's own widgets (tutorial highlight and its locators, debug overlays) sit on the Canvas, not on Game Manager
@@ -220,10 +219,5 @@ public static class SceneBuilder
 		GameObject go = Engine.CreateChild(parent, name, ui ? components.Prepend(typeof(RectTransform)).ToArray() : components);
 		if (ui) go.layer = canvas.layer;
 		return go;
-	}
-
-	static AudioClip blankClip(string name)
-	{
-		return new AudioClip(name);
 	}
 }

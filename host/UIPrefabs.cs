@@ -60,7 +60,6 @@ public static class UIPrefabs
 		end.buttonsAnimator = panel(end, "buttonsAnimator");
 		GameObject buttons = end.buttonsAnimator.gameObject;
 		labelled(buttons, "restartButton", "GameOverEnd.RestartButton");
-		labelled(buttons, "homeButton", "GameOverEnd.HomeButton");
 		GameObject albumButton = labelled(buttons, "albumButton", "GameOverEnd.AlbumButton");
 		end.albumBadge = widget(albumButton, "albumBadge");
 		end.albumBadgeText = text(end.albumBadge, "albumBadgeText");
@@ -68,7 +67,6 @@ public static class UIPrefabs
 		end.spinButton = labelled(buttons, "spinButton", "GameOverEnd.SpinButton");
 		end.leaderboardButton = labelled(buttons, "leaderboardButton", "GameOverEnd.LeaderboardButton");
 		end.achievementsButton = labelled(buttons, "achievementsButton", "GameOverEnd.AchievementsButton");
-		end.shareButton = labelled(buttons, "shareButton", "GameOverEnd.ShareButton");
 	}
 
 	static GameObject labelled(GameObject parent, string name, string key)

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// The coin packs the coin store offers: the enabled Coins IAPs of CLpurchaseManager, in their
-/// order, so the first is the Starter pack, the next Medium, and so on.
+/// order from the smallest, so the first is the Starter pack, the next Medium, and so on.
 /// </summary>
 public class CoinStoreData
 {
@@ -17,7 +17,6 @@ public class CoinStoreData
 			Huge
 		}
 
-		public CoinPackType type;
 		public CLpurchaseManager.IAPinfo iap;
 
 		public int coins { get { return iap.itemParam; } }
@@ -33,7 +32,6 @@ public class CoinStoreData
 			if (iap.enabled && iap.itemType == CLpurchaseManager.e_itemType.Coins)
 			{
 				CoinPack pack = new CoinPack();
-				pack.type = (CoinPack.CoinPackType)packs.Count;
 				pack.iap = iap;
 				packs.Add(pack);
 			}
@@ -50,25 +48,17 @@ public class CoinStoreData
 	}
 
 	/// <summary>
-	/// Index of the smallest pack holding at least the given coins, or of the biggest pack when none does.
+	/// Index of the smallest pack holding at least the given coins, or of the biggest when none does.
 	/// </summary>
 	public int GetSmallestPackCovering (int coinsNeeded)
 	{
-		int best = -1;
 		for (int i = 0; i < coinPacks.Length; i++)
 		{
-			if (coinPacks[i].coins >= coinsNeeded && (best < 0 || coinPacks[i].coins < coinPacks[best].coins))
+			if (coinPacks[i].coins >= coinsNeeded)
 			{
-				best = i;
+				return i;
 			}
 		}
-		if (best < 0)
-		{
-			for (int i = 0; i < coinPacks.Length; i++)
-			{
-				if (best < 0 || coinPacks[i].coins > coinPacks[best].coins) { best = i; }
-			}
-		}
-		return best;
+		return coinPacks.Length - 1;
 	}
 }

@@ -35,14 +35,15 @@ public class GameUI_CoinStore : MonoBehaviour
 	private CoinStoreData coinStoreData;
 	private GameObject[] packPanels;
 	/// <summary>
-	/// Pack the store points at, or -1 for none.
+	/// Index of the pack the store points at.
 	/// </summary>
-	private int highlightedPack = -1;
+	private int highlightedPack;
 
 	//================================================================================
 
 	public void _Start()
 	{
+		coinStoreData = new CoinStoreData(GameManager.GetInstance().GetComponent<CLpurchaseManager>().iaps);
 		Hide();
 	}
 
@@ -52,9 +53,7 @@ public class GameUI_CoinStore : MonoBehaviour
 	public void Show(int price)
 	{
 		int coinsNeeded = price - CLsaveData.GetInstance().money;
-		open(string.Format(LanguageManager.Instance.GetTextValue("CoinStore.NeedMoreCoinsFormat"), CLutil.FormatCost(coinsNeeded)));
-		highlightedPack = coinStoreData.GetSmallestPackCovering(coinsNeeded);
-		refreshPanels();
+		open(string.Format(LanguageManager.Instance.GetTextValue("CoinStore.NeedMoreCoinsFormat"), CLutil.FormatCost(coinsNeeded)), coinStoreData.GetSmallestPackCovering(coinsNeeded));
 	}
 
 	/// <summary>
@@ -62,9 +61,7 @@ public class GameUI_CoinStore : MonoBehaviour
 	/// </summary>
 	public void Show(CoinStoreData.CoinPack.CoinPackType packType)
 	{
-		open(LanguageManager.Instance.GetTextValue(isSale() ? "CoinStore.SaleSubtitle" : "CoinStore.Subtitle"));
-		highlightedPack = coinStoreData.GetPackIndex(packType);
-		refreshPanels();
+		open(LanguageManager.Instance.GetTextValue(isSale() ? "CoinStore.SaleSubtitle" : "CoinStore.Subtitle"), coinStoreData.GetPackIndex(packType));
 	}
 
 	public void Hide()
@@ -102,17 +99,13 @@ public class GameUI_CoinStore : MonoBehaviour
 		return false;
 	}
 
-	private void open(string subtitle)
+	private void open(string subtitle, int pack)
 	{
-		if (coinStoreData == null)
-		{
-			coinStoreData = new CoinStoreData(GameManager.GetInstance().GetComponent<CLpurchaseManager>().iaps);
-		}
 		titleText.text = LanguageManager.Instance.GetTextValue("CoinStore.Title");
 		subtitleText.text = subtitle;
+		highlightedPack = pack;
 		coinStoreUI.SetActive(true);
 		animator.SetBool("onscreen", true);
-		highlightedPack = -1;
 		setState(isInitialised() ? State.Active : State.NotInitialised, true);
 	}
 
@@ -232,7 +225,7 @@ public class GameUI_CoinStore : MonoBehaviour
 	private void refreshPanels()
 	{
 		clear();
-		if (state != State.Active || coinStoreData == null)
+		if (state != State.Active)
 		{
 			return;
 		}

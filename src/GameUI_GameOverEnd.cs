@@ -33,7 +33,6 @@ public class GameUI_GameOverEnd : MonoBehaviour {
 	public Text albumBadgeText;
 	public GameObject leaderboardButton;
 	public GameObject achievementsButton;
-	public GameObject shareButton;
 
 	public AudioClip appearSound;
 	public AudioClip disappearSound;
@@ -74,7 +73,6 @@ public class GameUI_GameOverEnd : MonoBehaviour {
 			showDoneThisGame = true;
 			isNewBest = game.distanceTravelledThisGame > CLsaveData.GetInstance().bestScore;
 			unlockIDAtShow = CLsaveData.GetInstance().currentLongTermUnlockID;
-			GameManager.GetInstance().GetComponent<ScreenShot>().Capture ();
 		}
 
 		panelsStartTime = game.gameOverHaveSeenGameOverText ? 0.1f : 1.7f;
@@ -228,17 +226,6 @@ public class GameUI_GameOverEnd : MonoBehaviour {
 		}
 	}
 
-	/// <summary>
-	/// Back to the start screen. The world must be rebuilt, and only Loading does that, so this is
-	/// the same path as a restart.
-	/// </summary>
-	public void OnHomeButtonPressed () {
-		if (canPressButton ()) {
-			Game.GetInstance().PlayDefaultButtonSound ();
-			Game.GetInstance().DoRestart ();
-		}
-	}
-
 	public void OnFreeGiftButtonPressed () {
 		if (canPressButton () && isFreeGiftAvailable ()) {
 			Game.GetInstance().PlayDefaultButtonSound ();
@@ -274,14 +261,6 @@ public class GameUI_GameOverEnd : MonoBehaviour {
 		}
 	}
 
-	public void OnShareButtonPressed () {
-		ScreenShot screenShot = GameManager.GetInstance().GetComponent<ScreenShot>();
-		if (canPressButton () && screenShot.HasCapture ()) {
-			Game.GetInstance().PlayDefaultButtonSound ();
-			screenShot.Share ();
-		}
-	}
-
 	private bool isFreeGiftAvailable () {
 		return CLsaveData.GetInstance().GetTimeToFreeGift () == 0 || GameManager.GetInstance().alwaysGetFreeGift;
 	}
@@ -299,7 +278,6 @@ public class GameUI_GameOverEnd : MonoBehaviour {
 		albumBadgeText.text = (numUnseen > 0) ? numUnseen.ToString () : string.Empty;
 		leaderboardButton.SetActive (gameCenterMan.AreLeaderboardsAvailable ());
 		achievementsButton.SetActive (gameCenterMan.AreAchievementsAvailable ());
-		shareButton.SetActive (GameManager.GetInstance().GetComponent<ScreenShot>().HasCapture ());
 	}
 
 	private void resetPanels () {

@@ -33,6 +33,7 @@ public class GroundList : MonoBehaviour
 
 	private Dictionary<int, float> prefabLastZ = new Dictionary<int, float>();	// by type * 1000 + index
 	private Dictionary<GroundData.e_groundTag, float> tagLastZ = new Dictionary<GroundData.e_groundTag, float>();
+	private HashSet<string> refusedMoves = new HashSet<string>();
 
 	void Awake()
 	{
@@ -48,6 +49,7 @@ public class GroundList : MonoBehaviour
 		tiles.Clear();
 		prefabLastZ.Clear();
 		tagLastZ.Clear();
+		refusedMoves.Clear();
 	}
 
 	//================================================================================
@@ -283,6 +285,21 @@ public class GroundList : MonoBehaviour
 	/// the lower cell).
 	/// </summary>
 	public bool CanMoveFromGroundPosToGroundPos(float fromX, float fromZ, float toX, float toZ)
+	{
+		if (canMove(fromX, fromZ, toX, toZ))
+		{
+			return true;
+		}
+		// Game asks again every frame while the buffer waits, so each refused move is logged once
+		string move = "(" + Mathf.RoundToInt(fromX) + ", " + Mathf.RoundToInt(fromZ) + ") to (" + Mathf.RoundToInt(toX) + ", " + Mathf.RoundToInt(toZ) + ")";
+		if (refusedMoves.Add(move))
+		{
+			Debug.Log("Can't move from ground pos " + move);
+		}
+		return false;
+	}
+
+	private bool canMove(float fromX, float fromZ, float toX, float toZ)
 	{
 		Tile tile = getTileAtZ(toZ);
 		if (tile == null || Mathf.Abs(toX) > 12f)

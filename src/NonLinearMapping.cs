@@ -1,7 +1,6 @@
 /// <summary>
 /// A curve through (inputs[i], outputs[i]) points, joined by straight lines. Inputs must rise.
-/// Below the first input it gives the first output, above the last input the last output. A curve
-/// with no points gives 0.
+/// Below the first input it gives the first output, above the last input the last output.
 /// </summary>
 [System.Serializable]
 public class NonLinearMapping
@@ -11,10 +10,6 @@ public class NonLinearMapping
 
 	public float ValueForInput(float x)
 	{
-		if (inputs.Length == 0)
-		{
-			return 0.0f;
-		}
 		if (x <= inputs[0])
 		{
 			return outputs[0];

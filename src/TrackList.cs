@@ -264,11 +264,6 @@ public class TrackList : MonoBehaviour
 		return bufferDistance;
 	}
 
-	public float GetTrackLength()
-	{
-		return endDistance;
-	}
-
 	/// <summary>
 	/// Position and heading at a distance from the start; before the first section or past the end
 	/// the track is extended straight.

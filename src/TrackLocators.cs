@@ -32,16 +32,6 @@ public class TrackLocators : MonoBehaviour
 		return SnapHeading (HeadingOf (locators[locators.Length - 2].position, locators[locators.Length - 1].position));
 	}
 
-	public float GetLength()
-	{
-		return GetLength (GetPoints ());
-	}
-
-	public void GetPosAndHeadingAtDistance(float d, out Vector3 pos, out float heading)
-	{
-		GetPosAndHeadingAlong (GetPoints (), d, out pos, out heading);
-	}
-
 	/// <summary>
 	/// World positions of the locators, in order.
 	/// </summary>

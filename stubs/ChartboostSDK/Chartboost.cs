@@ -1,18 +1,19 @@
-// Stand-in for the Chartboost 6.x SDK (ChartboostSDK): rewarded videos per location; none is cached until a host/test call makes one available.
+// Stand-in for the Chartboost 6.x SDK (ChartboostSDK): the SDK object (the Chartboost component of the game's prefab)
+// initialises when it starts; a cached rewarded video shows and ends on the next frame as the host says.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 namespace ChartboostSDK
 {
-	public enum CBImpressionError { Internal, InternetUnavailable, NetworkFailure, NoAdFound, ImpressionAlreadyVisible }
+	public enum CBImpressionError { NoAdFound, ImpressionAlreadyVisible }
 
 	public class CBLocation
 	{
 		public static readonly CBLocation Default = new CBLocation("Default");
 
 		private readonly string name;
-		public CBLocation(string name) { this.name = name; }
+		private CBLocation(string name) { this.name = name; }
 		public override string ToString() { return name; }
 	}
 
@@ -24,63 +25,58 @@ namespace ChartboostSDK
 		public static event Action<CBLocation> didDismissRewardedVideo;
 		public static event Action<CBLocation, CBImpressionError> didFailToLoadRewardedVideo;
 
-		// Host-facing: how Tick ends a showing video (true = watched to the end); null = the host calls EndRewardedVideo.
-		public static bool? AutoComplete;
+		// Host-facing: how Tick ends a showing video: true = watched to the end, false = closed early.
+		public static bool AutoComplete = true;
 
-		private static HashSet<string> cached = new HashSet<string>();
+		private static readonly HashSet<CBLocation> cached = new HashSet<CBLocation>();
 		private static CBLocation showing;
+
+		void Start()
+		{
+			Debug.Log("Chartboost: initialised");
+			if (didInitialize != null) didInitialize(true);
+		}
 
 		public static bool hasRewardedVideo(CBLocation location)
 		{
-			return cached.Contains(location.ToString());
+			return cached.Contains(location);
 		}
 
 		public static void cacheRewardedVideo(CBLocation location)
 		{
-			cached.Add(location.ToString());
+			cached.Add(location);
 		}
 
 		public static void showRewardedVideo(CBLocation location)
 		{
-			if (showing != null || !cached.Remove(location.ToString()))
+			if (showing != null || !cached.Remove(location))
 			{
-				CBImpressionError error = showing != null ? CBImpressionError.ImpressionAlreadyVisible : CBImpressionError.NoAdFound;
-				if (didFailToLoadRewardedVideo != null) didFailToLoadRewardedVideo(location, error);
+				if (didFailToLoadRewardedVideo != null) didFailToLoadRewardedVideo(location, showing != null ? CBImpressionError.ImpressionAlreadyVisible : CBImpressionError.NoAdFound);
 				return;
 			}
 			showing = location;
 			Debug.Log("Chartboost: rewarded video shown: " + location);
 		}
 
-		// Caching policy only: the stand-in has no interstitials and caches videos when asked.
+		// The stand-in has no interstitials and prefetches nothing; videos are cached when asked.
 		public static void setShouldRequestInterstitialsInFirstSession(bool shouldRequest) { }
 		public static void setShouldPrefetchVideoContent(bool shouldPrefetch) { }
 
-		// Host-facing: the SDK finished starting (raises didInitialize).
-		public static void CompleteInitialization(bool status)
-		{
-			if (didInitialize != null) didInitialize(status);
-		}
-
-		// Host-facing: the showing video ends; completed = complete then dismiss, otherwise close.
-		public static void EndRewardedVideo(bool completed)
+		// Host-facing, once per frame: a showing video ends; completed = complete then dismiss, otherwise close. As the
+		// SDK's default auto-caching does, the next video for the location is cached at once.
+		public static void Tick()
 		{
 			if (showing == null) return;
 			CBLocation location = showing;
 			showing = null;
-			Debug.Log("Chartboost: rewarded video " + (completed ? "completed" : "closed") + ": " + location);
-			if (completed)
+			cached.Add(location);
+			Debug.Log("Chartboost: rewarded video " + (AutoComplete ? "completed" : "closed") + ": " + location);
+			if (AutoComplete)
 			{
 				if (didCompleteRewardedVideo != null) didCompleteRewardedVideo(location, 1);
 				if (didDismissRewardedVideo != null) didDismissRewardedVideo(location);
 			}
 			else if (didCloseRewardedVideo != null) didCloseRewardedVideo(location);
-		}
-
-		// Host-facing, once per frame: a showing video ends with AutoComplete (if set).
-		public static void Tick()
-		{
-			if (showing != null && AutoComplete.HasValue) EndRewardedVideo(AutoComplete.Value);
 		}
 
 		// Host-facing: back to the start-up state (no handlers, nothing cached), between in-process runs.
@@ -91,7 +87,7 @@ namespace ChartboostSDK
 			didCompleteRewardedVideo = null;
 			didDismissRewardedVideo = null;
 			didFailToLoadRewardedVideo = null;
-			AutoComplete = null;
+			AutoComplete = true;
 			cached.Clear();
 			showing = null;
 		}

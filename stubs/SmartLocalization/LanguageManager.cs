@@ -1,4 +1,5 @@
-// Stand-in for SmartLocalization 2.x (SmartLocalization): texts from <DataPath>/Localization/<code>/*.json (flat key -> text), English as fallback.
+// Stand-in for SmartLocalization 2.x (SmartLocalization): the shipped texts, Data/Localization/<code>/*.json (flat
+// key -> text), English as fallback; a missing key gives the key itself.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,10 +13,8 @@ namespace SmartLocalization
 
 	public class LanguageManager
 	{
-		public const string DefaultLanguage = "en";
-
-		// Host-facing: the folder that holds Localization/<code>/.
-		public static string DataPath = Path.Combine(AppContext.BaseDirectory, "Data");
+		private const string defaultLanguage = "en";
+		private static readonly string root = Path.Combine(AppContext.BaseDirectory, "Data", "Localization");
 
 		private static LanguageManager instance;
 		public static LanguageManager Instance { get { return instance ?? (instance = new LanguageManager()); } }
@@ -32,11 +31,10 @@ namespace SmartLocalization
 
 		private LanguageManager()
 		{
-			string root = Path.Combine(DataPath, "Localization");
-			AvailableLanguages = Directory.Exists(root) ? Directory.GetDirectories(root).Select(Path.GetFileName).OrderBy(c => c, StringComparer.Ordinal).ToList() : new List<string>();
-			fallback = load(DefaultLanguage);
+			AvailableLanguages = Directory.GetDirectories(root).Select(Path.GetFileName).OrderBy(c => c, StringComparer.Ordinal).ToList();
+			fallback = load(defaultLanguage);
 			texts = fallback;
-			LoadedLanguage = DefaultLanguage;
+			LoadedLanguage = defaultLanguage;
 		}
 
 		public void ChangeLanguage(string languageCode)
@@ -46,7 +44,7 @@ namespace SmartLocalization
 				Debug.LogError("LanguageManager: language not supported: " + languageCode);
 				return;
 			}
-			texts = languageCode == DefaultLanguage ? fallback : load(languageCode);
+			texts = languageCode == defaultLanguage ? fallback : load(languageCode);
 			LoadedLanguage = languageCode;
 			if (OnChangeLanguage != null) OnChangeLanguage(this);
 		}
@@ -58,12 +56,7 @@ namespace SmartLocalization
 			return key;
 		}
 
-		public bool HasKey(string key)
-		{
-			return texts.ContainsKey(key);
-		}
-
-		// Host-facing: forget the instance (and its handlers); the next Instance reloads from DataPath.
+		// Host-facing: forget the instance (and its handlers); the next Instance loads the texts again.
 		public static void Reset()
 		{
 			instance = null;
@@ -72,9 +65,7 @@ namespace SmartLocalization
 		private static Dictionary<string, string> load(string languageCode)
 		{
 			Dictionary<string, string> merged = new Dictionary<string, string>();
-			string dir = Path.Combine(DataPath, "Localization", languageCode);
-			if (!Directory.Exists(dir)) return merged;
-			foreach (string file in Directory.GetFiles(dir, "*.json").OrderBy(f => f, StringComparer.Ordinal))
+			foreach (string file in Directory.GetFiles(Path.Combine(root, languageCode), "*.json").OrderBy(f => f, StringComparer.Ordinal))
 			{
 				foreach (KeyValuePair<string, string> entry in JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file))) merged[entry.Key] = entry.Value;
 			}

@@ -1,4 +1,5 @@
-// Stand-in for the Unity Ads service (UnityEngine.Advertisements, 1.x/2.x form): ready once initialised; a shown ad ends when the host says so.
+// Stand-in for the Unity Ads service (UnityEngine.Advertisements, 1.x/2.x form): an ad is ready once the service is
+// initialised and none is showing; a shown ad ends with the host-given result through the caller's callback.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -12,26 +13,27 @@ namespace UnityEngine.Advertisements
 
 	public static class Advertisement
 	{
+		private static bool isShowing;
 		private static Action<ShowResult> shownCallback;
 
+		// The host plays a platform the service supports.
 		public static bool isSupported { get { return true; } }
 		public static bool isInitialized { get; private set; }
-		public static bool isShowing { get; private set; }
 
 		// Host-facing: the result Tick delivers for a showing ad; null = the host calls FinishShowing itself.
 		public static ShowResult? AutoResult = ShowResult.Finished;
 
-		public static void Initialize(string appId, bool testMode = false)
+		public static void Initialize(string appId, bool testMode)
 		{
 			isInitialized = true;
 		}
 
-		public static bool IsReady(string placementId = null)
+		public static bool IsReady(string placementId)
 		{
 			return isInitialized && !isShowing;
 		}
 
-		public static void Show(string placementId = null, ShowOptions options = null)
+		public static void Show(string placementId, ShowOptions options)
 		{
 			Action<ShowResult> callback = options != null ? options.resultCallback : null;
 			if (!IsReady(placementId))

@@ -1,10 +1,11 @@
 // Stand-in for Unity Analytics (UnityEngine.Analytics): custom events are recorded in memory and logged, not sent.
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace UnityEngine.Analytics
 {
-	public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform }
+	public enum AnalyticsResult { Ok, TooManyItems }
 
 	public static class Analytics
 	{
@@ -18,7 +19,7 @@ namespace UnityEngine.Analytics
 			if (eventData != null && eventData.Count > maxParameters) return AnalyticsResult.TooManyItems;
 			Dictionary<string, object> data = eventData != null ? new Dictionary<string, object>(eventData) : new Dictionary<string, object>();
 			Events.Add((customEventName, data));
-			Debug.Log("Analytics: " + customEventName + " {" + string.Join(", ", data.Select(p => p.Key + "=" + System.Convert.ToString(p.Value, System.Globalization.CultureInfo.InvariantCulture))) + "}");
+			Debug.Log("Analytics: " + customEventName + " {" + string.Join(", ", data.Select(p => p.Key + "=" + System.Convert.ToString(p.Value, CultureInfo.InvariantCulture))) + "}");
 			return AnalyticsResult.Ok;
 		}
 	}

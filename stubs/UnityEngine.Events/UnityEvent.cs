@@ -1,37 +1,20 @@
-// Stand-in for Unity's runtime events (UnityEngine.Events): UnityAction delegates and UnityEvent with runtime listeners only.
+// Stand-in for Unity's runtime events (UnityEngine.Events): UnityAction and UnityEvent with runtime listeners only.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
 
 	public class UnityEvent
 	{
-		private List<UnityAction> listeners = new List<UnityAction>();
+		private readonly List<UnityAction> listeners = new List<UnityAction>();
 
 		public void AddListener(UnityAction call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
-		public void RemoveAllListeners() { listeners.Clear(); }
 
+		// A click on the button: every listener, in the order added.
 		public void Invoke()
 		{
-			// A copy, so a listener may add or remove listeners while the event runs.
 			foreach (UnityAction call in listeners.ToArray()) call();
-		}
-	}
-
-	public class UnityEvent<T0>
-	{
-		private List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-
-		public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
-		public void RemoveAllListeners() { listeners.Clear(); }
-
-		public void Invoke(T0 arg0)
-		{
-			foreach (UnityAction<T0> call in listeners.ToArray()) call(arg0);
 		}
 	}
 }

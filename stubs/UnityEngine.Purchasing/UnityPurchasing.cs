@@ -1,15 +1,18 @@
-// Stand-in for Unity IAP 1.x (UnityEngine.Purchasing): a billing service that lists the configured products and answers every purchase unpaid.
+// Stand-in for Unity IAP 1.x (UnityEngine.Purchasing): a billing service whose catalogue (product id -> price) is
+// Data/UnityPurchasing/Catalog.json, as a store console holds it; it answers every purchase unpaid and restores nothing.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
 
 namespace UnityEngine.Purchasing
 {
-	public enum ProductType { Consumable, NonConsumable, Subscription }
+	public enum ProductType { Consumable, NonConsumable }
 	public enum PurchaseProcessingResult { Complete, Pending }
-	public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+	public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction }
+	public enum InitializationFailureReason { NoProductsAvailable }
 
 	public interface IStoreListener
 	{
@@ -41,8 +44,8 @@ namespace UnityEngine.Purchasing
 
 	public class StandardPurchasingModule : IPurchasingModule
 	{
-		private static StandardPurchasingModule instance;
-		public static StandardPurchasingModule Instance() { return instance ?? (instance = new StandardPurchasingModule()); }
+		private static readonly StandardPurchasingModule instance = new StandardPurchasingModule();
+		public static StandardPurchasingModule Instance() { return instance; }
 	}
 
 	public class ProductDefinition
@@ -59,7 +62,7 @@ namespace UnityEngine.Purchasing
 		public string localizedDescription { get; private set; }
 		public decimal localizedPrice { get; private set; }
 
-		public ProductMetadata(string priceString, string title, string description, decimal price)
+		internal ProductMetadata(string priceString, string title, string description, decimal price)
 		{
 			localizedPriceString = priceString;
 			localizedTitle = title;
@@ -73,13 +76,12 @@ namespace UnityEngine.Purchasing
 		public ProductDefinition definition { get; private set; }
 		public ProductMetadata metadata { get; private set; }
 		public bool availableToPurchase { get; private set; }
-		public string transactionID { get; internal set; }
 
-		internal Product(ProductDefinition definition, ProductMetadata metadata)
+		internal Product(ProductDefinition definition, ProductMetadata metadata, bool availableToPurchase)
 		{
 			this.definition = definition;
 			this.metadata = metadata;
-			availableToPurchase = true;
+			this.availableToPurchase = availableToPurchase;
 		}
 	}
 
@@ -99,7 +101,7 @@ namespace UnityEngine.Purchasing
 	{
 		internal readonly List<ProductDefinition> products = new List<ProductDefinition>();
 
-		public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) { return new ConfigurationBuilder(); }
+		public static ConfigurationBuilder Instance(IPurchasingModule module) { return new ConfigurationBuilder(); }
 
 		public ConfigurationBuilder AddProduct(string id, ProductType type)
 		{
@@ -111,20 +113,18 @@ namespace UnityEngine.Purchasing
 
 	public static class UnityPurchasing
 	{
-		private const decimal defaultPrice = 0.99m;
-
-		// Host-facing: price per product id; ids not listed cost 0.99.
-		public static readonly Dictionary<string, decimal> Prices = new Dictionary<string, decimal>();
-
 		private static readonly List<Action> pending = new List<Action>();
 		private static bool approveNext;
 
+		// The store lists every configured product; those missing from the catalogue are not available to purchase.
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
 		{
-			Product[] products = builder.products.Select(makeProduct).ToArray();
+			Dictionary<string, decimal> catalog = JsonSerializer.Deserialize<Dictionary<string, decimal>>(
+				File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "UnityPurchasing", "Catalog.json")));
+			Product[] products = builder.products.Select(d => makeProduct(d, catalog)).ToArray();
 			pending.Add(() =>
 			{
-				if (products.Length == 0) listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
+				if (!products.Any(p => p.availableToPurchase)) listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
 				else { Store store = new Store(listener, products); listener.OnInitialized(store, store); }
 			});
 		}
@@ -148,22 +148,20 @@ namespace UnityEngine.Purchasing
 		{
 			pending.Clear();
 			approveNext = false;
-			Prices.Clear();
 		}
 
-		private static Product makeProduct(ProductDefinition definition)
+		private static Product makeProduct(ProductDefinition definition, Dictionary<string, decimal> catalog)
 		{
 			decimal price;
-			if (!Prices.TryGetValue(definition.id, out price)) price = defaultPrice;
+			if (!catalog.TryGetValue(definition.id, out price)) return new Product(definition, new ProductMetadata("", "", "", 0), false);
 			string priceString = "$" + price.ToString("0.00", CultureInfo.InvariantCulture);
-			return new Product(definition, new ProductMetadata(priceString, definition.id, definition.type.ToString(), price));
+			return new Product(definition, new ProductMetadata(priceString, definition.id, definition.type.ToString(), price), true);
 		}
 
 		private class Store : IStoreController, IExtensionProvider, IAppleExtensions
 		{
 			private readonly IStoreListener listener;
 			private bool purchasing;
-			private int transactions;
 
 			public ProductCollection products { get; private set; }
 
@@ -176,7 +174,7 @@ namespace UnityEngine.Purchasing
 			public void InitiatePurchase(Product product)
 			{
 				if (purchasing) { pending.Add(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.ExistingPurchasePending)); return; }
-				if (product == null || !products.all.Contains(product)) { pending.Add(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable)); return; }
+				if (product == null || !product.availableToPurchase || !products.all.Contains(product)) { pending.Add(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable)); return; }
 				bool paid = approveNext;
 				approveNext = false;
 				purchasing = true;
@@ -185,7 +183,6 @@ namespace UnityEngine.Purchasing
 					purchasing = false;
 					if (paid)
 					{
-						product.transactionID = product.definition.id + "." + (++transactions);
 						Debug.Log("Purchase approved (test): " + product.definition.id);
 						listener.ProcessPurchase(new PurchaseEventArgs(product));
 					}

@@ -1,4 +1,5 @@
-// Stand-in for Unity's Social facade (UnityEngine.Social): a local service holding the player's sign-in, best scores, achievement progress and host-given friends.
+// Stand-in for Unity's Social facade (UnityEngine.Social): a local service holding the player's sign-in, best scores,
+// achievement progress and the friends (with their scores) that the host or a test gives it.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,6 +17,7 @@ namespace UnityEngine
 
 		public static ILocalUser localUser { get { return player; } }
 
+		// Only a signed-in player's reports are taken; a board keeps the best score, an achievement the most progress.
 		public static void ReportScore(long score, string board, Action<bool> callback)
 		{
 			bool ok = player.authenticated;
@@ -35,35 +37,31 @@ namespace UnityEngine
 			{
 				double old;
 				if (!achievements.TryGetValue(achievementID, out old) || progress > old) achievements[achievementID] = progress;
-				Debug.Log("Social: achievement " + achievementID + " " + achievements[achievementID].ToString(CultureInfo.InvariantCulture));
+				Debug.Log("Social: achievement " + achievementID + " " + achievements[achievementID].ToString("0.##", CultureInfo.InvariantCulture));
 			}
 			if (callback != null) callback(ok);
 		}
 
 		public static void LoadUsers(string[] userIDs, Action<IUserProfile[]> callback)
 		{
-			List<IUserProfile> known = new List<IUserProfile>();
-			foreach (string id in userIDs)
-			{
-				IUserProfile user = id == player.id ? player : (IUserProfile)friends.Select(f => f.user).FirstOrDefault(u => u.id == id);
-				if (user != null) known.Add(user);
-			}
-			callback(known.ToArray());
+			IEnumerable<UserProfile> known = friends.Select(f => f.user).Append(player);
+			callback(userIDs.Select(id => known.FirstOrDefault(u => u.id == id)).Where(u => u != null).ToArray());
 		}
 
 		public static void ShowLeaderboardUI()
 		{
-			Debug.Log("Social: leaderboards (" + bestScores.Count + ")");
-			foreach (KeyValuePair<string, long> entry in bestScores) Debug.Log("Social: leaderboard " + entry.Key + " " + entry.Value);
+			foreach (string board in bestScores.Keys)
+				Debug.Log("Social: leaderboard " + board + ": " + string.Join(", ", LeaderboardEntries(board).Select((s, i) =>
+					(i + 1) + ". " + (s.userID == player.id ? player.userName : friends.First(f => f.user.id == s.userID).user.userName) + " " + s.value)));
 		}
 
 		public static void ShowAchievementsUI()
 		{
-			Debug.Log("Social: achievements (" + achievements.Count + ")");
-			foreach (KeyValuePair<string, double> entry in achievements) Debug.Log("Social: achievement " + entry.Key + " " + entry.Value.ToString(CultureInfo.InvariantCulture));
+			foreach (KeyValuePair<string, double> entry in achievements)
+				Debug.Log("Social: achievement " + entry.Key + " " + entry.Value.ToString("0.##", CultureInfo.InvariantCulture) + "%");
 		}
 
-		// Host-facing: a friend with a score on every leaderboard (same id again = updated).
+		// Host-facing: a friend with this score on every leaderboard (the same id again updates it).
 		public static void AddFriendScore(string id, string name, long value)
 		{
 			friends.RemoveAll(f => f.user.id == id);
@@ -85,13 +83,13 @@ namespace UnityEngine
 			Debug.Log("Social: signed out");
 		}
 
-		// The board's entries, best first, ranked from 1: the player's best score and the friends' scores.
+		// The board's entries, best first: the player's best score and the friends' scores.
 		internal static List<IScore> LeaderboardEntries(string board)
 		{
-			List<(string userID, long value)> entries = friends.Select(f => (f.user.id, f.value)).ToList();
+			IEnumerable<Score> entries = friends.Select(f => new Score { userID = f.user.id, value = f.value });
 			long best;
-			if (bestScores.TryGetValue(board, out best)) entries.Add((player.id, best));
-			return entries.OrderByDescending(e => e.value).Select((e, i) => (IScore)new Score { leaderboardID = board, userID = e.userID, value = e.value, rank = i + 1 }).ToList();
+			if (bestScores.TryGetValue(board, out best)) entries = entries.Append(new Score { userID = player.id, value = best });
+			return entries.OrderByDescending(s => s.value).Cast<IScore>().ToList();
 		}
 	}
 }

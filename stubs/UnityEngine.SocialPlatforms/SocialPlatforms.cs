@@ -17,10 +17,8 @@ namespace UnityEngine.SocialPlatforms
 
 	public interface IScore
 	{
-		string leaderboardID { get; set; }
-		long value { get; set; }
+		long value { get; }
 		string userID { get; }
-		int rank { get; }
 	}
 
 	internal class UserProfile : IUserProfile
@@ -44,9 +42,7 @@ namespace UnityEngine.SocialPlatforms
 
 	internal class Score : IScore
 	{
-		public string leaderboardID { get; set; }
 		public long value { get; set; }
 		public string userID { get; set; }
-		public int rank { get; set; }
 	}
 }

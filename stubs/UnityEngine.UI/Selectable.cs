@@ -16,15 +16,14 @@ namespace UnityEngine.UI
 		public class ButtonClickedEvent : UnityEvent { }
 
 		// Runtime listeners are not copied by Instantiate, as in Unity.
-		private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-		public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
+		private readonly ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+		public ButtonClickedEvent onClick { get { return m_OnClick; } }
 	}
 
 	public class ScrollRect : MonoBehaviour
 	{
 		public RectTransform content;
 		public float verticalNormalizedPosition;
-		public float horizontalNormalizedPosition;
 	}
 
 	public class CanvasScaler : MonoBehaviour

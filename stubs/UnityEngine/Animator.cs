@@ -5,7 +5,7 @@ using System.Globalization;
 
 namespace UnityEngine
 {
-	public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+	public enum AnimatorUpdateMode { Normal, UnscaledTime }
 
 	// No clips are played. The host describes the animation events the game relies on with Animator.AddEvent:
 	// when a parameter of an animator with that controller changes to the given value, the method is sent
@@ -17,15 +17,11 @@ namespace UnityEngine
 
 		static readonly List<EventEntry> table = new List<EventEntry>();
 		static readonly List<Pending> pending = new List<Pending>();
-		static readonly List<Animator> triggered = new List<Animator>();
 
 		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-		readonly List<string> triggers = new List<string>();
 
 		public string controller { get; set; } = "";
 		public AnimatorUpdateMode updateMode { get; set; }
-		public float speed { get; set; } = 1f;
-		public bool applyRootMotion { get; set; }
 
 		public static void AddEvent(string controller, string parameter, string value, string method, float delay, bool unscaled = false)
 		{
@@ -36,29 +32,15 @@ namespace UnityEngine
 		{
 			table.Clear();
 			pending.Clear();
-			triggered.Clear();
 		}
 
 		public void SetBool(string name, bool value) { Set(name, value, false); }
 		public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && v is bool b && b; }
 		public void SetInteger(string name, int value) { Set(name, value, 0); }
 		public int GetInteger(string name) { return parameters.TryGetValue(name, out object v) && v is int i ? i : 0; }
-		public void SetFloat(string name, float value) { Set(name, value, 0f); }
-		public float GetFloat(string name) { return parameters.TryGetValue(name, out object v) && v is float f ? f : 0f; }
 
-		public void SetTrigger(string name)
-		{
-			if (triggers.Contains(name)) return;
-			if (triggers.Count == 0) triggered.Add(this);
-			triggers.Add(name);
-			Set(name, true, false);
-		}
-
-		public void ResetTrigger(string name)
-		{
-			triggers.Remove(name);
-			parameters[name] = false;
-		}
+		// Host: whether the game has set this parameter (an unset one still has the controller's default).
+		public bool IsParameterSet(string name) { return parameters.ContainsKey(name); }
 
 		void Set(string name, object value, object initial)
 		{
@@ -96,17 +78,6 @@ namespace UnityEngine
 				if (a.destroyed || !a.m_enabled || !a.m_gameObject.IsLive) continue;
 				a.m_gameObject.SendMessageUpwards(p.method);
 			}
-		}
-
-		// Triggers are consumed by the frame's animation update.
-		internal static void EndFrame()
-		{
-			foreach (Animator a in triggered)
-			{
-				foreach (string t in a.triggers) a.parameters[t] = false;
-				a.triggers.Clear();
-			}
-			triggered.Clear();
 		}
 	}
 }

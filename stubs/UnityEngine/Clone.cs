@@ -21,7 +21,6 @@ namespace UnityEngine
 		{
 			GameObject go = new GameObject(src.name, false, src.transform is RectTransform, src.activeSelf);
 			go.layer = src.layer;
-			go.tag = src.tag;
 			map[src] = go;
 			map[src.transform] = go.transform;
 			foreach (Component c in src.components)
@@ -59,7 +58,6 @@ namespace UnityEngine
 						dr.m_sizeDelta = sr.m_sizeDelta;
 						dr.m_anchorMin = sr.m_anchorMin;
 						dr.m_anchorMax = sr.m_anchorMax;
-						dr.m_pivot = sr.m_pivot;
 					}
 					continue;
 				}

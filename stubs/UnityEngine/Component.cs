@@ -5,8 +5,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
 	public class Component : Object
 	{
 		internal GameObject m_gameObject;
@@ -17,23 +15,11 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return m_gameObject; } }
 		public Transform transform { get { return m_gameObject.transform; } }
-		public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
-		public bool CompareTag(string t) { return m_gameObject.CompareTag(t); }
 
 		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
 		public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return m_gameObject.GetComponentsInParent<T>(includeInactive); }
-
-		public void SendMessage(string methodName) { m_gameObject.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_gameObject.SendMessage(methodName, value, options); }
-		public void SendMessageUpwards(string methodName) { m_gameObject.SendMessageUpwards(methodName); }
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_gameObject.SendMessageUpwards(methodName, value, options); }
-		public void BroadcastMessage(string methodName) { m_gameObject.BroadcastMessage(methodName); }
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_gameObject.BroadcastMessage(methodName, value, options); }
 
 		// Hooks for engine components (Animator, Collider, ...).
 		internal virtual void OnEngineAwake() { }
@@ -80,24 +66,9 @@ namespace UnityEngine
 	public class Behaviour : Component
 	{
 		public bool enabled { get { return m_enabled; } set { SetEnabled(value); } }
-		public bool isActiveAndEnabled { get { return m_enabled && (object)m_gameObject != null && m_gameObject.activeInHierarchy; } }
 	}
 
-	public class MonoBehaviour : Behaviour
-	{
-		public static void print(object message) { Debug.Log(message); }
-
-		public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, 0f); }
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			Engine.invokes.Add(new Engine.Timed { obj = this, method = methodName, due = Time.s_time + time, repeat = repeatRate });
-		}
-
-		public void CancelInvoke() { Engine.invokes.RemoveAll(i => ReferenceEquals(i.obj, this)); }
-		public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => ReferenceEquals(i.obj, this) && i.method == methodName); }
-		public bool IsInvoking(string methodName) { return Engine.invokes.Exists(i => ReferenceEquals(i.obj, this) && i.method == methodName); }
-	}
+	public class MonoBehaviour : Behaviour { }
 
 	// Finds and calls message methods (any visibility) declared below MonoBehaviour; lookups are cached per type.
 	internal static class Messages
@@ -133,25 +104,21 @@ namespace UnityEngine
 			return m != null ? Invoke(c, m, new object[] { arg }) : Call(c, name);
 		}
 
-		// Unity logs an exception thrown by a message and carries on; Engine.ThrowExceptions lets it escape instead.
+		// Unity logs an exception thrown by a message and carries on.
 		static bool Invoke(Component c, MethodInfo m, object[] args)
 		{
 			if (m == null) return false;
 			try { m.Invoke(c, BindingFlags.DoNotWrapExceptions, null, args, null); }
-			catch (Exception e) when (!Engine.ThrowExceptions) { Debug.LogException(e); }
+			catch (Exception e) { Debug.LogException(e); }
 			return true;
 		}
 
 		// SendMessage semantics: every MonoBehaviour of the object, enabled or not, if the object is active.
-		internal static void Send(GameObject go, string name, object value)
+		internal static void Send(GameObject go, string name)
 		{
-			if ((object)go == null || go.destroyed || !go.activeInHierarchy) return;
+			if (go.destroyed || !go.activeInHierarchy) return;
 			foreach (Component c in go.components.ToArray())
-			{
-				if (!(c is MonoBehaviour) || c.destroyed) continue;
-				if (value == null) Call(c, name);
-				else Call(c, name, value, value.GetType());
-			}
+				if (c is MonoBehaviour && !c.destroyed) Call(c, name);
 		}
 	}
 }

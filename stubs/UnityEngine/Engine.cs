@@ -11,18 +11,12 @@ namespace UnityEngine
 		internal static readonly List<MonoBehaviour> pendingStart = new List<MonoBehaviour>();
 		internal static readonly List<Object> destroyQueue = new List<Object>();
 		internal static readonly List<Timed> timedDestroys = new List<Timed>();
-		internal static readonly List<Timed> invokes = new List<Timed>();
 
 		internal class Timed
 		{
 			public Object obj;
-			public string method;
 			public double due;      // on the scaled clock
-			public float repeat;
 		}
-
-		// When true, exceptions thrown by game messages propagate out of Step instead of being logged.
-		public static bool ThrowExceptions { get; set; }
 
 		// Destroys every object silently and clears time, input, animator events, layers and other engine state.
 		public static void Reset()
@@ -34,7 +28,6 @@ namespace UnityEngine
 			pendingStart.Clear();
 			destroyQueue.Clear();
 			timedDestroys.Clear();
-			invokes.Clear();
 			Time.Reset();
 			Input.Reset();
 			Animator.ClearEvents();
@@ -45,7 +38,6 @@ namespace UnityEngine
 			Application.Reset();
 			Screen.Reset();
 			QualitySettings.Reset();
-			RenderSettings.Reset();
 			AudioListener.Reset();
 		}
 
@@ -65,16 +57,12 @@ namespace UnityEngine
 			Physics.RunTriggers();
 			RunMessage("Update");
 			RunMessage("LateUpdate");
-			RunInvokes();
 			Animator.RunEvents();
 			double now = Time.s_time + Time.s_deltaTime + 1e-6;
 			foreach (Timed t in timedDestroys.ToArray())
 				if (t.due <= now) { timedDestroys.Remove(t); Object.Destroy(t.obj); }
 			FlushDestroyQueue();
-			Animator.EndFrame();
-			Time.s_frameCount++;
 			Time.s_time += Time.s_deltaTime;
-			Time.s_levelTime += Time.s_deltaTime;
 			Time.s_unscaledTime += dt;
 			Input.EndFrame();
 		}
@@ -102,19 +90,6 @@ namespace UnityEngine
 				foreach (Component c in go.components.ToArray())
 					if (c is MonoBehaviour mb && mb.started && mb.onEnabled && !mb.destroyed && Messages.Has(mb, message) && go.IsLive)
 						Messages.Call(mb, message);
-			}
-		}
-
-		static void RunInvokes()
-		{
-			double now = Time.s_time + Time.s_deltaTime + 1e-6;
-			foreach (Timed t in invokes.ToArray())
-			{
-				if (t.due > now || !invokes.Contains(t)) continue;
-				MonoBehaviour mb = (MonoBehaviour)t.obj;
-				if (t.repeat > 0) t.due += t.repeat; else invokes.Remove(t);
-				if (mb.destroyed) { invokes.Remove(t); continue; }
-				if (mb.m_gameObject.IsLive) Messages.Call(mb, t.method);
 			}
 		}
 
@@ -191,7 +166,6 @@ namespace UnityEngine
 		public static void SetInternetReachability(NetworkReachability r) { Application.s_reachability = r; }
 
 		public static void SendApplicationFocus(bool focus) { Broadcast("OnApplicationFocus", focus); }
-		public static void SendApplicationPause(bool pause) { Broadcast("OnApplicationPause", pause); }
 
 		static void Broadcast(string message, bool value)
 		{

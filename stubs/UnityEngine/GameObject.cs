@@ -13,9 +13,7 @@ namespace UnityEngine
 		bool m_activeSelf = true;
 
 		public int layer { get; set; }
-		public string tag { get; set; } = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, new Type[0]) { }
 
 		public GameObject(string name, params Type[] components)
@@ -64,11 +62,9 @@ namespace UnityEngine
 			foreach (Transform c in transform.children) c.m_gameObject.SetSpace(asset);
 		}
 
-		public GameObject gameObject { get { return this; } }
 		public Transform transform { get { return (Transform)components[0]; } }
 		public bool activeSelf { get { return m_activeSelf; } }
 		public bool activeInHierarchy { get { return m_activeSelf && ((object)transform.m_parent == null || transform.m_parent.m_gameObject.activeInHierarchy); } }
-		public bool CompareTag(string t) { return tag == t; }
 
 		// Live = active in hierarchy in the scene and not being destroyed: the state in which messages are sent.
 		internal bool IsLive
@@ -106,8 +102,7 @@ namespace UnityEngine
 			if (type == typeof(Transform)) return transform;
 			if (type == typeof(RectTransform)) return transform as RectTransform ?? MakeRectTransform();
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type req in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (req != null && (object)GetComponent(req) == null) AddComponent(req);
+				if ((object)GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.m_gameObject = this;
 			components.Add(c);
@@ -147,25 +142,12 @@ namespace UnityEngine
 			return null;
 		}
 
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in components)
-				if (c.GetType().Name == type && !c.destroyed) return c;
-			return null;
-		}
-
 		public T[] GetComponents<T>()
 		{
 			var list = new List<T>();
 			foreach (Component c in components)
 				if (c is T t && !c.destroyed) list.Add(t);
 			return list.ToArray();
-		}
-
-		public T GetComponentInChildren<T>(bool includeInactive = false)
-		{
-			T[] all = GetComponentsInChildren<T>(includeInactive);
-			return all.Length > 0 ? all[0] : default(T);
 		}
 
 		// This object first, then its children depth-first; inactive objects are skipped unless asked for.
@@ -194,72 +176,17 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
+		// SendMessageUpwards (no receiver required), as animation events are delivered.
+		internal void SendMessageUpwards(string methodName)
 		{
-			var list = new List<T>();
-			for (Transform t = transform; (object)t != null; t = t.m_parent)
-				if (includeInactive || t.m_gameObject.activeInHierarchy) list.AddRange(t.m_gameObject.GetComponents<T>());
-			return list.ToArray();
-		}
-
-		// ---- Messages (no receiver is required) ----
-
-		public void SendMessage(string methodName) { Messages.Send(this, methodName, null); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver) { Messages.Send(this, methodName, value); }
-		public void SendMessage(string methodName, SendMessageOptions options) { Messages.Send(this, methodName, null); }
-		public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null); }
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null); }
-
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			for (Transform t = transform; (object)t != null; t = t.m_parent) Messages.Send(t.m_gameObject, methodName, value);
-		}
-
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null); }
-
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			Messages.Send(this, methodName, value);
-			foreach (Transform ch in transform.children.ToArray()) ch.m_gameObject.BroadcastMessage(methodName, value, options);
+			for (Transform t = transform; (object)t != null; t = t.m_parent) Messages.Send(t.m_gameObject, methodName);
 		}
 
 		// ---- Lookup (active scene objects only) ----
 
-		// Exact name, or a path "a/b" (a leading "/" means a root object).
 		public static GameObject Find(string name)
 		{
-			string[] parts = name.Split('/');
-			bool rooted = name.StartsWith("/");
-			foreach (GameObject go in Engine.scene)
-			{
-				if (go.destroyed || !go.activeInHierarchy || go.name != parts[parts.Length - 1]) continue;
-				Transform t = go.transform;
-				int i = parts.Length - 2;
-				for (; i >= 0 && parts[i] != ""; i--)
-				{
-					t = t.m_parent;
-					if ((object)t == null || t.name != parts[i]) break;
-				}
-				if (i >= 0 && parts[i] != "") continue;
-				if (rooted && (object)t.m_parent != null) continue;
-				return go;
-			}
-			return null;
-		}
-
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject go in Engine.scene)
-				if (!go.destroyed && go.activeInHierarchy && go.tag == tag) return go;
-			return null;
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return Engine.scene.FindAll(go => !go.destroyed && go.activeInHierarchy && go.tag == tag).ToArray();
+			return Engine.scene.Find(go => !go.destroyed && go.activeInHierarchy && go.name == name);
 		}
 	}
 }

@@ -53,15 +53,6 @@ namespace UnityEngine
 			Converters = { new StringEnumConverter { AllowIntegerValues = true } },
 		};
 
-		static JsonSerializerSettings WriteSettings(bool pretty)
-		{
-			return new JsonSerializerSettings { ContractResolver = resolver, Formatting = pretty ? Formatting.Indented : Formatting.None };
-		}
-
 		public static void FromJsonOverwrite(string json, object objectToOverwrite) { JsonConvert.PopulateObject(json, objectToOverwrite, readSettings); }
-		public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
-		public static object FromJson(string json, Type type) { return JsonConvert.DeserializeObject(json, type, readSettings); }
-		public static string ToJson(object obj) { return ToJson(obj, false); }
-		public static string ToJson(object obj, bool prettyPrint) { return obj == null ? "" : JsonConvert.SerializeObject(obj, WriteSettings(prettyPrint)); }
 	}
 }

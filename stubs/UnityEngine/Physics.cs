@@ -4,45 +4,21 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	// Layer names are defined by the host (Engine.DefineLayer).
 	public struct LayerMask
 	{
 		internal static readonly string[] names = new string[32];
-		int m_mask;
 
-		public int value { get { return m_mask; } set { m_mask = value; } }
-		public static implicit operator int(LayerMask m) { return m.m_mask; }
-		public static implicit operator LayerMask(int i) { return new LayerMask { m_mask = i }; }
-
-		internal static void Reset()
-		{
-			Array.Clear(names, 0, names.Length);
-			names[0] = "Default"; names[1] = "TransparentFX"; names[2] = "Ignore Raycast"; names[4] = "Water"; names[5] = "UI";
-		}
-
-		static LayerMask() { Reset(); }
+		internal static void Reset() { Array.Clear(names, 0, names.Length); }
 
 		public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? names[layer] ?? "" : ""; }
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (string n in layerNames)
-			{
-				int l = NameToLayer(n);
-				if (l >= 0) mask |= 1 << l;
-			}
-			return mask;
-		}
 	}
 
 	public class Collider : Component
 	{
 		internal int generation;   // bumped whenever the collider stops taking part, so a pair cannot survive it
 
-		public bool enabled { get { return m_enabled; } set { if (!value && m_enabled) generation++; SetEnabled(value); } }
 		public bool isTrigger { get; set; }
-		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 
 		// World-space axis-aligned box.
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
@@ -52,7 +28,6 @@ namespace UnityEngine
 
 	public class BoxCollider : Collider
 	{
-		public Vector3 center { get; set; }
 		public Vector3 size { get; set; } = Vector3.one;
 
 		public override Bounds bounds
@@ -61,9 +36,9 @@ namespace UnityEngine
 			{
 				Transform t = transform;
 				Vector3 e = size * 0.5f;
-				Bounds b = new Bounds(t.TransformPoint(center), Vector3.zero);
+				Bounds b = new Bounds(t.position, Vector3.zero);
 				for (int i = 0; i < 8; i++)
-					b.Encapsulate(t.TransformPoint(center + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z)));
+					b.Encapsulate(t.TransformPoint(new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z)));
 				return b;
 			}
 		}
@@ -71,7 +46,6 @@ namespace UnityEngine
 
 	public class SphereCollider : Collider
 	{
-		public Vector3 center { get; set; }
 		public float radius { get; set; } = 0.5f;
 
 		public override Bounds bounds
@@ -80,17 +54,9 @@ namespace UnityEngine
 			{
 				Vector3 s = transform.lossyScale;
 				float r = radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
-				return new Bounds(transform.TransformPoint(center), Vector3.one * (2 * r));
+				return new Bounds(transform.position, Vector3.one * (2 * r));
 			}
 		}
-	}
-
-	// Present for prefabs that carry one; the trigger model below does not need it.
-	public class Rigidbody : Component
-	{
-		public bool isKinematic { get; set; }
-		public bool useGravity { get; set; } = true;
-		public Vector3 velocity { get; set; }
 	}
 
 	public static class Physics
@@ -103,8 +69,6 @@ namespace UnityEngine
 			ignored[layer1, layer2] = ignore;
 			ignored[layer2, layer1] = ignore;
 		}
-
-		public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return ignored[layer1, layer2]; }
 
 		internal static void Reset()
 		{

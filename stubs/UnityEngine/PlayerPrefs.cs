@@ -7,7 +7,7 @@ using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
-	// The file is a JSON object; ints are JSON integers, floats JSON numbers with a fraction, strings JSON strings.
+	// The file is a JSON object; ints are JSON integers, strings JSON strings (kept exactly, no trimming).
 	public static class PlayerPrefs
 	{
 		static string s_path;
@@ -28,13 +28,12 @@ namespace UnityEngine
 				s_values = new Dictionary<string, object>();
 				if (s_path != null && File.Exists(s_path))
 				{
-					using (var reader = new JsonTextReader(new StringReader(File.ReadAllText(s_path, Encoding.UTF8))) { FloatParseHandling = FloatParseHandling.Double, DateParseHandling = DateParseHandling.None })
+					using (var reader = new JsonTextReader(new StringReader(File.ReadAllText(s_path, Encoding.UTF8))) { DateParseHandling = DateParseHandling.None })
 					{
 						foreach (var p in JObject.Load(reader).Properties())
 						{
 							JToken v = p.Value;
 							if (v.Type == JTokenType.Integer) s_values[p.Name] = (int)(long)v;
-							else if (v.Type == JTokenType.Float) s_values[p.Name] = (float)(double)v;
 							else if (v.Type == JTokenType.String) s_values[p.Name] = (string)v;
 						}
 					}
@@ -44,15 +43,12 @@ namespace UnityEngine
 		}
 
 		public static void SetInt(string key, int value) { Values[key] = value; }
-		public static void SetFloat(string key, float value) { Values[key] = value; }
 		public static void SetString(string key, string value) { Values[key] = value ?? ""; }
 
 		public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0f) { return Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); }
 		public static void DeleteAll() { Values.Clear(); }
 
 		public static void Save()
@@ -60,7 +56,7 @@ namespace UnityEngine
 			if (s_path == null) return;
 			var o = new JObject();
 			foreach (var p in Values)
-				o[p.Key] = p.Value is int i ? new JValue(i) : p.Value is float f ? new JValue((double)f) : new JValue((string)p.Value);
+				o[p.Key] = p.Value is int i ? new JValue(i) : new JValue((string)p.Value);
 			string dir = Path.GetDirectoryName(Path.GetFullPath(s_path));
 			Directory.CreateDirectory(dir);
 			File.WriteAllText(s_path, o.ToString(Formatting.Indented), new UTF8Encoding(false));

@@ -17,7 +17,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
 		public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
 		public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
-		public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } set { m_localRotation = Quaternion.Euler(value); } }
 
 		public Vector3 position
 		{
@@ -37,8 +36,6 @@ namespace UnityEngine
 		public Vector3 lossyScale { get { return (object)m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale); } }
 
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
 
 		public Matrix4x4 localToWorldMatrix
 		{
@@ -49,15 +46,11 @@ namespace UnityEngine
 			}
 		}
 
-		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
-
 		public Vector3 TransformPoint(Vector3 p)
 		{
 			Vector3 v = m_localPosition + m_localRotation * Vector3.Scale(m_localScale, p);
 			return (object)m_parent == null ? v : m_parent.TransformPoint(v);
 		}
-
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
@@ -66,23 +59,7 @@ namespace UnityEngine
 			return new Vector3(Div(v.x, m_localScale.x), Div(v.y, m_localScale.y), Div(v.z, m_localScale.z));
 		}
 
-		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
-
 		static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
-
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-		public Vector3 TransformVector(Vector3 v) { return TransformPoint(v) - TransformPoint(Vector3.zero); }
-		public Vector3 InverseTransformVector(Vector3 v) { return InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero); }
-
-		public void SetPositionAndRotation(Vector3 position, Quaternion rotation) { this.position = position; this.rotation = rotation; }
-
-		public void Translate(Vector3 translation, Space relativeTo = Space.Self)
-		{
-			position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-		}
-
-		public void Translate(float x, float y, float z, Space relativeTo = Space.Self) { Translate(new Vector3(x, y, z), relativeTo); }
 
 		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
 		{
@@ -93,41 +70,15 @@ namespace UnityEngine
 
 		public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) { Rotate(new Vector3(x, y, z), relativeTo); }
 
-		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
-		{
-			if (relativeTo == Space.Self) m_localRotation = m_localRotation * Quaternion.AngleAxis(angle, axis);
-			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-		}
-
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
-
 		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp) { rotation = Quaternion.LookRotation(worldPosition - position, worldUp); }
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
 
 		// ---- Hierarchy ----
 
 		public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
 
-		public Transform root
-		{
-			get
-			{
-				Transform t = this;
-				while ((object)t.m_parent != null) t = t.m_parent;
-				return t;
-			}
-		}
-
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
-		public int GetSiblingIndex() { return (object)m_parent == null ? 0 : m_parent.children.IndexOf(this); }
 
 		public void SetSiblingIndex(int index)
 		{
@@ -140,38 +91,10 @@ namespace UnityEngine
 		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
-		public bool IsChildOf(Transform p)
-		{
-			for (Transform t = this; (object)t != null; t = t.m_parent)
-				if (ReferenceEquals(t, p)) return true;
-			return false;
-		}
-
-		// Direct child by name, or a path "a/b" below this transform; inactive children included.
-		public Transform Find(string name)
-		{
-			Transform t = this;
-			foreach (string part in name.Split('/'))
-			{
-				Transform next = null;
-				foreach (Transform c in t.children)
-					if (c.name == part) { next = c; break; }
-				if ((object)next == null) return null;
-				t = next;
-			}
-			return t;
-		}
-
-		public Transform FindChild(string name) { return Find(name); }
-
-		public void DetachChildren()
-		{
-			foreach (Transform c in children.ToArray()) c.SetParent(null, true);
-		}
+		// Direct child by name; inactive children included.
+		public Transform Find(string name) { return children.Find(c => c.name == name); }
 
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-
-		public void SetParent(Transform p) { SetParent(p, true); }
 
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
@@ -206,7 +129,6 @@ namespace UnityEngine
 		internal Vector2 m_sizeDelta = new Vector2(100, 100);
 		internal Vector2 m_anchorMin = new Vector2(0.5f, 0.5f);
 		internal Vector2 m_anchorMax = new Vector2(0.5f, 0.5f);
-		internal Vector2 m_pivot = new Vector2(0.5f, 0.5f);
 
 		public Vector2 anchoredPosition
 		{
@@ -214,30 +136,8 @@ namespace UnityEngine
 			set { m_localPosition.x = value.x; m_localPosition.y = value.y; }
 		}
 
-		public Vector3 anchoredPosition3D { get { return m_localPosition; } set { m_localPosition = value; } }
 		public Vector2 sizeDelta { get { return m_sizeDelta; } set { m_sizeDelta = value; } }
 		public Vector2 anchorMin { get { return m_anchorMin; } set { m_anchorMin = value; } }
 		public Vector2 anchorMax { get { return m_anchorMax; } set { m_anchorMax = value; } }
-		public Vector2 pivot { get { return m_pivot; } set { m_pivot = value; } }
-
-		// Size = sizeDelta plus the anchor span of the parent rect.
-		public Rect rect
-		{
-			get
-			{
-				Vector2 parentSize = m_parent is RectTransform pr ? pr.rect.size : new Vector2(Screen.width, Screen.height);
-				Vector2 size = m_sizeDelta + Vector2.Scale(m_anchorMax - m_anchorMin, parentSize);
-				return new Rect(-Vector2.Scale(m_pivot, size), size);
-			}
-		}
-
-		public void SetSizeWithCurrentAnchors(RectTransform.Axis axis, float size)
-		{
-			Vector2 parentSize = m_parent is RectTransform pr ? pr.rect.size : new Vector2(Screen.width, Screen.height);
-			int i = (int)axis;
-			m_sizeDelta[i] = size - (m_anchorMax[i] - m_anchorMin[i]) * parentSize[i];
-		}
-
-		public enum Axis { Horizontal, Vertical }
 	}
 }
