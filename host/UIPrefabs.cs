@@ -1,7 +1,7 @@
 // Host builder for the HUD, end-of-game and dialog UI (what their Unity prefabs and scene objects hold): the dialog
 // prefabs (one button, two buttons, rating), the text riser prefab, and the HUD and end-screen widgets that must sit
-// inside a panel or button so that hiding the parent hides them. Blank art; the rating dialog's fixed captions come
-// from localisation keys, as a localised-text component would give them.
+// inside a panel or button so that hiding the parent hides them. Blank art; fixed captions (rating dialog, buttons, the
+// continue offers) come from localisation keys, as a localised-text component would give them.
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -45,19 +45,19 @@ public static class UIPrefabs
 		// End screen: root, then panels (each its own Animator) holding their texts and buttons
 		GameUI_GameOverEnd end = game.gameUI_gameOverEnd;
 		end.gameOverEndUI = widget(end.gameObject, "gameOverEndUI");
-		end.resultsAnimator = panel(end, "resultsAnimator");
+		end.resultsAnimator = panel(end, end.gameOverEndUI, "resultsAnimator");
 		end.distanceResultText = text(end.resultsAnimator.gameObject, "distanceResultText");
 		end.coinsResultText = text(end.resultsAnimator.gameObject, "coinsResultText");
 		end.passengersResultText = text(end.resultsAnimator.gameObject, "passengersResultText");
-		end.newBestAnimator = panel(end, "newBestAnimator");
+		end.newBestAnimator = panel(end, end.gameOverEndUI, "newBestAnimator");
 		end.newBestText = text(end.newBestAnimator.gameObject, "newBestText");
-		end.objectiveAnimator = panel(end, "objectiveAnimator");
+		end.objectiveAnimator = panel(end, end.gameOverEndUI, "objectiveAnimator");
 		end.objectiveText = text(end.objectiveAnimator.gameObject, "objectiveText");
 		end.objectiveProgressImage = Engine.CreateChild(end.objectiveAnimator.gameObject, "objectiveProgressImage", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
 		end.objectiveProgressImage.type = Image.Type.Filled;
-		end.unlockAnimator = panel(end, "unlockAnimator");
+		end.unlockAnimator = panel(end, end.gameOverEndUI, "unlockAnimator");
 		end.unlockText = text(end.unlockAnimator.gameObject, "unlockText");
-		end.buttonsAnimator = panel(end, "buttonsAnimator");
+		end.buttonsAnimator = panel(end, end.gameOverEndUI, "buttonsAnimator");
 		GameObject buttons = end.buttonsAnimator.gameObject;
 		labelled(buttons, "restartButton", "GameOverEnd.RestartButton");
 		GameObject albumButton = labelled(buttons, "albumButton", "GameOverEnd.AlbumButton");
@@ -67,6 +67,15 @@ public static class UIPrefabs
 		end.spinButton = labelled(buttons, "spinButton", "GameOverEnd.SpinButton");
 		end.leaderboardButton = labelled(buttons, "leaderboardButton", "GameOverEnd.LeaderboardButton");
 		end.achievementsButton = labelled(buttons, "achievementsButton", "GameOverEnd.AchievementsButton");
+
+		// Continue screen: the offers that have no text of their own get their fixed captions
+		GameUI_GameOverContinue offers = game.gameUI_gameOverContinue;
+		offers.continueTextAnimator = panel(offers, offers.gameObject, "continueTextAnimator");
+		localized(offers.continueTextAnimator.gameObject, "text", "GameOverContinue.ContinueText");
+		offers.continueAdAnimator = panel(offers, offers.gameObject, "continueAdAnimator");
+		labelled(offers.continueAdAnimator.gameObject, "adButton", "GameOverContinue.AdButton");
+		offers.continueAdsDisabledAnimator = panel(offers, offers.gameObject, "continueAdsDisabledAnimator");
+		labelled(offers.continueAdsDisabledAnimator.gameObject, "freeButton", "GameOverContinue.FreeButton");
 	}
 
 	static GameObject labelled(GameObject parent, string name, string key)
@@ -124,12 +133,12 @@ public static class UIPrefabs
 		text(parent, name).gameObject.AddComponent<UILocalizedText>().key = key;
 	}
 
-	// The screen's panel with its own Animator, named after the Animator field as the scene fill would name it
-	static Animator panel(GameUI_GameOverEnd end, string field)
+	// A screen's panel with its own Animator, named after the Animator field as the scene fill would name it
+	static Animator panel(Component screen, GameObject parent, string field)
 	{
-		GameObject go = widget(end.gameOverEndUI, field);
+		GameObject go = widget(parent, field);
 		Animator animator = go.AddComponent<Animator>();
-		animator.controller = "GameUI_GameOverEnd." + field;
+		animator.controller = screen.GetType().Name + "." + field;
 		animator.updateMode = AnimatorUpdateMode.UnscaledTime;
 		return animator;
 	}

@@ -203,10 +203,11 @@ public class GameUI_GameOverEnd : MonoBehaviour {
 		}
 	}
 
+	/// <summary>
+	/// Back restarts, once the buttons are on screen.
+	/// </summary>
 	public void HandleBackButton () {
-		if (!Game.GetInstance().currentStateIsExiting) {
-			OnRestartButtonPressed ();
-		}
+		OnRestartButtonPressed ();
 	}
 
 	/// <summary>

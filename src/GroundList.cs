@@ -290,7 +290,7 @@ public class GroundList : MonoBehaviour
 		{
 			return true;
 		}
-		// Game asks again every frame while the buffer waits, so each refused move is logged once
+		// Game asks again every frame while the buffer waits, so each refused move is logged once a game
 		string move = "(" + Mathf.RoundToInt(fromX) + ", " + Mathf.RoundToInt(fromZ) + ") to (" + Mathf.RoundToInt(toX) + ", " + Mathf.RoundToInt(toZ) + ")";
 		if (refusedMoves.Add(move))
 		{

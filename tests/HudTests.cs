@@ -1,27 +1,237 @@
+// Jobs of the HUD, the continue and end screens, and the dialogs, played through the host as a player would.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using Xunit;
 
 public class HudTests
 {
+	// The player steers by eye: a turn is swiped once the track end has entered the cell before the one at x (or z)
+	static Func<bool> nearX(float x) { return () => Game.GetInstance().currentDirection != Game.e_direction.Up && Mathf.Abs(Game.GetInstance().trackList.GetBufferPos().x - x) <= 2.5f; }
+	static Func<bool> nearZ(float z) { return () => Game.GetInstance().currentDirection == Game.e_direction.Up && Game.GetInstance().trackList.GetBufferPos().z >= z - 2.5f; }
+	static Func<bool> until(Func<bool> condition) { return condition; }
+
+	// A run from launch: 4 passengers and a coin, a drop-off at a station, two tunnels and a maze, then a crash at 105
+	static readonly object[] toCoin = { "seconds 10", "swipe up", nearZ(15), "swipe left", nearX(-6), "swipe up", nearZ(41), "swipe left", nearX(-10), "swipe up",
+		until(() => Game.GetInstance().moneyCollectedThisGame > 0) };
+	static readonly object[] toStation = { nearZ(81), "swipe right", nearX(0), "swipe up", nearZ(89), "swipe left", nearX(-4), "swipe up", nearZ(97), "swipe right",
+		until(() => Game.GetInstance().moneyCollectedThisGame > 1) };
+	static readonly object[] toCrash = { nearX(0), "swipe up", nearZ(105), "swipe right", nearX(2), "swipe up", nearZ(159), "swipe left", nearX(0), "swipe up",
+		nearZ(167), "swipe left", nearX(-2), "swipe up", until(() => Game.GetInstance().gameState != Game.e_gameState.Playing) };
+	static readonly object[] run = { toCoin, toStation, toCrash };
+
+	[Fact]
+	public void HudFollowsTheRun()
+	{
+		string prefs = HostRun.NewPrefs();
+		HostRun.Prepare(prefs, sd => sd.RecordTutorialSkipped());
+		string[] screens = screensOf(play(prefs, toCoin, "screen", toStation, "screen", toCrash, "screen"));
+		Assert.Contains("GameUI_Game/moneyText: 1\n", screens[0]);
+		Assert.Contains("GameUI_Game/passengersText: 2/4", screens[0]);
+		Assert.Contains("GameUI_Risers/risersContainer/prefab_text_riser(Clone): $1", screens[0]);
+		Assert.Contains("GameUI_Game/passengersText: 3/4", screens[1]);
+		Assert.Contains("GameUI_Risers/risersContainer/prefab_text_riser(Clone): $3", screens[1]);
+		Assert.True(number(screens[0], "distanceText") < number(screens[1], "distanceText") && number(screens[1], "distanceText") < number(screens[2], "distanceText"));
+		Assert.True(number(screens[1], "moneyText") < number(screens[2], "moneyText"));
+	}
+
+	[Fact]
+	public void PauseCountsDownBeforePlayGoesOn()
+	{
+		string prefs = HostRun.NewPrefs();
+		HostRun.Prepare(prefs, sd => sd.RecordTutorialSkipped());
+		string[] screens = screensOf(play(prefs, "seconds 10", "swipe up", "seconds 3", "back", "seconds 1", "screen", "seconds 2", "screen",
+			"press GameUI_Game.OnPauseButtonPressed", "frames 1", "screen", "seconds 1", "screen", "seconds 1", "screen", "seconds 1.1", "screen", "seconds 2", "screen"));
+		Assert.Contains("== Paused", screens[0]);
+		Assert.Contains("GameUI_Pause/pauseBackground/versionText:", screens[0]);
+		Assert.Equal(number(screens[0], "distanceText"), number(screens[1], "distanceText"));
+		Assert.Contains("GameUI_AboutToContinue/aboutToContinueUI/aboutToContinueText: 3", screens[2]);
+		Assert.Contains("aboutToContinueText: 2", screens[3]);
+		Assert.Contains("aboutToContinueText: 1", screens[4]);
+		Assert.Contains("== Playing", screens[5]);
+		Assert.DoesNotContain("aboutToContinueText", screens[5]);
+		Assert.True(number(screens[6], "distanceText") > number(screens[1], "distanceText"));
+	}
+
+	[Fact]
+	public void ContinueForCoinsReversesUntilGo()
+	{
+		string prefs = HostRun.NewPrefs();
+		HostRun.Prepare(prefs, sd => { sd.RecordTutorialSkipped(); sd.AddMoney(100, true, false); });
+		string[] screens = screensOf(play(prefs, run, "seconds 3", "screen", "press GameUI_GameOverContinue.OnContinueCoinsButtonPressed",
+			until(() => Game.GetInstance().gameUI_game.goButton.activeSelf), "screen", "press GameUI_Game.OnGoButtonPressed", "seconds 1", "screen"));
+		Assert.Contains("== GameOver_Continue", screens[0]);
+		Assert.Contains("GameUI_GameOverContinue/continueAdAnimator/adButton/label: Watch a video to continue", screens[0]);
+		Assert.Contains("GameUI_GameOverContinue/continueCoinsAnimator/continueCoinsText: Continue for 100 coins?", screens[0]);
+		Assert.Contains("GameUI_GameOverContinue/gameOverContinueUI/continueCountdownText: 10", screens[0]);
+		Assert.Contains("== Playing", screens[1]);
+		Assert.Contains("GameUI_Game/goButton/label: GO!", screens[1]);
+		Assert.Equal(number(screens[0], "moneyText") - 100, number(screens[1], "moneyText"));
+		Assert.Contains("== Playing", screens[2]);
+		Assert.DoesNotContain("GO!", screens[2]);
+	}
+
+	// Too few coins open the coin store; with no video to show (Unity Ads back in its start-up state, no Chartboost video
+	// cached) a dialog says so and the countdown waits for it; then the countdown ends the run
+	[Fact]
+	public void ContinueOpensTheCoinStoreOrSaysThereIsNoVideoAndTimesOut()
+	{
+		string prefs = HostRun.NewPrefs();
+		HostRun.Prepare(prefs, sd => sd.RecordTutorialSkipped());
+		string[] screens = screensOf(play(prefs, run, "seconds 3", "press GameUI_GameOverContinue.OnContinueCoinsButtonPressed", "seconds 1", "screen",
+			"press GameUI_CoinStore.OnCloseButtonPressed", "seconds 1", (Action)Advertisement.Reset, "press GameUI_GameOverContinue.OnContinueAdButtonPressed",
+			"seconds 3", "screen", "press CLdialog.OnButton1Pressed", "seconds 1", "screen", "seconds 11", "screen"));
+		Assert.Contains("GameUI_CoinStore/coinStoreUI/subtitleText: You need $85 more", screens[0]);
+		Assert.Contains("bodyText: No videos available", screens[1]);
+		Assert.Contains("continueCountdownText: 10", screens[1]);
+		Assert.Contains("continueCountdownText: 9", screens[2]);
+		Assert.DoesNotContain("bodyText", screens[2]);
+		Assert.Contains("== GameOver_End", screens[3]);
+	}
+
+	// The back key answers the "did not finish" dialog
+	[Fact]
+	public void AnUnfinishedAdEndsTheRunAndDisableAdsMakesContinuingFree()
+	{
+		string prefs = HostRun.NewPrefs();
+		HostRun.Prepare(prefs, sd => sd.RecordTutorialSkipped());
+		try {
+			string[] screens = screensOf(play(prefs, run, "seconds 3", (Action)(() => Advertisement.AutoResult = ShowResult.Skipped),
+				"press GameUI_GameOverContinue.OnContinueAdButtonPressed", "seconds 1", "screen", "back", "seconds 1", "screen"));
+			Assert.Contains("bodyText: The video did not finish, so there is no reward.", screens[0]);
+			Assert.Contains("== GameOver_End", screens[1]);
+		} finally {
+			Advertisement.AutoResult = ShowResult.Finished;
+		}
+
+		// Disable-ads bought in the store: a free continue replaces both offers
+		prefs = HostRun.NewPrefs();
+		HostRun.Prepare(prefs, sd => sd.RecordTutorialSkipped());
+		play(prefs, "seconds 10", "press GameUI_StartScreen.OnSettingsButtonPressed", "seconds 1", "press GameUI_Settings.OnDisableAdsButtonPressed",
+			"press CLdialog.OnButton2Pressed", "seconds 2", (Action)UnityEngine.Purchasing.UnityPurchasing.ApproveNextPurchase, "press GameUI_Store.OnDisableAdsButtonPressed", "seconds 1");
+		string[] free = screensOf(play(prefs, run, "seconds 3", "screen", "press GameUI_GameOverContinue.OnContinueAdsDisabledButtonPressed", "seconds 1", "screen"));
+		Assert.Contains("continueAdsDisabledAnimator/freeButton/label: Continue for free", free[0]);
+		Assert.DoesNotContain("Watch a video", free[0]);
+		Assert.DoesNotContain("continueCoinsText", free[0]);
+		Assert.Contains("== Playing", free[1]);
+	}
+
+	// 121 of the 125 passengers for the first unlock were dropped off in earlier games
+	[Fact]
+	public void EndOfRunShowsResultsAndLeadsOn()
+	{
+		string prefs = HostRun.NewPrefs();
+		HostRun.Prepare(prefs, sd => { sd.RecordTutorialSkipped(); sd.ProcessUnlocks(121, out int unlockedID); });
+		string[] screens = screensOf(play(prefs, run, "seconds 17", "screen", "press GameUI_GameOverEnd.OnAlbumButtonPressed", "seconds 2", "screen",
+			"back", "seconds 3", "screen", "press GameUI_GameOverEnd.OnRestartButtonPressed", "seconds 10", "screen"));
+		Assert.Contains("== GameOver_End", screens[0]);
+		Assert.Contains("GameUI_GameOverEnd/gameOverEndUI/resultsAnimator/distanceResultText: Distance: 105", screens[0]);
+		Assert.Contains("passengersResultText: Passengers dropped off: 4", screens[0]);
+		Assert.Contains("newBestText: New best!", screens[0]);
+		Assert.Contains("GameUI_Game/bestDistanceText: Best: 105", screens[0]);
+		Assert.Contains("unlockText: Unlocked: Desert!", screens[0]);
+		Assert.Contains("objectiveText: Drop off 175 passengers to unlock Ice: 0/175", screens[0]);
+		Assert.Contains("== Album", screens[1]);
+		Assert.Contains("== GameOver_End", screens[2]);
+		Assert.Contains("distanceResultText: Distance: 105", screens[2]);
+		Assert.Contains("== StartScreen", screens[3]);
+		Assert.DoesNotContain("GameOverEnd", screens[3]);
+		Assert.DoesNotContain("distanceText", screens[3]);
+	}
+
+	// After a first game; the back key is used up (not quitting) while the second dialog is still being written out
+	[Fact]
+	public void StartScreenButtonsTutorialBlocksStartingUntilDismissed()
+	{
+		string prefs = HostRun.NewPrefs();
+		HostRun.Prepare(prefs, sd => { sd.RecordTutorialSkipped(); sd.RecordEndResult(40, 0, 0, 0); });
+		string[] screens = screensOf(play(prefs, "seconds 10", "swipe up", "seconds 1", "screen", "press CLdialog.OnButton1Pressed", "swipe up", "seconds 1", "back",
+			"frames 1", "screen", "seconds 3", "back", "seconds 1", "swipe up", "seconds 1", "screen"));
+		Assert.Contains("== StartScreen", screens[0]);
+		Assert.Contains("bodyText: Tap here to choose where to ride.", screens[0]);
+		Assert.Contains("== StartScreen", screens[1]);
+		Assert.Contains("bodyText: Tap here to see your", screens[1]);
+		Assert.Contains("== Playing", screens[2]);
+	}
+
+	// A player with 9 games behind them (and the start screen's tips seen): this run crosses a river by barge and crashes at 85
+	static readonly object[] ninthGameRun = { "seconds 10", "swipe up", nearZ(49), "swipe right", nearX(2), "swipe up", nearZ(117), "swipe left", nearX(-4), "swipe up",
+		nearZ(145), "swipe right", nearX(-2), "swipe up", until(() => Game.GetInstance().gameState != Game.e_gameState.Playing) };
+
+	static void prepareNineGames(string prefs)
+	{
+		HostRun.Prepare(prefs, sd => {
+			sd.RecordTutorialSkipped();
+			for (int i = 0; i < 9; i++) sd.RecordEndResult(110, 0, 0, 0);
+			sd.Refuel(sd.currentTrain);
+			sd.Repair(sd.currentTrain);
+			sd.SetSeenTip(202);
+			sd.SetSeenTip(203);
+		});
+	}
+
+	[Fact]
+	public void RatingDialogAfterEnoughPlayIsAnsweredAndSaved()
+	{
+		string prefs = HostRun.NewPrefs();
+		prepareNineGames(prefs);
+		string output = play(prefs, ninthGameRun, "seconds 15", "screen", "press CLratingDialog.OnRatingButtonPressed 5", "screen",
+			"press CLratingDialog.OnRateAcceptButtonPressed", "frames 1", "screen");
+		string[] screens = screensOf(output);
+		Assert.Contains("prefab_rating_dialog(Clone)/stage1UI/text: Enjoying the ride?", screens[0]);
+		Assert.Contains("prefab_rating_dialog(Clone)/stage2UI_45star/text: Great! Would you rate us on the store?", screens[1]);
+		Assert.Contains("OpenURL: market://details?id=", output);
+		Assert.DoesNotContain("prefab_rating_dialog", screens[2]);
+		play(prefs, "seconds 3");
+		Assert.Equal(CLsaveData.e_ratingStatus.High_Rated, CLsaveData.GetInstance().ratingStatus);
+	}
+
+	// Offline there is no rating prompt: the game's tip shows instead, and its time is saved so it waits 30 minutes
+	[Fact]
+	public void OfflineATipShowsInsteadAndIsRemembered()
+	{
+		string prefs = HostRun.NewPrefs();
+		prepareNineGames(prefs);
+		string[] screens = screensOf(play(prefs, "online off", ninthGameRun, "seconds 15", "screen", "press CLdialog.OnButton1Pressed", "frames 1", "screen"));
+		Assert.Contains("bodyText: Pick up passengers and drop them off at stations.", screens[0]);
+		Assert.DoesNotContain("rating", screens[0]);
+		Assert.DoesNotContain("bodyText", screens[1]);
+		play(prefs, "seconds 3");
+		Assert.InRange(CLsaveData.GetInstance().GetTimeSinceLastSeenTip(101), 0, 60);
+	}
+
+	static string[] screensOf(string output)
+	{
+		return output.Split("> screen\n").Skip(1).ToArray();
+	}
+
+	static int number(string screen, string field)
+	{
+		return int.Parse(Regex.Match(screen, "/" + field + ": (\\d+)").Groups[1].Value);
+	}
+
 	static string play(string prefs, params object[] steps)
 	{
 		StringWriter output = new StringWriter();
-		var sw = System.Diagnostics.Stopwatch.StartNew();
 		Assert.True(HostProgram.Run(new Script(steps), output, prefs) == 0, output.ToString());
-		File.AppendAllText("/tmp/r2/times.txt", sw.ElapsedMilliseconds + " " + steps.Length + " " + steps.Last() + "\n");
 		return output.ToString();
 	}
 
-	// A script whose in-process steps run between commands: an Action runs once, a Func<bool> waits a frame at a time until it holds
+	// Command lines with steps between them: an Action runs in-process, a Func<bool> lets frames pass until it holds (at most 60 s)
 	class Script : TextReader
 	{
 		readonly Queue<object> steps;
 		int waited;
-		public Script(object[] steps) { this.steps = new Queue<object>(steps.SelectMany(s => s as object[] ?? new[] { s })); }
+
+		public Script(object[] steps)
+		{
+			this.steps = new Queue<object>(steps.SelectMany(s => s as object[] ?? new[] { s }).SelectMany(s => s as object[] ?? new[] { s }));
+		}
+
 		public override string ReadLine()
 		{
 			while (steps.Count > 0 && !(steps.Peek() is string)) {
@@ -31,72 +241,5 @@ public class HudTests
 			}
 			return steps.Count > 0 ? (string)steps.Dequeue() : null;
 		}
-	}
-
-	// The player steers by eye: the track end has reached the cell before the one at x (or z)
-	static Func<bool> nearX(float x) { return () => Game.GetInstance().currentDirection != Game.e_direction.Up && Mathf.Abs(Game.GetInstance().trackList.GetBufferPos().x - x) <= 2.5f; }
-	static Func<bool> nearZ(float z) { return () => Game.GetInstance().currentDirection == Game.e_direction.Up && Game.GetInstance().trackList.GetBufferPos().z >= z - 2.5f; }
-
-	static readonly Func<bool> crashed = () => Game.GetInstance().gameState != Game.e_gameState.Playing;
-
-	// A run from launch: it picks up 4 passengers and a coin, drops the passengers at a station, passes two tunnels and a
-	// maze and crashes at 105
-	static readonly object[] toCoin = { "seconds 10", "swipe up", nearZ(15), "swipe left", nearX(-6), "swipe up", nearZ(41), "swipe left", nearX(-10), "swipe up",
-		until(() => CLsaveData.GetInstance().money > 0) };
-	static readonly object[] toStation = { nearZ(81), "swipe right", nearX(0), "swipe up", nearZ(89), "swipe left", nearX(-4), "swipe up",
-		until(() => CLsaveData.GetInstance().money > 1) };
-	static readonly object[] toCrash = { nearZ(97), "swipe right", nearX(0), "swipe up", nearZ(105), "swipe right", nearX(2), "swipe up",
-		nearZ(159), "swipe left", nearX(0), "swipe up", nearZ(167), "swipe left", nearX(-2), "swipe up", until(() => Game.GetInstance().gameState != Game.e_gameState.Playing) };
-	static readonly object[] run = { toCoin, toStation, toCrash };
-
-	static Func<bool> until(Func<bool> condition) { return condition; }
-
-	static Action map(TextWriter w, int top) { return () => {
-		Game g = Game.GetInstance();
-		w.WriteLine("## " + g.gameState + " front " + g.train.GetFrontPos() + " buffer " + g.trackList.GetBufferPos() + " dist " + g.distanceTravelledThisGame + " pass " + g.train.GetNumPassengers() + " money " + CLsaveData.GetInstance().money);
-		if (top == 0) return;
-		for (int z = top; z >= top - 100 && z >= -1; z -= 2) {
-			string row = z.ToString().PadLeft(4) + " ";
-			for (int x = -12; x <= 12; x += 2) {
-				char ch = g.groundList.CanMoveFromGroundPosToGroundPos(x, z, x, z) ? (g.groundList.CanMoveFromGroundPosToGroundPos(x, z - 2, x, z) ? '.' : '-') : '#';
-				foreach (var cg in UnityEngine.Object.FindObjectsOfType<CharacterGroup>()) if (Mathf.RoundToInt(cg.transform.position.x) == x && Mathf.RoundToInt(cg.transform.position.z) == z) ch = 'G';
-				foreach (var d in UnityEngine.Object.FindObjectsOfType<CharacterDropoff>()) if (Mathf.RoundToInt(d.transform.position.x) == x && Mathf.RoundToInt(d.transform.position.z) == z) ch = 'S';
-				row += ch;
-			}
-			w.WriteLine(row);
-		}
-	}; }
-
-	[Fact]
-	public void HudFollowsTheRun()
-	{
-		string prefs = HostRun.NewPrefs();
-		HostRun.Prepare(prefs, sd => sd.RecordTutorialSkipped());
-		string output = "";
-
-		play(prefs, "seconds 10", "swipe up", Enumerable.Repeat("frames 1", 1800).ToArray());
-		play(prefs, "seconds 10", "swipe up", until(() => false));
-		play(prefs, "seconds 10", "swipe up", nearZ(1000));
-		play(prefs, "seconds 10", "swipe up", "seconds 60");
-		File.WriteAllText("/tmp/r2/t1.txt", output);
-	}
-
-	[Fact]
-	public void Explore()
-	{
-		string prefs = HostRun.NewPrefs();
-		HostRun.Prepare(prefs, sd => { sd.RecordTutorialSkipped(); sd.AddMoney(500, true, false); });
-		StringWriter w = new StringWriter();
-		List<object> steps = new List<object>();
-		foreach (string line in File.ReadAllText("/tmp/r2/script.txt").Split('\n')) {
-			string[] a = line.Split(' ');
-			if (a[0] == "MAP") steps.Add(map(w, int.Parse(a[1])));
-			else if (a[0] == "X") steps.Add(nearX(float.Parse(a[1])));
-			else if (a[0] == "Z") steps.Add(nearZ(float.Parse(a[1])));
-			else if (a[0] == "RUN") steps.Add(run);
-			else steps.Add(line);
-		}
-		string o = play(prefs, steps.ToArray());
-		File.WriteAllText("/tmp/r2/out.txt", o + w.ToString());
 	}
 }

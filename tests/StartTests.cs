@@ -27,8 +27,9 @@ public class StartTests
 		Assert.Contains(money + "\n", again);
 		Assert.Contains("settingsMuteButtonText: Mute: Yes", again);
 
+		// Tampering: one stored number (after the first key) changed by one
 		JsonObject saved = JsonNode.Parse(File.ReadAllText(prefs)).AsObject();
-		string key = saved.First(p => p.Value.GetValueKind() == System.Text.Json.JsonValueKind.Number && p.Key != saved.First().Key).Key;
+		string key = saved.Skip(1).First(p => p.Value.GetValueKind() == System.Text.Json.JsonValueKind.Number).Key;
 		saved[key] = (int)saved[key] + 1;
 		File.WriteAllText(prefs, saved.ToJsonString());
 		string reset = HostRun.Play(prefs, launchAndSettings);

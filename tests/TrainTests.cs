@@ -30,6 +30,7 @@ public class TrainTests
 	[Fact]
 	public void CoinsPayTimesTheMultiplierAndABoxGivesAPrizeSpin()
 	{
+		// Straight up: two coins and the box past the barge crossing, then the cow blocks the buffer
 		string output = HostRun.Play(normalPlayer(sd => sd.SetTemporaryCoinMultiplier(2, 3600)), "seconds 10", "tap", "seconds 45", "screen");
 		string end = HostRun.After(output, "screen");
 		Assert.Contains("Coins collected: 4", end);

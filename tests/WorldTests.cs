@@ -26,6 +26,7 @@ public class WorldTests
 		Assert.Contains("Chose next ground type 0", output);
 		Assert.Matches(@"distanceText: [1-9]\n", output.Split("> screen")[1]);
 		Assert.Contains("distanceText: 105", HostRun.After(output, "screen"));
+		// Ambience, lighting and tiles have no text: read off the scene
 		Assert.Contains(Game.GetInstance().ambienceManagers, a => a.GetClip() != null && a.GetClip().name == "Alpine Ambience");
 		Assert.Equal(0.62f, RenderSettings.ambientLight.r, 3);
 		Assert.DoesNotContain(Object.FindObjectsOfType<Ground>(), g => g.transform.position.z < 0);
@@ -41,11 +42,12 @@ public class WorldTests
 		string output = HostRun.Play(prefs, "seconds 10", "tap", "seconds 30.3", "swipe left", "seconds 0.4", "swipe up", "seconds 3.8",
 			"swipe right", "seconds 0.4", "swipe up", "seconds 3", "swipe left", "seconds 0.5", "swipe up", "seconds 12", "screen");
 		Assert.Contains("distanceText: 64", HostRun.After(output, "screen"));
+		// Sounds and bushes have no text: read off the scene (the bushes left stand beside the track)
 		string[] played = Object.FindObjectsOfType<AudioSource>().Where(a => a.lastPlayed != null).Select(a => a.lastPlayed.name).ToArray();
 		Assert.Contains("Barge Gate", played);
 		Assert.Contains("Door Open", played);
 		Assert.Contains("Whoosh", played);
 		Assert.Contains(played, p => p.StartsWith("Moo"));
-		Assert.All(Object.FindObjectsOfType<DestroyTrigger>(), bush => Assert.Equal(-4, bush.transform.position.x));
+		Assert.Equal(new float[] { -4, -4 }, Object.FindObjectsOfType<DestroyTrigger>().Select(bush => bush.transform.position.x));
 	}
 }
