@@ -125,15 +125,17 @@ public class Commands
 		return Regex.Replace(text, "</?(b|i|size|color)(=[^>]*)?>", "");
 	}
 
-	// What a button's onClick or an animation event would call: TypeName.Method with at most one argument
+	// What a button's onClick or an animation event would call: TypeName.Method with at most one argument;
+	// TypeName#n picks the n-th active one (from 0, in the order they were made), e.g. one of several panels
 	bool press(string target, string arg)
 	{
-		int dot = target.LastIndexOf('.');
+		int dot = target.LastIndexOf('.'), hash = target.IndexOf('#'), nth = 0;
 		string typeName = dot > 0 ? target.Substring(0, dot) : target, methodName = target.Substring(dot + 1);
+		if (hash > 0 && hash < dot && int.TryParse(target.Substring(hash + 1, dot - hash - 1), out nth)) typeName = target.Substring(0, hash);
 		Type type = new[] { typeof(Game).Assembly, typeof(Engine).Assembly, typeof(Commands).Assembly }
 			.Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null && typeof(Component).IsAssignableFrom(t));
-		Component component = type == null ? null : (Component)UnityEngine.Object.FindObjectOfType(type);
-		if (component == null && type != null)
+		Component component = type == null ? null : (Component)UnityEngine.Object.FindObjectsOfType(type).ElementAtOrDefault(nth);
+		if (component == null && type != null && nth == 0)
 			component = new[] { SceneBuilder.gameManager, SceneBuilder.canvas }.SelectMany(g => g.GetComponentsInChildren<Component>(true)).FirstOrDefault(type.IsInstanceOfType);
 		MethodInfo method = component == null ? null : type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
 			.Where(m => m.Name == methodName && m.GetParameters().Count(p => !p.HasDefaultValue) <= (arg == null ? 0 : 1) && m.GetParameters().Length >= (arg == null ? 0 : 1))

@@ -19,7 +19,6 @@ public static class MenuPrefabs
 		widgets(coinStore, coinStore.coinStoreUI);
 
 		game.gameUI_trainScreen.prefab_train_screen_panel_1 = trainPanel();
-		game.gameUI_trainScreen.gameObject.AddComponent<TrainPanelButtons>();
 
 		GameUI_GroundTypesScreen groundTypes = game.gameUI_groundTypesScreen;
 		groundTypes.groundTypesScreenUI = root(groundTypes, "groundTypesScreenUI");
@@ -171,19 +170,5 @@ public static class MenuPrefabs
 	static void add(GameObject go, params Type[] components)
 	{
 		foreach (Type type in components) go.AddComponent(type);
-	}
-}
-
-// The buttons of the train screen's panels, which all share one TrainPanel prefab, so that `press TrainPanel.X` would
-// reach only the first panel: `press TrainPanelButtons.Press <trainTypes index> <TrainPanel handler>` presses that
-// button on the panel of that train type.
-public class TrainPanelButtons : MonoBehaviour
-{
-	public void Press(string arg)
-	{
-		string[] words = arg.Split(' ');
-		TrainTypes.TrainType trainType = GameManager.GetInstance().trainTypes.trainTypes[int.Parse(words[0])];
-		foreach (TrainPanel panel in FindObjectsOfType<TrainPanel>())
-			if (panel.trainType == trainType) typeof(TrainPanel).GetMethod(words[1]).Invoke(panel, null);
 	}
 }

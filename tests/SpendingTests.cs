@@ -46,21 +46,21 @@ public class SpendingTests
 	public void TrainScreenBuysATrainAddsCarriagesToTheMaximumAndMakesATrainCurrent()
 	{
 		string output = HostRun.Play(prepared(sd => sd.AddMoney(260, true, false)), "seconds 6", "screen", trainScreen, "seconds 2",
-			"press TrainPanelButtons.Press 0 OnAddCarriageButtonPressed", "press TrainPanelButtons.Press 0 OnAddCarriageButtonPressed",
-			"press TrainPanelButtons.Press 0 OnAddCarriageButtonPressed", "screen",
-			"press TrainPanelButtons.Press 1 OnBuyButtonPressed", "seconds 2", "screen", trainScreen, "seconds 2",
-			"press TrainPanelButtons.Press 2 OnBuyButtonPressed", "seconds 1", "screen",
-			"back", "seconds 1", "press TrainPanelButtons.Press 0 OnUseButtonPressed", "seconds 2", "screen");
+			"press TrainPanel#0.OnAddCarriageButtonPressed", "press TrainPanel#0.OnAddCarriageButtonPressed",
+			"press TrainPanel#0.OnAddCarriageButtonPressed", "screen",
+			"press TrainPanel#1.OnBuyButtonPressed", "seconds 2", "screen", trainScreen, "seconds 2",
+			"press TrainPanel#2.OnBuyButtonPressed", "seconds 1", "screen",
+			"back", "seconds 1", "press TrainPanel#0.OnUseButtonPressed", "seconds 2", "screen");
 		Assert.Contains("trainButtonNumberOverlayText: 2\n", screenAfter(output, "seconds 6"));
-		string full = screenAfter(output, "press TrainPanelButtons.Press 0 OnAddCarriageButtonPressed");
+		string full = screenAfter(output, "press TrainPanel#0.OnAddCarriageButtonPressed");
 		Assert.Contains("carriagesText: Carriages: 4\n", full);
 		Assert.DoesNotContain("addCarriageButtonText", full);
 		Assert.Equal(2, output.Split("Purchase Type=Add Carriage").Length - 1);
 		Assert.Contains("Item Purchased=Buy Red Rocket", output);
-		string bought = screenAfter(output, "press TrainPanelButtons.Press 1 OnBuyButtonPressed");
+		string bought = screenAfter(output, "press TrainPanel#1.OnBuyButtonPressed");
 		Assert.Contains("== StartScreen\n", bought);
 		Assert.Contains("trainButtonNumberOverlayText: 1\n", bought);
-		string shortOfCoins = screenAfter(output, "press TrainPanelButtons.Press 2 OnBuyButtonPressed");
+		string shortOfCoins = screenAfter(output, "press TrainPanel#2.OnBuyButtonPressed");
 		Assert.Contains("trainScreenTopSection/prefab_train_screen_panel_1(Clone)/trainTypeText: Red Rocket\n", shortOfCoins);
 		Assert.Contains("coinStoreUI/subtitleText: You need $350 more\n", shortOfCoins);
 		Assert.Contains("USE\n", output);
@@ -74,8 +74,8 @@ public class SpendingTests
 	{
 		string prefs = prepared(sd => { sd.RecordEndResult(600, 0, 0, 0); sd.AddMoney(25, true, false); });
 		string output = HostRun.Play(prefs, "seconds 6", "tap", "seconds 2", "screen", "press CLdialog.OnButton1Pressed", "seconds 1",
-			"press TrainPanelButtons.Press 0 OnRefuelButtonPressed", "press TrainPanelButtons.Press 0 OnRepairButtonPressed", "seconds 1", "screen",
-			"back", "seconds 1", "press TrainPanelButtons.Press 0 OnRepairAdButtonPressed", "seconds 5", "screen",
+			"press TrainPanel#0.OnRefuelButtonPressed", "press TrainPanel#0.OnRepairButtonPressed", "seconds 1", "screen",
+			"back", "seconds 1", "press TrainPanel#0.OnRepairAdButtonPressed", "seconds 5", "screen",
 			"back", "seconds 2", "tap", "seconds 1", "state");
 		string empty = screenAfter(output, "tap");
 		Assert.Contains("== TrainScreen\n", empty);
@@ -84,13 +84,13 @@ public class SpendingTests
 		Assert.Contains("refuelButtonText: $20\n", empty);
 		Assert.Matches("repairLevelText2: Free repair in (20:00|19:5[0-9])\n", empty);
 		Assert.Contains("bodyText: Your train is out of fuel! Refuel it here.\n", empty);
-		string paid = screenAfter(output, "press TrainPanelButtons.Press 0 OnRepairButtonPressed");
+		string paid = screenAfter(output, "press TrainPanel#0.OnRepairButtonPressed");
 		Assert.Contains("fuelLevelText: Fuel: 100%\n", paid);
 		Assert.DoesNotContain("refuelButtonText", paid);
 		Assert.Contains("repairLevelText: Needs repair\n", paid);
 		Assert.Contains("coinStoreUI/subtitleText: You need $25 more\n", paid);
 		Assert.Contains("Ad shown: repair", output);
-		Assert.Contains("repairLevelText: Condition: 100%\n", screenAfter(output, "press TrainPanelButtons.Press 0 OnRepairAdButtonPressed"));
+		Assert.Contains("repairLevelText: Condition: 100%\n", screenAfter(output, "press TrainPanel#0.OnRepairAdButtonPressed"));
 		Assert.EndsWith("== Playing\n", output);
 
 		// Another long run, and the free refuel and repair times have passed since it ended
@@ -102,10 +102,10 @@ public class SpendingTests
 	public void ACoinPackPurchaseGoesToBillingWhichAnswersUnpaid()
 	{
 		string output = HostRun.Play(prepared(sd => sd.AddMoney(50, true, false)), "seconds 6", trainScreen, "seconds 2",
-			"press TrainPanelButtons.Press 1 OnBuyButtonPressed", "seconds 1", "screen", "press GameUI_CoinStore.OnBuyButtonPressed 0", "seconds 3", "screen",
+			"press TrainPanel#1.OnBuyButtonPressed", "seconds 1", "screen", "press GameUI_CoinStore.OnBuyButtonPressed 0", "seconds 3", "screen",
 			"back", "seconds 1", "back", "seconds 1", "screen");
-		Assert.Contains("coinStoreUI/subtitleText: You need $100 more\n", screenAfter(output, "press TrainPanelButtons.Press 1 OnBuyButtonPressed"));
-		Assert.Contains("CoinPack0/highlightText: Best choice\n", screenAfter(output, "press TrainPanelButtons.Press 1 OnBuyButtonPressed"));
+		Assert.Contains("coinStoreUI/subtitleText: You need $100 more\n", screenAfter(output, "press TrainPanel#1.OnBuyButtonPressed"));
+		Assert.Contains("CoinPack0/highlightText: Best choice\n", screenAfter(output, "press TrainPanel#1.OnBuyButtonPressed"));
 		string failed = screenAfter(output, "press GameUI_CoinStore.OnBuyButtonPressed 0");
 		Assert.Contains("Purchase declined (unpaid): com.example.trainsgame.coins1000\n", output);
 		Assert.Contains("bodyText: Purchase failed. Please try again later.\n", failed);

@@ -72,26 +72,20 @@ namespace UnityEngine
 
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
-			var list = new List<T>();
-			foreach (GameObject go in Engine.scene)
-			{
-				if (!go.activeInHierarchy) continue;
-				if (go is T g) list.Add(g);
-				foreach (Component c in go.components)
-					if (c is T tc && !c.destroyed) list.Add(tc);
-			}
-			return list.ToArray();
+			return Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o);
 		}
 
-		public static Object FindObjectOfType(Type type)
+		public static Object[] FindObjectsOfType(Type type)
 		{
+			var list = new List<Object>();
 			foreach (GameObject go in Engine.scene)
 			{
 				if (!go.activeInHierarchy) continue;
-				Component c = go.GetComponent(type);
-				if ((object)c != null) return c;
+				if (type.IsInstanceOfType(go)) list.Add(go);
+				foreach (Component c in go.components)
+					if (type.IsInstanceOfType(c) && !c.destroyed) list.Add(c);
 			}
-			return null;
+			return list.ToArray();
 		}
 	}
 }
