@@ -1,6 +1,8 @@
 // Test helper: runs the host in-process on a typed script, as a player would type it, and returns what it printed.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -12,12 +14,20 @@ static class HostRun
 		return Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
 	}
 
-	public static string Play(string prefs, params string[] lines)
+	// Command lines, with the test's own steps between them: an Action is an in-process call at that point, a
+	// Func<bool> lets frames pass until it holds (at most 60 s); nested arrays are spliced in
+	public static string Play(string prefs, params object[] steps)
 	{
 		StringWriter output = new StringWriter();
-		int code = HostProgram.Run(new StringReader(string.Join("\n", lines)), output, prefs);
+		int code = HostProgram.Run(new Script(steps), output, prefs);
 		Assert.True(code == 0, output.ToString());
 		return output.ToString();
+	}
+
+	// What each "screen" printed followed by the log up to the next one, in order (0 = the log before the first one)
+	public static string[] Screens(string output)
+	{
+		return output.Split("> screen\n");
 	}
 
 	// Test setup through the game's own save data: a first launch, the change, then a save as the game makes one
@@ -34,5 +44,31 @@ static class HostRun
 	{
 		int i = output.LastIndexOf("> " + command + "\n");
 		return i < 0 ? "" : output.Substring(i);
+	}
+
+	class Script : TextReader
+	{
+		readonly Queue<object> steps;
+		int waited;
+
+		public Script(object[] steps)
+		{
+			this.steps = new Queue<object>(flatten(steps));
+		}
+
+		static IEnumerable<object> flatten(object[] steps)
+		{
+			return steps.SelectMany(s => s is object[] nested ? flatten(nested) : new[] { s });
+		}
+
+		public override string ReadLine()
+		{
+			while (steps.Count > 0 && !(steps.Peek() is string)) {
+				if (steps.Peek() is Func<bool> until && !until() && waited++ < 1800) return "frames 1";
+				waited = 0;
+				if (steps.Dequeue() is Action action) action();
+			}
+			return steps.Count > 0 ? (string)steps.Dequeue() : null;
+		}
 	}
 }

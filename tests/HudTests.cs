@@ -206,7 +206,7 @@ public class HudTests
 
 	static string[] screensOf(string output)
 	{
-		return output.Split("> screen\n").Skip(1).ToArray();
+		return HostRun.Screens(output).Skip(1).ToArray();
 	}
 
 	static int number(string screen, string field)
@@ -216,30 +216,6 @@ public class HudTests
 
 	static string play(string prefs, params object[] steps)
 	{
-		StringWriter output = new StringWriter();
-		Assert.True(HostProgram.Run(new Script(steps), output, prefs) == 0, output.ToString());
-		return output.ToString();
-	}
-
-	// Command lines with steps between them: an Action runs in-process, a Func<bool> lets frames pass until it holds (at most 60 s)
-	class Script : TextReader
-	{
-		readonly Queue<object> steps;
-		int waited;
-
-		public Script(object[] steps)
-		{
-			this.steps = new Queue<object>(steps.SelectMany(s => s as object[] ?? new[] { s }).SelectMany(s => s as object[] ?? new[] { s }));
-		}
-
-		public override string ReadLine()
-		{
-			while (steps.Count > 0 && !(steps.Peek() is string)) {
-				if (steps.Peek() is Func<bool> until && !until() && waited++ < 1800) return "frames 1";
-				waited = 0;
-				if (steps.Dequeue() is Action action) action();
-			}
-			return steps.Count > 0 ? (string)steps.Dequeue() : null;
-		}
+		return HostRun.Play(prefs, steps);
 	}
 }

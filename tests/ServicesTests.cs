@@ -17,31 +17,12 @@ using Xunit;
 public class ServicesTests
 {
 	const string openSettings = "press GameUI_StartScreen.OnSettingsButtonPressed";
+	static readonly Action approve = UnityPurchasing.ApproveNextPurchase;
 
-	// A host run whose "#" lines make the test's own in-process call (step, given the line) at that point of the script
-	class Steps : StringReader
+	// The ad networks' answer to the next video: watched to the end, or skipped
+	static Action adResult(bool finished)
 	{
-		readonly Action<string> step;
-		public Steps(string script, Action<string> step) : base(script) { this.step = step; }
-		public override string ReadLine()
-		{
-			string line = base.ReadLine();
-			if (line != null && line.StartsWith("#")) step(line);
-			return line;
-		}
-	}
-
-	static string PlayWith(string prefs, Action<string> step, params string[] lines)
-	{
-		StringWriter output = new StringWriter();
-		Assert.True(HostProgram.Run(new Steps(string.Join("\n", lines), step), output, prefs) == 0, output.ToString());
-		return output.ToString();
-	}
-
-	// What each "screen" printed followed by the log up to the next one, in order (0 = the log before the first one)
-	static string[] Screens(string output)
-	{
-		return output.Split("> screen\n");
+		return () => { Advertisement.AutoResult = finished ? ShowResult.Finished : ShowResult.Skipped; Chartboost.AutoComplete = finished; };
 	}
 
 	[Fact]
@@ -62,7 +43,7 @@ public class ServicesTests
 		// After a restart every choice holds, and a signed-out player is not signed in until asking again.
 		output = HostRun.Play(prefs, "seconds 10", openSettings, "seconds 1", "screen",
 			"press GameUI_Settings.OnGPGSSignInOutButtonPressed", "frames 1", "screen");
-		string[] screens = Screens(output);
+		string[] screens = HostRun.Screens(output);
 		Assert.DoesNotContain("Social: signed in", screens[0]);
 		foreach (string text in new[] { "Controls: Turn Buttons", "Battery Saver: On", "Mute: Yes", "Disable Ads: No", "Notifications: Off", "GPGSSignInOutButtonText: Sign In" })
 			Assert.Contains(text + "\n", screens[1]);
@@ -73,12 +54,12 @@ public class ServicesTests
 	[Fact]
 	public void StoreShowsPricesRefusesUnpaidPurchasesAndShowsOwnedItems()
 	{
-		string output = PlayWith(HostRun.NewPrefs(), line => UnityPurchasing.ApproveNextPurchase(), "seconds 10", openSettings, "seconds 1",
+		string output = HostRun.Play(HostRun.NewPrefs(), "seconds 10", openSettings, "seconds 1",
 			"press GameUI_Settings.OnDisableAdsButtonPressed", "seconds 1", "press CLdialog.OnButton2Pressed", "seconds 2", "screen",
 			"press GameUI_Store.OnCoinMultiplierButtonPressed", "seconds 1", "screen", "press CLdialog.OnButton1Pressed",
-			"# approve", "press GameUI_Store.OnCoinMultiplierButtonPressed", "seconds 1", "screen", "press CLdialog.OnButton1Pressed",
-			"# approve", "press GameUI_Store.OnDisableAdsButtonPressed", "seconds 1", "screen");
-		string[] screens = Screens(output);
+			approve, "press GameUI_Store.OnCoinMultiplierButtonPressed", "seconds 1", "screen", "press CLdialog.OnButton1Pressed",
+			approve, "press GameUI_Store.OnDisableAdsButtonPressed", "seconds 1", "screen");
+		string[] screens = HostRun.Screens(output);
 		Assert.Contains("coinMultiplierButtonTitleText: Coin Doubler\n", screens[1]);
 		Assert.Contains("coinMultiplierButtonPriceText: $1.99\n", screens[1]);
 		Assert.Contains("disableAdsButtonPriceText: $3.49\n", screens[1]);
@@ -97,10 +78,10 @@ public class ServicesTests
 	public void ChoosingALanguageChangesTheTextsAndIsKept()
 	{
 		string prefs = HostRun.NewPrefs();
-		string output = PlayWith(prefs, line => UnityEngine.Object.FindObjectsOfType<Button>().Single(b => b.name == "French").onClick.Invoke(),
-			"seconds 10", openSettings, "seconds 1", "press GameUI_Settings.OnLanguageButtonPressed", "seconds 1", "screen",
-			"# tap Français", "seconds 1", "screen");
-		string[] screens = Screens(output);
+		string output = HostRun.Play(prefs, "seconds 10", openSettings, "seconds 1", "press GameUI_Settings.OnLanguageButtonPressed", "seconds 1", "screen",
+			(Action)(() => UnityEngine.Object.FindObjectsOfType<Button>().Single(b => b.name == "French").onClick.Invoke()),
+			"seconds 1", "screen");
+		string[] screens = HostRun.Screens(output);
 		Assert.Contains("titleText: Language\n", screens[1]);
 		Assert.Contains("English/nameText: English\n", screens[1]);
 		Assert.Contains("English/selectedText: Selected\n", screens[1]);
@@ -120,7 +101,7 @@ public class ServicesTests
 			"press GameUI_Settings.OnCreditsButtonPressed", "seconds 1", "screen", "back", "seconds 1", "screen", "back", "seconds 1",
 			"press GameUI_StartScreen.OnDebugMenuButtonPressed", "seconds 1", "press GameUI_DebugMenu.OnSetFuelButtonPressed 0", "screen",
 			"back", "seconds 1", "screen");
-		string[] screens = Screens(output);
+		string[] screens = HostRun.Screens(output);
 		Assert.Contains("== Credits\n", screens[1]);
 		Assert.Contains("creditsText: Game design and programming: the development team\\nArt and animation", screens[1]);
 		Assert.Contains("== Settings\n", screens[2]);
@@ -136,16 +117,10 @@ public class ServicesTests
 	{
 		string prefs = HostRun.NewPrefs();
 		HostRun.Prepare(prefs, sd => { sd.RecordTutorialSkipped(); sd.Debug_ForceSetFuelLevel(0); sd.Debug_ForceSetRepairLevel(0); });
-		string output = PlayWith(prefs, line =>
-			{
-				bool skip = line == "# skip";
-				Advertisement.AutoResult = skip ? ShowResult.Skipped : ShowResult.Finished;
-				Chartboost.AutoComplete = !skip;
-			},
-			"seconds 10", "press GameUI_StartScreen.OnTrainScreenButtonPressed", "seconds 2", "press TrainPanel.OnRefuelAdButtonPressed",
-			"press TrainPanel.OnRefuelAdButtonPressed", "seconds 1", "# skip", "press TrainPanel.OnRepairAdButtonPressed", "seconds 1", "screen",
-			"# finish", "press TrainPanel.OnRepairAdButtonPressed", "seconds 1", "screen");
-		string[] screens = Screens(output);
+		string output = HostRun.Play(prefs, "seconds 10", "press GameUI_StartScreen.OnTrainScreenButtonPressed", "seconds 2", "press TrainPanel.OnRefuelAdButtonPressed",
+			"press TrainPanel.OnRefuelAdButtonPressed", "seconds 1", adResult(false), "press TrainPanel.OnRepairAdButtonPressed", "seconds 1", "screen",
+			adResult(true), "press TrainPanel.OnRepairAdButtonPressed", "seconds 1", "screen");
+		string[] screens = HostRun.Screens(output);
 		Assert.Single(Regex.Matches(screens[0], "LIVE2_AdView {Ad View Reason=Refuel}"));
 		Assert.Contains("fuelLevelText: Fuel: 100%\n", screens[1]);
 		Assert.Contains("repairLevelText: Needs repair\n", screens[1]);
@@ -168,8 +143,8 @@ public class ServicesTests
 	{
 		string prefs = HostRun.NewPrefs();
 		HostRun.Prepare(prefs, sd => sd.RecordTutorialSkipped());
-		string output = PlayWith(prefs, line => { Social.AddFriendScore("ann", "Ann", 12); Social.AddFriendScore("bob", "Bob", 90); },
-			"# friends", "seconds 10", "swipe up", "seconds 40", "state", "press GameUI_GameOverEnd.OnLeaderboardButtonPressed",
+		string output = HostRun.Play(prefs, (Action)(() => { Social.AddFriendScore("ann", "Ann", 12); Social.AddFriendScore("bob", "Bob", 90); }),
+			"seconds 10", "swipe up", "seconds 40", "state", "press GameUI_GameOverEnd.OnLeaderboardButtonPressed",
 			"press GameUI_GameOverEnd.OnAchievementsButtonPressed");
 		Assert.Contains("Loaded 2 of approx 2 scores", output);
 		Assert.Contains("== GameOver_End", HostRun.After(output, "state"));
@@ -194,7 +169,7 @@ public class ServicesTests
 			sd.RecordCollectFreeGift();
 		});
 		int sale = 0;
-		string output = PlayWith(prefs, line => sale = CLsaveData.GetInstance().GetNextSaleStartTime(), "seconds 10", "# next sale",
+		string output = HostRun.Play(prefs, "seconds 10", (Action)(() => sale = CLsaveData.GetInstance().GetNextSaleStartTime()),
 			"press CLdialog.OnButton1Pressed", "seconds 1", "press CLdialog.OnButton1Pressed",
 			openSettings, "seconds 1", "press GameUI_Settings.OnNotificationsButtonPressed",
 			"back", "seconds 2", "state");
@@ -222,8 +197,8 @@ public class ServicesTests
 		string prefs = HostRun.NewPrefs();
 		HostRun.Prepare(prefs, sd => { sd.RecordTutorialSkipped(); sd.Debug_ForceSetFuelLevel(0); });
 		// Refuelling without coins opens the coin store: a pack is bought, then the refuel, then a run.
-		PlayWith(prefs, line => UnityPurchasing.ApproveNextPurchase(), "seconds 10", "press GameUI_StartScreen.OnTrainScreenButtonPressed", "seconds 2",
-			"press CLdialog.OnButton1Pressed", "press TrainPanel.OnRefuelButtonPressed", "seconds 1", "# approve", "press GameUI_CoinStore.OnBuyButtonPressed 0",
+		HostRun.Play(prefs, "seconds 10", "press GameUI_StartScreen.OnTrainScreenButtonPressed", "seconds 2",
+			"press CLdialog.OnButton1Pressed", "press TrainPanel.OnRefuelButtonPressed", "seconds 1", approve, "press GameUI_CoinStore.OnBuyButtonPressed 0",
 			"seconds 1", "press CLdialog.OnButton1Pressed", "press GameUI_CoinStore.OnCloseButtonPressed", "seconds 1", "press TrainPanel.OnRefuelButtonPressed",
 			"press GameUI_TrainScreen.OnTrainScreenCloseButtonPressed", "seconds 2", "swipe up", "seconds 22");
 		List<string> events = Analytics.Events.Select(e => e.name + " " + string.Join(", ", e.data.Select(p => p.Key + "=" + p.Value))).ToList();

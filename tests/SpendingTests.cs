@@ -37,11 +37,6 @@ public class SpendingTests
 		return next < 0 ? s : s.Substring(0, next + 1);
 	}
 
-	static string[] script(params object[] parts)
-	{
-		return parts.SelectMany(p => p as string[] ?? new[] { (string)p }).ToArray();
-	}
-
 	[Fact]
 	public void TrainScreenBuysATrainAddsCarriagesToTheMaximumAndMakesATrainCurrent()
 	{
@@ -143,7 +138,7 @@ public class SpendingTests
 	public void DroppingOffEnoughPassengersUnlocksAGroundThatTheNextRunStartsOn()
 	{
 		string output = HostRun.Play(prepared(sd => { int id; sd.ProcessUnlocks(124, out id); }),
-			script("seconds 6", runDroppingOffThree, "screen", "press GameUI_GameOverEnd.OnRestartButtonPressed", "seconds 8", "state"));
+			"seconds 6", runDroppingOffThree, "screen", "press GameUI_GameOverEnd.OnRestartButtonPressed", "seconds 8", "state");
 		string end = screenAfter(output, "screen");
 		Assert.Contains("passengersResultText: Passengers dropped off: 3\n", end);
 		Assert.Contains("unlockText: Unlocked: Desert!\n", end);
