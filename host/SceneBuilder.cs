@@ -99,6 +99,11 @@ public static class SceneBuilder
 				Engine.CreateChild(gameManager, "Ambience 2", typeof(AudioSource), typeof(AmbienceManager)).GetComponent<AmbienceManager>() };
 		if (game.pickupPassengerSounds == null || game.pickupPassengerSounds.Length == 0)
 			game.pickupPassengerSounds = Enumerable.Range(1, 5).Select(i => new AudioClip("pickupPassengerSound" + i)).ToArray();
+		CLadManager adManager = gameManager.GetComponent<CLadManager>();
+		if (adManager.prefab_chartBoost == null) {
+			adManager.prefab_chartBoost = Engine.CreatePrefab("prefab_chartBoost");
+			adManager.prefab_chartBoost.AddComponent<ChartboostSDK.Chartboost>();
+		}
 		foreach (Component component in gameManager.GetComponents<Component>()) fill(component, false);
 		foreach (Component screen in screens) fill(screen, true);
 

@@ -39,6 +39,15 @@ static class HostRun
 		UnityEngine.PlayerPrefs.Save();
 	}
 
+	// A step that sets both ad networks' answer to the videos that follow: watched to the end, or skipped
+	public static Action AdResult(bool finished)
+	{
+		return () => {
+			UnityEngine.Advertisements.Advertisement.AutoResult = finished ? UnityEngine.Advertisements.ShowResult.Finished : UnityEngine.Advertisements.ShowResult.Skipped;
+			ChartboostSDK.Chartboost.AutoComplete = finished;
+		};
+	}
+
 	// The text printed after the last "> <command>" echo that matches the command
 	public static string After(string output, string command)
 	{

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
-using UnityEngine.Advertisements;
 using Xunit;
 
 public class HudTests
@@ -75,15 +74,15 @@ public class HudTests
 		Assert.DoesNotContain("GO!", screens[2]);
 	}
 
-	// Too few coins open the coin store; with no video to show (Unity Ads back in its start-up state, no Chartboost video
-	// cached) a dialog says so and the countdown waits for it; then the countdown ends the run
+	// Too few coins open the coin store; offline no network has a video, so a dialog says so and the countdown waits for
+	// it; then the countdown ends the run
 	[Fact]
 	public void ContinueOpensTheCoinStoreOrSaysThereIsNoVideoAndTimesOut()
 	{
 		string prefs = HostRun.NewPrefs();
 		HostRun.Prepare(prefs, sd => sd.RecordTutorialSkipped());
 		string[] screens = screensOf(play(prefs, run, "seconds 3", "press GameUI_GameOverContinue.OnContinueCoinsButtonPressed", "seconds 1", "screen",
-			"press GameUI_CoinStore.OnCloseButtonPressed", "seconds 1", (Action)Advertisement.Reset, "press GameUI_GameOverContinue.OnContinueAdButtonPressed",
+			"press GameUI_CoinStore.OnCloseButtonPressed", "seconds 1", "online off", "press GameUI_GameOverContinue.OnContinueAdButtonPressed",
 			"seconds 3", "screen", "press CLdialog.OnButton1Pressed", "seconds 1", "screen", "seconds 11", "screen"));
 		Assert.Contains("GameUI_CoinStore/coinStoreUI/subtitleText: You need $85 more", screens[0]);
 		Assert.Contains("bodyText: No videos available", screens[1]);
@@ -99,14 +98,10 @@ public class HudTests
 	{
 		string prefs = HostRun.NewPrefs();
 		HostRun.Prepare(prefs, sd => sd.RecordTutorialSkipped());
-		try {
-			string[] screens = screensOf(play(prefs, run, "seconds 3", (Action)(() => Advertisement.AutoResult = ShowResult.Skipped),
-				"press GameUI_GameOverContinue.OnContinueAdButtonPressed", "seconds 1", "screen", "back", "seconds 1", "screen"));
-			Assert.Contains("bodyText: The video did not finish, so there is no reward.", screens[0]);
-			Assert.Contains("== GameOver_End", screens[1]);
-		} finally {
-			Advertisement.AutoResult = ShowResult.Finished;
-		}
+		string[] screens = screensOf(play(prefs, run, "seconds 3", HostRun.AdResult(false),
+			"press GameUI_GameOverContinue.OnContinueAdButtonPressed", "seconds 1", "screen", "back", "seconds 1", "screen"));
+		Assert.Contains("bodyText: The video did not finish, so there is no reward.", screens[0]);
+		Assert.Contains("== GameOver_End", screens[1]);
 
 		// Disable-ads bought in the store: a free continue replaces both offers
 		prefs = HostRun.NewPrefs();

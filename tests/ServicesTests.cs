@@ -5,9 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using ChartboostSDK;
 using UnityEngine;
-using UnityEngine.Advertisements;
 using UnityEngine.Analytics;
 using UnityEngine.iOS;
 using UnityEngine.Purchasing;
@@ -18,12 +16,6 @@ public class ServicesTests
 {
 	const string openSettings = "press GameUI_StartScreen.OnSettingsButtonPressed";
 	static readonly Action approve = UnityPurchasing.ApproveNextPurchase;
-
-	// The ad networks' answer to the next video: watched to the end, or skipped
-	static Action adResult(bool finished)
-	{
-		return () => { Advertisement.AutoResult = finished ? ShowResult.Finished : ShowResult.Skipped; Chartboost.AutoComplete = finished; };
-	}
 
 	[Fact]
 	public void SettingsChangeAndAreSavedAcrossARestart()
@@ -118,8 +110,8 @@ public class ServicesTests
 		string prefs = HostRun.NewPrefs();
 		HostRun.Prepare(prefs, sd => { sd.RecordTutorialSkipped(); sd.Debug_ForceSetFuelLevel(0); sd.Debug_ForceSetRepairLevel(0); });
 		string output = HostRun.Play(prefs, "seconds 10", "press GameUI_StartScreen.OnTrainScreenButtonPressed", "seconds 2", "press TrainPanel.OnRefuelAdButtonPressed",
-			"press TrainPanel.OnRefuelAdButtonPressed", "seconds 1", adResult(false), "press TrainPanel.OnRepairAdButtonPressed", "seconds 1", "screen",
-			adResult(true), "press TrainPanel.OnRepairAdButtonPressed", "seconds 1", "screen");
+			"press TrainPanel.OnRefuelAdButtonPressed", "seconds 1", HostRun.AdResult(false), "press TrainPanel.OnRepairAdButtonPressed", "seconds 1", "screen",
+			HostRun.AdResult(true), "press TrainPanel.OnRepairAdButtonPressed", "seconds 1", "screen");
 		string[] screens = HostRun.Screens(output);
 		Assert.Single(Regex.Matches(screens[0], "LIVE2_AdView {Ad View Reason=Refuel}"));
 		Assert.Contains("fuelLevelText: Fuel: 100%\n", screens[1]);

@@ -84,7 +84,7 @@ public class SpendingTests
 		Assert.DoesNotContain("refuelButtonText", paid);
 		Assert.Contains("repairLevelText: Needs repair\n", paid);
 		Assert.Contains("coinStoreUI/subtitleText: You need $25 more\n", paid);
-		Assert.Contains("Ad shown: repair", output);
+		Assert.Contains("LIVE2_AdView {Ad View Reason=Repair}", output);
 		Assert.Contains("repairLevelText: Condition: 100%\n", screenAfter(output, "press TrainPanel#0.OnRepairAdButtonPressed"));
 		Assert.EndsWith("== Playing\n", output);
 

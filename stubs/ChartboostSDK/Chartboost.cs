@@ -1,5 +1,5 @@
 // Stand-in for the Chartboost 6.x SDK (ChartboostSDK): the SDK object (the Chartboost component of the game's prefab)
-// initialises when it starts; a cached rewarded video shows and ends on the next frame as the host says.
+// initialises when it starts; a cached rewarded video shows while online and ends on the next frame as the host says.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -39,7 +39,7 @@ namespace ChartboostSDK
 
 		public static bool hasRewardedVideo(CBLocation location)
 		{
-			return cached.Contains(location);
+			return cached.Contains(location) && Application.internetReachability != NetworkReachability.NotReachable;
 		}
 
 		public static void cacheRewardedVideo(CBLocation location)
@@ -49,7 +49,7 @@ namespace ChartboostSDK
 
 		public static void showRewardedVideo(CBLocation location)
 		{
-			if (showing != null || !cached.Remove(location))
+			if (showing != null || !hasRewardedVideo(location) || !cached.Remove(location))
 			{
 				if (didFailToLoadRewardedVideo != null) didFailToLoadRewardedVideo(location, showing != null ? CBImpressionError.ImpressionAlreadyVisible : CBImpressionError.NoAdFound);
 				return;

@@ -1,5 +1,5 @@
 // Stand-in for the Unity Ads service (UnityEngine.Advertisements, 1.x/2.x form): an ad is ready once the service is
-// initialised and none is showing; a shown ad ends with the host-given result through the caller's callback.
+// initialised, none is showing and the device is online; a shown ad ends with the host-given result through the caller's callback.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -30,7 +30,7 @@ namespace UnityEngine.Advertisements
 
 		public static bool IsReady(string placementId)
 		{
-			return isInitialized && !isShowing;
+			return isInitialized && !isShowing && Application.internetReachability != NetworkReachability.NotReachable;
 		}
 
 		public static void Show(string placementId, ShowOptions options)

@@ -1,5 +1,5 @@
 // Stand-in for Unity IAP 1.x (UnityEngine.Purchasing): a billing service whose catalogue (product id -> price) is
-// Data/UnityPurchasing/Catalog.json, as a store console holds it; it answers every purchase unpaid and restores nothing.
+// Catalog.json beside this file (copied to Data/UnityPurchasing/), as a store console holds it; it answers every purchase unpaid and restores nothing.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
