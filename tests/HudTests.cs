@@ -38,6 +38,20 @@ public class HudTests
 		Assert.True(number(screens[1], "moneyText") < number(screens[2], "moneyText"));
 	}
 
+	// With the turn buttons chosen in Settings a turn is relative to the heading: right from up, then left twice
+	[Fact]
+	public void TurnButtonsTurnRelativeToTheHeading()
+	{
+		string prefs = HostRun.NewPrefs();
+		HostRun.Prepare(prefs, sd => sd.RecordTutorialSkipped());
+		List<Game.e_direction> headings = new List<Game.e_direction>();
+		Action look = () => headings.Add(Game.GetInstance().currentDirection);
+		play(prefs, "seconds 10", "press GameUI_StartScreen.OnSettingsButtonPressed", "seconds 1", "press GameUI_Settings.OnControlsButtonPressed",
+			"back", "seconds 3", "tap", "seconds 3", "press GameUI_Game.OnTurnRightButtonPressed", "seconds 1", look,
+			"press GameUI_Game.OnTurnLeftButtonPressed", "seconds 1", look, "press GameUI_Game.OnTurnLeftButtonPressed", "seconds 1", look);
+		Assert.Equal(new[] { Game.e_direction.Right, Game.e_direction.Up, Game.e_direction.Left }, headings);
+	}
+
 	[Fact]
 	public void PauseCountsDownBeforePlayGoesOn()
 	{
