@@ -1,3 +1,4 @@
+// Host: plays the Unity engine's part by building the ground area's prefabs (what their Unity prefab assets hold).
 using System.Collections.Generic;
 using UnityEngine;
 using E = GroundData.e_edgeType;

@@ -1,7 +1,8 @@
-// Host builder for the menu screens (what their Unity prefabs and scene objects hold): each screen's "...UI" root
-// with the screen's widgets below it (so hiding the root hides them), and the blank-art prefabs: coin pack panels,
-// ground type panels, language buttons, fruit machine reels, reel symbols, pay table rows, payout coins, free gifts,
-// the album's "new" label, GameUI3D's score label if no other builder made it; the train screen's panel and its buttons.
+// Host: plays the Unity engine's part by building the menu screens (what their Unity prefabs and scene objects hold):
+// each screen's "...UI" root with the screen's widgets below it (so hiding the root hides them), and the blank-art
+// prefabs: coin pack panels, ground type panels, language buttons, fruit machine reels, reel symbols, pay table rows,
+// payout coins, free gifts, the album's "new" label, GameUI3D's score label if no other builder made it; the train
+// screen's panel and its buttons.
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -44,13 +45,12 @@ public static class MenuPrefabs
 				reelObject.GetComponent<RectTransform>().anchoredPosition = new Vector2((i - 1) * 130, 0);
 				FruityReel reel = reelObject.GetComponent<FruityReel>();
 				reel.content = Engine.CreateChild(reelObject, "content", typeof(RectTransform)).GetComponent<RectTransform>();
-				reel.stopSound = AudioClip.Create("stopSound", 1, 1, 44100, false);
+				reel.stopSound = new AudioClip("stopSound");
 				fruity.reels[i] = reel;
 			}
 		}
 		fruity.prefab_payout_description = payoutDescription();
-		fruity.prefab_payout_coin = Engine.CreatePrefab("prefab_payout_coin");
-		add(fruity.prefab_payout_coin, typeof(RectTransform), typeof(Image), typeof(CLfruityPayoutCoin));
+		fruity.prefab_payout_coin = Engine.CreatePrefab("prefab_payout_coin", typeof(RectTransform), typeof(Image), typeof(CLfruityPayoutCoin));
 
 		GameUI_Album album = game.gameUI_album;
 		album.albumUI = root(album, "albumUI");
@@ -72,8 +72,7 @@ public static class MenuPrefabs
 		// The friends' score label that the debug menu's test scores add (GameUI3D.AddScore needs its Text)
 		GameUI3D gameUI3D = gameManager.GetComponent<GameUI3D>();
 		if (gameUI3D.prefab_score_text == null) {
-			gameUI3D.prefab_score_text = Engine.CreatePrefab("prefab_score_text");
-			add(gameUI3D.prefab_score_text, typeof(RectTransform), typeof(Text));
+			gameUI3D.prefab_score_text = Engine.CreatePrefab("prefab_score_text", typeof(RectTransform), typeof(Text));
 		}
 	}
 
@@ -106,8 +105,7 @@ public static class MenuPrefabs
 	// A button panel (Image + Button) with a Text child per name
 	static GameObject panel(string name, float height, params string[] texts)
 	{
-		GameObject prefab = Engine.CreatePrefab(name);
-		add(prefab, typeof(RectTransform), typeof(Image), typeof(Button));
+		GameObject prefab = Engine.CreatePrefab(name, typeof(RectTransform), typeof(Image), typeof(Button));
 		prefab.GetComponent<RectTransform>().sizeDelta = new Vector2(400, height);
 		foreach (string text in texts) Engine.CreateChild(prefab, text, typeof(RectTransform), typeof(Text));
 		return prefab;
@@ -117,8 +115,7 @@ public static class MenuPrefabs
 	// the button (so a hidden button hides its price), blank art, and the Animator for the NeedRefuel/NeedRepair warnings
 	static GameObject trainPanel()
 	{
-		GameObject prefab = Engine.CreatePrefab("prefab_train_screen_panel_1");
-		add(prefab, typeof(RectTransform), typeof(Animator));
+		GameObject prefab = Engine.CreatePrefab("prefab_train_screen_panel_1", typeof(RectTransform), typeof(Animator));
 		prefab.GetComponent<RectTransform>().sizeDelta = new Vector2(400, 400);
 		Animator animator = prefab.GetComponent<Animator>();
 		animator.controller = "TrainPanel";
@@ -147,16 +144,14 @@ public static class MenuPrefabs
 
 	static GameObject image(string name)
 	{
-		GameObject prefab = Engine.CreatePrefab(name);
-		add(prefab, typeof(RectTransform), typeof(Image));
+		GameObject prefab = Engine.CreatePrefab(name, typeof(RectTransform), typeof(Image));
 		prefab.GetComponent<RectTransform>().sizeDelta = new Vector2(FruityReel.symbolSize, FruityReel.symbolSize);
 		return prefab;
 	}
 
 	static GameObject payoutDescription()
 	{
-		GameObject prefab = Engine.CreatePrefab("prefab_payout_description");
-		add(prefab, typeof(RectTransform), typeof(CLfruityPayoutDescription));
+		GameObject prefab = Engine.CreatePrefab("prefab_payout_description", typeof(RectTransform), typeof(CLfruityPayoutDescription));
 		prefab.GetComponent<RectTransform>().sizeDelta = new Vector2(400, 50);
 		CLfruityPayoutDescription row = prefab.GetComponent<CLfruityPayoutDescription>();
 		row.spriteContainer1 = Engine.CreateChild(prefab, "spriteContainer1", typeof(RectTransform));
@@ -165,10 +160,5 @@ public static class MenuPrefabs
 		row.text1 = Engine.CreateChild(prefab, "text1", typeof(RectTransform), typeof(Text)).GetComponent<Text>();
 		row.text2 = Engine.CreateChild(prefab, "text2", typeof(RectTransform), typeof(Text)).GetComponent<Text>();
 		return prefab;
-	}
-
-	static void add(GameObject go, params Type[] components)
-	{
-		foreach (Type type in components) go.AddComponent(type);
 	}
 }

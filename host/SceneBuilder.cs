@@ -158,7 +158,7 @@ public static class SceneBuilder
 				FieldInfo owner = !field.Name.EndsWith("Text") ? null : fields.FirstOrDefault(f => f.FieldType == typeof(GameObject)
 					&& (f.Name == field.Name[..^4] || f.Name == field.Name[..^4] + "UI") && (GameObject)f.GetValue(component) != null);
 				GameObject parent = type == typeof(Animator) ? component.gameObject : component is Game && onCanvas(field.Name) ? canvas
-					: owner != null ? (GameObject)owner.GetValue(component) : animator != null && panel.GetComponentInParent<Animator>() != animator.GetValue(component)
+					: owner != null ? (GameObject)owner.GetValue(component) : animator != null && panel.GetComponentInParent<Animator>() != (Animator)animator.GetValue(component)
 					? ((Animator)animator.GetValue(component)).gameObject : container ?? panel;
 				if ((UnityEngine.Object)value == null) field.SetValue(component, placeholder(component, field.Name, type, ui, parent));
 				if (field == root) panel = (GameObject)field.GetValue(component);

@@ -1,3 +1,4 @@
+// Host: plays the Unity engine's part by building the train area's prefabs (what their Unity prefab assets hold).
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -94,9 +95,8 @@ public static class TrainPrefabs
 
 	static GameObject makeSprite(string name)
 	{
-		GameObject sprite = Engine.CreatePrefab (name);
-		sprite.AddComponent<RectTransform> ().sizeDelta = new Vector2 (60, 40);
-		sprite.AddComponent<Image> ();
+		GameObject sprite = Engine.CreatePrefab (name, typeof(RectTransform), typeof(Image));
+		sprite.GetComponent<RectTransform> ().sizeDelta = new Vector2 (60, 40);
 		return sprite;
 	}
 }

@@ -1,8 +1,10 @@
-// Host builder for the HUD, end-of-game and dialog UI (what their Unity prefabs and scene objects hold): the dialog
-// prefabs (one button, two buttons, rating), the text riser prefab, and the HUD and end-screen widgets that must sit
-// inside a panel or button so that hiding the parent hides them. Blank art; fixed captions (rating dialog, buttons, the
-// continue offers) come from localisation keys, as a localised-text component would give them.
+// Host: plays the Unity engine's part by building the HUD, end-of-game and dialog UI (what their Unity prefabs and
+// scene objects hold): the dialog prefabs (one button, two buttons, rating), the text riser prefab, and the HUD and
+// end-screen widgets that must sit inside a panel or button so that hiding the parent hides them. Blank art; fixed
+// captions (rating dialog, buttons, the continue offers) come from localisation keys, as a localised-text component
+// would give them.
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -20,8 +22,7 @@ public static class UIPrefabs
 		dialogManager.prefab_rating_dialog = ratingDialog();
 
 		// Risers
-		GameObject riser = Engine.CreatePrefab("prefab_text_riser");
-		add(riser, typeof(RectTransform), typeof(Text), typeof(CLtextRiser));
+		GameObject riser = Engine.CreatePrefab("prefab_text_riser", typeof(RectTransform), typeof(Text), typeof(CLtextRiser));
 		// Anchored at the canvas's bottom-left corner, where viewport (0,0) lands.
 		riser.GetComponent<RectTransform>().anchorMin = Vector2.zero;
 		riser.GetComponent<RectTransform>().anchorMax = Vector2.zero;
@@ -88,8 +89,7 @@ public static class UIPrefabs
 	// A dialog: backdrop, body text and one or two buttons with their labels
 	static GameObject dialog(string name, bool twoButtons)
 	{
-		GameObject prefab = Engine.CreatePrefab(name);
-		add(prefab, typeof(RectTransform), typeof(CLdialog));
+		GameObject prefab = Engine.CreatePrefab(name, typeof(RectTransform), typeof(CLdialog));
 		CLdialog dialog = prefab.GetComponent<CLdialog>();
 		dialog.backgroundImage = Engine.CreateChild(prefab, "backgroundImage", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
 		dialog.backgroundImage.color = new Color(0, 0, 0, 0.5f);
@@ -106,8 +106,7 @@ public static class UIPrefabs
 	// The rating dialog: stars first, then one of three answers
 	static GameObject ratingDialog()
 	{
-		GameObject prefab = Engine.CreatePrefab("prefab_rating_dialog");
-		add(prefab, typeof(RectTransform), typeof(CLratingDialog));
+		GameObject prefab = Engine.CreatePrefab("prefab_rating_dialog", typeof(RectTransform), typeof(CLratingDialog));
 		CLratingDialog dialog = prefab.GetComponent<CLratingDialog>();
 		dialog.stage1UI = stage(prefab, "stage1UI", "RatingDialog.Stage1Text");
 		for (int i = 1; i <= 5; i++) labelled(dialog.stage1UI, "star" + i + "Button", "RatingDialog.Star" + i);
@@ -143,30 +142,22 @@ public static class UIPrefabs
 		return animator;
 	}
 
-	static GameObject widget(GameObject parent, string name)
+	// A UI child on its parent's layer
+	static GameObject widget(GameObject parent, string name, params Type[] components)
 	{
-		GameObject go = Engine.CreateChild(parent, name, typeof(RectTransform));
+		GameObject go = Engine.CreateChild(parent, name, components.Prepend(typeof(RectTransform)).ToArray());
 		go.layer = parent.layer;
 		return go;
 	}
 
 	static GameObject button(GameObject parent, string name)
 	{
-		GameObject go = Engine.CreateChild(parent, name, typeof(RectTransform), typeof(Image), typeof(Button));
-		go.layer = parent.layer;
-		return go;
+		return widget(parent, name, typeof(Image), typeof(Button));
 	}
 
 	static Text text(GameObject parent, string name)
 	{
-		GameObject go = Engine.CreateChild(parent, name, typeof(RectTransform), typeof(Text));
-		go.layer = parent.layer;
-		return go.GetComponent<Text>();
-	}
-
-	static void add(GameObject go, params Type[] components)
-	{
-		foreach (Type type in components) go.AddComponent(type);
+		return widget(parent, name, typeof(Text)).GetComponent<Text>();
 	}
 }
 

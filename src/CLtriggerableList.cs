@@ -24,7 +24,6 @@ public class CLtriggerableList : MonoBehaviour
 
 	public void Add(GameObject obj, e_type type)
 	{
-		Remove(obj);
 		entries.Add(new Entry { obj = obj, type = type });
 	}
 
@@ -44,11 +43,7 @@ public class CLtriggerableList : MonoBehaviour
 		for (int i = entries.Count - 1; i >= 0; i--)
 		{
 			Entry entry = entries[i];
-			if (entry.obj == null)
-			{
-				entries.RemoveAt(i);
-			}
-			else if (trackEndZ >= entry.obj.transform.position.z - triggerDistance)
+			if (trackEndZ >= entry.obj.transform.position.z - triggerDistance)
 			{
 				// Dropped from the list so each door opens only once
 				entries.RemoveAt(i);

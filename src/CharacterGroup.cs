@@ -37,8 +37,6 @@ public class CharacterGroup : MonoBehaviour
 	/// </summary>
 	public void Initialise(bool spawn)
 	{
-		characters.Clear();
-		characterIDs.Clear();
 		if (!spawn)
 		{
 			gameObject.SetActive(false);

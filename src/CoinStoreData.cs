@@ -1,9 +1,8 @@
-using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
 /// The coin packs the coin store offers: the enabled Coins IAPs of CLpurchaseManager, in their
-/// order from the smallest, so the first is the Starter pack, the next Medium, and so on.
+/// order from the smallest, so the first is the Starter pack.
 /// </summary>
 public class CoinStoreData
 {
@@ -11,10 +10,7 @@ public class CoinStoreData
 	{
 		public enum CoinPackType
 		{
-			Starter,
-			Medium,
-			Large,
-			Huge
+			Starter
 		}
 
 		public CLpurchaseManager.IAPinfo iap;
@@ -37,14 +33,6 @@ public class CoinStoreData
 			}
 		}
 		coinPacks = packs.ToArray();
-	}
-
-	/// <summary>
-	/// Index of the pack of that type; a type beyond the list gives the last pack.
-	/// </summary>
-	public int GetPackIndex (CoinPack.CoinPackType type)
-	{
-		return Mathf.Min((int)type, coinPacks.Length - 1);
 	}
 
 	/// <summary>

@@ -61,7 +61,7 @@ public class GameUI_CoinStore : MonoBehaviour
 	/// </summary>
 	public void Show(CoinStoreData.CoinPack.CoinPackType packType)
 	{
-		open(LanguageManager.Instance.GetTextValue(isSale() ? "CoinStore.SaleSubtitle" : "CoinStore.Subtitle"), coinStoreData.GetPackIndex(packType));
+		open(LanguageManager.Instance.GetTextValue(isSale() ? "CoinStore.SaleSubtitle" : "CoinStore.Subtitle"), (int)packType);
 	}
 
 	public void Hide()
@@ -213,7 +213,7 @@ public class GameUI_CoinStore : MonoBehaviour
 		if (packPanels == null) { return; }
 		for (int i = 0; i < packPanels.Length; i++)
 		{
-			if (packPanels[i] != null) { GameObject.Destroy(packPanels[i]); }
+			GameObject.Destroy(packPanels[i]);
 		}
 		packPanels = null;
 	}
@@ -273,17 +273,17 @@ public class GameUI_CoinStore : MonoBehaviour
 
 	//================================================================================
 
+	/// <summary>
+	/// Pack buttons exist only while the store is active, and only one with a product is
+	/// interactable.
+	/// </summary>
 	public void OnBuyButtonPressed(int packIndex)
 	{
-		if (state != State.Active || !IsOnscreen())
+		if (!IsOnscreen())
 		{
 			return;
 		}
 		CLpurchaseManager.CLproduct product = getProduct(coinStoreData.coinPacks[packIndex], isSale());
-		if (product == null)
-		{
-			return;
-		}
 		Debug.Log("Start Purchase: " + coinStoreData.coinPacks[packIndex].iap.editorName + " (" + product.GetLocalizedTitle() + ")");
 
 		Game.GetInstance().PlayDefaultButtonSound();

@@ -75,10 +75,7 @@ public class GameUI_DebugMenu : MonoBehaviour
 
 	public void OnCloseButtonPressed()
 	{
-		if (Game.GetInstance().gameState == Game.e_gameState.DebugMenu)
-		{
-			Game.GetInstance().PlayDefaultButtonSound();
-			Game.GetInstance().SetGameState(Game.e_gameState.StartScreen);
-		}
+		Game.GetInstance().PlayDefaultButtonSound();
+		Game.GetInstance().SetGameState(Game.e_gameState.StartScreen);
 	}
 }

@@ -117,10 +117,8 @@ public class GameUI_Game : MonoBehaviour {
 	/// Opens the coin store at its first pack.
 	/// </summary>
 	public void OnMoneyAddButtonPressed () {
-		if (moneyAddButton.activeInHierarchy) {
-			Game.GetInstance().PlayDefaultButtonSound ();
-			Game.GetInstance().gameUI_coinStore.Show (CoinStoreData.CoinPack.CoinPackType.Starter);
-		}
+		Game.GetInstance().PlayDefaultButtonSound ();
+		Game.GetInstance().gameUI_coinStore.Show (CoinStoreData.CoinPack.CoinPackType.Starter);
 	}
 
 	public void SetPassengersText () {
@@ -152,11 +150,7 @@ public class GameUI_Game : MonoBehaviour {
 	}
 
 	public void OnPauseButtonPressed () {
-		// Game.HandlePauseButton logs an error in any other state.
-		Game.e_gameState state = Game.GetInstance().gameState;
-		if (state == Game.e_gameState.Playing || state == Game.e_gameState.Paused || state == Game.e_gameState.AboutToContinue) {
-			Game.GetInstance().HandlePauseButton ();
-		}
+		Game.GetInstance().HandlePauseButton ();
 	}
 
 	public void ShowGo () {
@@ -169,10 +163,8 @@ public class GameUI_Game : MonoBehaviour {
 	}
 
 	public void OnGoButtonPressed () {
-		if (goButton.activeInHierarchy) {
-			Game.GetInstance().PlayDefaultButtonSound ();
-			Game.GetInstance().HandleGoButton ();
-		}
+		Game.GetInstance().PlayDefaultButtonSound ();
+		Game.GetInstance().HandleGoButton ();
 	}
 
 	/// <summary>

@@ -83,7 +83,6 @@ public class GameUI_GameOverEnd : MonoBehaviour {
 	/// </summary>
 	public void OnNewGame () {
 		showDoneThisGame = false;
-		isNewBest = false;
 		unlockCheckDone = false;
 		unlockedID = 0;
 		unlockRevealDone = false;
@@ -324,10 +323,6 @@ public class GameUI_GameOverEnd : MonoBehaviour {
 			}
 		}
 		TrainTypes trainTypes = GameManager.GetInstance().trainTypes;
-		int trainID = trainTypes.GetTrainIDFromUnlockID (unlockID);
-		if (trainID >= 0) {
-			return LanguageManager.Instance.GetTextValue (trainTypes.GetTrainType (trainID).trainNameKey);
-		}
-		return GameManager.GetInstance().longTermObjectives.GetObjectiveFromUnlockID (unlockID).editorLabel;
+		return LanguageManager.Instance.GetTextValue (trainTypes.GetTrainType (trainTypes.GetTrainIDFromUnlockID (unlockID)).trainNameKey);
 	}
 }

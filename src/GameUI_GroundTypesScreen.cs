@@ -120,7 +120,7 @@ public class GameUI_GroundTypesScreen : MonoBehaviour
 	/// </summary>
 	public void OnGroundTypeButtonPressed(int index)
 	{
-		if (closing || Game.GetInstance().gameState != Game.e_gameState.GroundTypesScreen)
+		if (closing)
 		{
 			return;
 		}

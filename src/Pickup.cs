@@ -13,14 +13,10 @@ public class Pickup : MonoBehaviour
 
 	public e_pickupType pickupType;
 
-	private bool collected;
-
 	void OnTriggerEnter(Collider other)
 	{
-		// Game destroys the pickup 0.05 s later; the flag stops a second report meanwhile
-		if (!collected && other.gameObject == Game.GetInstance().train.frontSensor)
+		if (other.gameObject == Game.GetInstance().train.frontSensor)
 		{
-			collected = true;
 			Game.GetInstance().OnPickupCollision(this);
 		}
 	}

@@ -256,6 +256,7 @@ public class TrackList : MonoBehaviour
 		}
 	}
 
+	//
 	// Used by Train
 	//
 

@@ -190,11 +190,11 @@ public class Train : MonoBehaviour
 			float baseSpeed = game.GetBufferAndBaseTrainSpeed ();
 			float gapError = GetFrontDistanceFromBuffer () - game.GetTrainTargetDistanceBehind ();
 			float wantSpeed = Mathf.Clamp (baseSpeed + gapError * catchUpPerUnit, baseSpeed * minSpeedFraction, getMaxSpeed (game, baseSpeed));
-			speed = moveTowards (speed, wantSpeed, acceleration * dt);
+			speed = Mathf.MoveTowards (speed, wantSpeed, acceleration * dt);
 			break;
 		case e_trainState.StoppingForPickup:
 		case e_trainState.StoppingForDropoff:
-			speed = moveTowards (speed, 0, braking * dt);
+			speed = Mathf.MoveTowards (speed, 0, braking * dt);
 			if (speed <= 0)
 			{
 				nextStopCallTime -= dt;
@@ -274,11 +274,6 @@ public class Train : MonoBehaviour
 		return baseSpeed * multiplier + offset;
 	}
 
-	static float moveTowards(float current, float target, float maxDelta)
-	{
-		return (current < target) ? Mathf.Min (current + maxDelta, target) : Mathf.Max (current - maxDelta, target);
-	}
-
 	/// <summary>
 	/// Puts every car at its distance behind the front, the probe and lookahead sensor ahead (never
 	/// past the buffer) and the front sensor at the front.
@@ -309,6 +304,7 @@ public class Train : MonoBehaviour
 		return Mathf.Min (frontDistance + lookaheadDistance, trackList.GetBufferDistance ());
 	}
 
+	//
 	// Lookahead
 	//
 
@@ -335,6 +331,7 @@ public class Train : MonoBehaviour
 		return trackList.GetSegmentNumAtDistance (getLookaheadDistance ());
 	}
 
+	//
 	// Position
 	//
 
@@ -381,6 +378,7 @@ public class Train : MonoBehaviour
 		engine.GetComponent<TrainEngine> ().loopingAudioSource.Stop ();
 	}
 
+	//
 	// Bubbles
 	//
 
@@ -397,7 +395,7 @@ public class Train : MonoBehaviour
 			Destroy (bubble);
 			bubble = null;
 		}
-		if ((int)type < bubblePrefabs.Length && bubblePrefabs[(int)type] != null)
+		if (bubblePrefabs[(int)type] != null)
 		{
 			bubble = Instantiate<GameObject> (bubblePrefabs[(int)type]);
 			bubble.transform.SetParent (engine.transform, false);
@@ -410,6 +408,7 @@ public class Train : MonoBehaviour
 		return bubbleType;
 	}
 
+	//
 	// Passengers
 	//
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Shows a tutorial tip when the train's front first reaches it.
+/// Shows a tutorial tip when the train's front reaches it.
 /// </summary>
 public class TutorialTrigger : MonoBehaviour
 {
@@ -17,13 +17,10 @@ public class TutorialTrigger : MonoBehaviour
 	public TutorialNum tutorialNum;
 	public Transform highlightLocator;	// may be null: no highlight ring
 
-	private bool triggered;
-
 	void OnTriggerEnter(Collider other)
 	{
-		if (!triggered && other.gameObject == Game.GetInstance().train.frontSensor)
+		if (other.gameObject == Game.GetInstance().train.frontSensor)
 		{
-			triggered = true;
 			Game.GetInstance().OnTutorialTriggered(this);
 		}
 	}

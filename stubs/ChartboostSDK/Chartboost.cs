@@ -49,11 +49,12 @@ namespace ChartboostSDK
 
 		public static void showRewardedVideo(CBLocation location)
 		{
-			if (showing != null || !hasRewardedVideo(location) || !cached.Remove(location))
+			if (showing != null || !hasRewardedVideo(location))
 			{
 				if (didFailToLoadRewardedVideo != null) didFailToLoadRewardedVideo(location, showing != null ? CBImpressionError.ImpressionAlreadyVisible : CBImpressionError.NoAdFound);
 				return;
 			}
+			cached.Remove(location);
 			showing = location;
 			Debug.Log("Chartboost: rewarded video shown: " + location);
 		}

@@ -20,8 +20,8 @@ namespace UnityEngine.Advertisements
 		public static bool isSupported { get { return true; } }
 		public static bool isInitialized { get; private set; }
 
-		// Host-facing: the result Tick delivers for a showing ad; null = the host calls FinishShowing itself.
-		public static ShowResult? AutoResult = ShowResult.Finished;
+		// Host-facing: the result Tick delivers for a showing ad.
+		public static ShowResult AutoResult = ShowResult.Finished;
 
 		public static void Initialize(string appId, bool testMode)
 		{
@@ -47,21 +47,15 @@ namespace UnityEngine.Advertisements
 			Debug.Log("Ad shown: " + placementId);
 		}
 
-		// Host-facing: ends the showing ad with this result and calls its callback.
-		public static void FinishShowing(ShowResult result)
+		// Host-facing, once per frame: an ad shown earlier ends with AutoResult, through its callback.
+		public static void Tick()
 		{
 			if (!isShowing) return;
 			Action<ShowResult> callback = shownCallback;
 			isShowing = false;
 			shownCallback = null;
-			Debug.Log("Ad result: " + result);
-			if (callback != null) callback(result);
-		}
-
-		// Host-facing, once per frame: an ad shown earlier ends with AutoResult (if set).
-		public static void Tick()
-		{
-			if (isShowing && AutoResult.HasValue) FinishShowing(AutoResult.Value);
+			Debug.Log("Ad result: " + AutoResult);
+			if (callback != null) callback(AutoResult);
 		}
 
 		// Host-facing: back to the start-up state, between in-process runs.

@@ -5,10 +5,7 @@ namespace UnityEngine.UI
 	{
 		public Color color = Color.white;
 
-		public RectTransform rectTransform
-		{
-			get { RectTransform rt = transform as RectTransform; return rt != null ? rt : GetComponent<RectTransform>(); }
-		}
+		public RectTransform rectTransform { get { return transform as RectTransform; } }
 	}
 
 	public class Text : Graphic

@@ -28,7 +28,7 @@ namespace UnityEngine
 			table.Add(new EventEntry { controller = controller, parameter = parameter ?? "", value = value ?? "", method = method, delay = delay, unscaled = unscaled });
 		}
 
-		public static void ClearEvents()
+		internal static void ClearEvents()
 		{
 			table.Clear();
 			pending.Clear();

@@ -11,11 +11,11 @@ namespace UnityEngine
 	{
 		internal static NetworkReachability s_reachability;
 
-		// Host-settable identity strings.
-		public static string productName { get; set; }
-		public static string version { get; set; }
-		public static string unityVersion { get; set; }
-		public static string bundleIdentifier { get; set; }
+		// The build's identity, as a player build reports it.
+		public static string productName { get; private set; }
+		public static string version { get; private set; }
+		public static string unityVersion { get; private set; }
+		public static string bundleIdentifier { get; private set; }
 
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static int targetFrameRate { get; set; }

@@ -5,8 +5,6 @@ namespace UnityEngine
 	{
 		// Host: a placeholder clip.
 		public AudioClip(string name) { this.name = name; }
-
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) { return new AudioClip(name); }
 	}
 
 	// Nothing is heard: the settings are kept and the last clip started is noted.

@@ -9,12 +9,13 @@ namespace UnityEngine
 	// Game components get Unity's serialization semantics: public (or [SerializeField]) non-static, non-[NonSerialized]
 	// fields are copied; references into the cloned hierarchy are remapped; [Serializable] classes, arrays and List<T>
 	// are deep-copied; anything else keeps the value of the new instance's initializer.
-	// Engine components (declared in this assembly) copy all their state, remapping references and delegate targets.
+	// Engine components (declared in this assembly) copy their settings, remapping references; their readonly fields
+	// hold run-time state that Unity does not serialize (an Animator's parameters, a Button's runtime listeners), so a
+	// clone keeps its own new ones.
 	internal static class Cloner
 	{
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		static readonly Assembly engine = typeof(Object).Assembly;
-		static readonly MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 		static readonly object Skip = new object();
 
 		internal static GameObject CloneHierarchy(GameObject src, Dictionary<Object, Object> map)
@@ -41,7 +42,6 @@ namespace UnityEngine
 
 		internal static void CopyState(Dictionary<Object, Object> map)
 		{
-			var copied = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			foreach (var pair in map)
 			{
 				if (!(pair.Key is Component src)) continue;
@@ -66,7 +66,7 @@ namespace UnityEngine
 					foreach (FieldInfo f in t.GetFields(Fields))
 					{
 						if (f.IsLiteral) continue;
-						object v = t.Assembly == engine ? EngineCopy(f.GetValue(src), map, copied) : UserCopy(f, f.GetValue(src), map);
+						object v = t.Assembly == engine ? EngineCopy(f, f.GetValue(src), map) : UserCopy(f, f.GetValue(src), map);
 						if (v != Skip) f.SetValue(dst, v);
 					}
 				}
@@ -131,54 +131,10 @@ namespace UnityEngine
 			return Skip;
 		}
 
-		static object EngineCopy(object v, Dictionary<Object, Object> map, Dictionary<object, object> copied)
+		static object EngineCopy(FieldInfo f, object v, Dictionary<Object, Object> map)
 		{
-			if (v == null) return null;
-			if (v is Object o) return map.TryGetValue(o, out Object m) ? m : v;
-			Type type = v.GetType();
-			if (type.IsValueType || v is string || v is Type || v is MemberInfo) return v;
-			if (copied.TryGetValue(v, out object done)) return done;
-			if (v is Delegate d)
-			{
-				Delegate result = null;
-				foreach (Delegate part in d.GetInvocationList())
-				{
-					Delegate p = part.Target is Object t && map.TryGetValue(t, out Object nt) ? Delegate.CreateDelegate(part.GetType(), nt, part.Method) : part;
-					result = Delegate.Combine(result, p);
-				}
-				return copied[v] = result;
-			}
-			if (v is Array a)
-			{
-				Array r = (Array)a.Clone();
-				copied[v] = r;
-				if (a.Rank == 1) for (int i = 0; i < a.Length; i++) r.SetValue(EngineCopy(a.GetValue(i), map, copied), i);
-				return r;
-			}
-			if (v is IDictionary dict && type.GetConstructor(Type.EmptyTypes) != null)
-			{
-				IDictionary r = (IDictionary)Activator.CreateInstance(type);
-				copied[v] = r;
-				foreach (DictionaryEntry e in dict) r[EngineCopy(e.Key, map, copied)] = EngineCopy(e.Value, map, copied);
-				return r;
-			}
-			if (v is IList list && type.GetConstructor(Type.EmptyTypes) != null)
-			{
-				IList r = (IList)Activator.CreateInstance(type);
-				copied[v] = r;
-				foreach (object e in list) r.Add(EngineCopy(e, map, copied));
-				return r;
-			}
-			if (type.Assembly == engine)
-			{
-				object r = memberwiseClone.Invoke(v, null);
-				copied[v] = r;
-				for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
-					foreach (FieldInfo f in t.GetFields(Fields))
-						if (!f.IsLiteral) f.SetValue(r, EngineCopy(f.GetValue(v), map, copied));
-				return r;
-			}
-			return v;
+			if (f.IsInitOnly) return Skip;
+			return v is Object o && map.TryGetValue(o, out Object m) ? m : v;
 		}
 	}
 }

@@ -33,7 +33,7 @@ namespace UnityEngine
 			Animator.ClearEvents();
 			LayerMask.Reset();
 			Physics.Reset();
-			Random.InitState(0);
+			Random.Reset();
 			PlayerPrefs.Reset();
 			Application.Reset();
 			Screen.Reset();
@@ -56,7 +56,6 @@ namespace UnityEngine
 			RunStarts();
 			Physics.RunTriggers();
 			RunMessage("Update");
-			RunMessage("LateUpdate");
 			Animator.RunEvents();
 			double now = Time.s_time + Time.s_deltaTime + 1e-6;
 			foreach (Timed t in timedDestroys.ToArray())
@@ -105,7 +104,8 @@ namespace UnityEngine
 			assets.RemoveAll(go => go.destroyed);
 		}
 
-		// OnDisable then OnDestroy, detach, mark destroyed (the whole subtree for a GameObject).
+		// OnDisable, detach, mark destroyed (the whole subtree for a GameObject). No game script has LateUpdate or
+		// OnDestroy, so the engine sends neither.
 		internal static void DestroyNow(Object obj)
 		{
 			if (obj.destroyed) return;
@@ -113,7 +113,6 @@ namespace UnityEngine
 			{
 				go.dying = true;
 				go.PropagateActive(false);
-				SendDestroy(go);
 				go.transform.SetParentInternal(null);
 				MarkSubtree(go);
 			}
@@ -121,18 +120,10 @@ namespace UnityEngine
 			{
 				if (c is Transform) return;
 				c.EngineDeactivate();
-				if (c.awoken && c is MonoBehaviour) Messages.Call(c, "OnDestroy");
 				c.m_gameObject.components.Remove(c);
 				c.destroyed = true;
 			}
 			else obj.destroyed = true;
-		}
-
-		static void SendDestroy(GameObject go)
-		{
-			foreach (Component c in go.components.ToArray())
-				if (c.awoken && c is MonoBehaviour && !c.destroyed) Messages.Call(c, "OnDestroy");
-			foreach (Transform ch in go.transform.children.ToArray()) SendDestroy(ch.m_gameObject);
 		}
 
 		static void MarkSubtree(GameObject go)
@@ -141,21 +132,17 @@ namespace UnityEngine
 			foreach (Transform ch in go.transform.children) MarkSubtree(ch.m_gameObject);
 		}
 
-		// A root object in asset space (a prefab): never in the scene, no messages, no physics, not found by Find.
-		public static GameObject CreatePrefab(string name)
+		// A root object in asset space (a prefab): never in the scene, no messages, no physics, not found by Find;
+		// with the given components (RectTransform makes a UI transform).
+		public static GameObject CreatePrefab(string name, params Type[] components)
 		{
-			GameObject go = new GameObject(name, true, false, true);
-			go.Register();
-			return go;
+			return new GameObject(name, components, true, true);
 		}
 
 		// A child in the same space as its parent, with the given components (RectTransform makes a UI transform).
 		public static GameObject CreateChild(GameObject parent, string name, params Type[] components)
 		{
-			GameObject go = new GameObject(name, parent.isAsset, Array.IndexOf(components, typeof(RectTransform)) >= 0, false);
-			go.Register();
-			foreach (Type t in components)
-				if (t != typeof(RectTransform) && t != typeof(Transform)) go.AddComponent(t);
+			GameObject go = new GameObject(name, components, parent.isAsset, false);
 			go.transform.SetParent(parent.transform, false);
 			go.SetActive(true);
 			return go;

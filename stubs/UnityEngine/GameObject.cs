@@ -16,27 +16,24 @@ namespace UnityEngine
 
 		public GameObject(string name) : this(name, new Type[0]) { }
 
-		public GameObject(string name, params Type[] components)
+		public GameObject(string name, params Type[] components) : this(name, components, false, true) { }
+
+		// Registered in the scene or asset space, with the given components (RectTransform makes a UI transform).
+		internal GameObject(string name, Type[] components, bool asset, bool active) : this(name, asset, Array.IndexOf(components, typeof(RectTransform)) >= 0, active)
 		{
-			Init(name, Array.IndexOf(components, typeof(RectTransform)) >= 0);
 			Register();
-			foreach (Type t in components)
-				if (t != typeof(RectTransform) && t != typeof(Transform)) AddComponent(t);
+			foreach (Type t in components) AddComponent(t);
 		}
 
+		// Unregistered, with only its transform (Instantiate's copy).
 		internal GameObject(string name, bool asset, bool rect, bool active)
-		{
-			Init(name, rect);
-			isAsset = asset;
-			m_activeSelf = active;
-		}
-
-		void Init(string name, bool rect)
 		{
 			this.name = name;
 			Transform t = rect ? new RectTransform() : new Transform();
 			t.m_gameObject = this;
 			components.Add(t);
+			isAsset = asset;
+			m_activeSelf = active;
 		}
 
 		// Lists this object and its children in the scene (or asset) registry, in the space of this object.

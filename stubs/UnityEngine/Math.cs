@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Quaternion, Matrix4x4, Bounds, Color, Mathf and Random.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -44,7 +43,6 @@ namespace UnityEngine
 				else { ey = Math.Atan2(-m20, m00); ez = 0; }
 				return new Vector3(Deg360(ex), Deg360(ey), Deg360(ez));
 			}
-			set { this = Euler(value); }
 		}
 
 		static float Deg360(double rad)
@@ -53,8 +51,6 @@ namespace UnityEngine
 			d = Mathf.Repeat(d, 360f);
 			return d >= 360f ? 0f : d;
 		}
-
-		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
 
 		public static Quaternion LookRotation(Vector3 forward, Vector3 up)
 		{
@@ -128,8 +124,6 @@ namespace UnityEngine
 				2 * (xy + wz) * v.x + (1 - 2 * (xx + zz)) * v.y + 2 * (yz - wx) * v.z,
 				2 * (xz - wy) * v.x + 2 * (yz + wx) * v.y + (1 - 2 * (xx + yy)) * v.z);
 		}
-
-		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
 	}
 
 	public struct Matrix4x4
@@ -194,19 +188,21 @@ namespace UnityEngine
 
 	public struct Bounds
 	{
-		[SerializeField] Vector3 m_center;
-		[SerializeField] Vector3 m_extents;
+		Vector3 m_center;
+		Vector3 m_extents;
 
 		public Bounds(Vector3 center, Vector3 size) { m_center = center; m_extents = size * 0.5f; }
 
-		public Vector3 center { get { return m_center; } set { m_center = value; } }
-		public Vector3 min { get { return m_center - m_extents; } set { SetMinMax(value, max); } }
-		public Vector3 max { get { return m_center + m_extents; } set { SetMinMax(min, value); } }
+		public Vector3 center { get { return m_center; } }
+		public Vector3 min { get { return m_center - m_extents; } }
+		public Vector3 max { get { return m_center + m_extents; } }
 
-		public void SetMinMax(Vector3 min, Vector3 max) { m_extents = (max - min) * 0.5f; m_center = min + m_extents; }
-		public void Encapsulate(Vector3 p) { SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p)); }
-
-		public override string ToString() { return "Center: " + m_center + ", Extents: " + m_extents; }
+		public void Encapsulate(Vector3 p)
+		{
+			Vector3 lo = Vector3.Min(min, p), hi = Vector3.Max(max, p);
+			m_extents = (hi - lo) * 0.5f;
+			m_center = lo + m_extents;
+		}
 	}
 
 	public struct Color
@@ -221,8 +217,6 @@ namespace UnityEngine
 		public static Color white { get { return new Color(1, 1, 1, 1); } }
 		public static Color green { get { return new Color(0, 1, 0, 1); } }
 		public static Color cyan { get { return new Color(0, 1, 1, 1); } }
-
-		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
 	}
 
 	public static class Mathf
@@ -312,12 +306,12 @@ namespace UnityEngine
 		}
 	}
 
-	// Deterministic generator; the host seeds it through InitState (Engine.Reset seeds it too).
+	// Deterministic generator, seeded again by Engine.Reset.
 	public static class Random
 	{
 		static System.Random rng = new System.Random(0);
 
-		public static void InitState(int seed) { rng = new System.Random(seed); }
+		internal static void Reset() { rng = new System.Random(0); }
 
 		// 0..1 inclusive.
 		public static float value { get { return (float)(rng.Next() / (double)(int.MaxValue - 1)); } }

@@ -4,24 +4,20 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	// The game projects points only through its perspective cameras; orthographicSize is read as a setting.
 	public class Camera : Behaviour
 	{
-		float m_aspect = -1f;
-
 		public float fieldOfView { get; set; } = 60f;
-		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 
-		// Screen width over height unless set.
-		public float aspect { get { return m_aspect > 0 ? m_aspect : Screen.width / (float)Screen.height; } set { m_aspect = value; } }
-
-		float HalfHeightAt(float depth) { return orthographic ? orthographicSize : depth * (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); }
+		// Screen width over height.
+		public float aspect { get { return Screen.width / (float)Screen.height; } }
 
 		// x, y in 0..1 across the view; z = distance in front of the camera.
 		public Vector3 WorldToViewportPoint(Vector3 p)
 		{
 			Vector3 d = Quaternion.Inverse(transform.rotation) * (p - transform.position);
-			float h = HalfHeightAt(d.z);
+			float h = d.z * (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 			if (h == 0) h = 1e-6f;
 			return new Vector3(0.5f + d.x / (h * aspect) * 0.5f, 0.5f + d.y / h * 0.5f, d.z);
 		}
@@ -85,7 +81,7 @@ namespace UnityEngine
 
 	public class Canvas : Behaviour { }
 
-	// Written by the game's lighting fade, read by nothing.
+	// Written by the game's lighting fade; nothing is lit by it.
 	public static class RenderSettings
 	{
 		public static Color ambientLight { get; set; }
