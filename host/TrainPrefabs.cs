@@ -23,7 +23,7 @@ public static class TrainPrefabs
 		explosion.AddComponent<VoxelExplosion> ();
 		game.prefab_explosion = explosion;
 
-		GameObject buffer = Engine.CreatePrefab ("Buffer");
+		GameObject buffer = Engine.CreatePrefab ("Buffer", typeof (Animator));
 		addTrigger (buffer, 8, new Vector3 (1, 1, 0.5f));
 		gameManager.GetComponent<TrackList> ().prefab_buffer = buffer;
 

@@ -227,11 +227,7 @@ public class TrackList : MonoBehaviour
 
 	public void SetBufferAnimating(bool animating)
 	{
-		Animator animator = buffer.GetComponent<Animator> ();
-		if (animator != null)
-		{
-			animator.SetBool ("animating", animating);
-		}
+		buffer.GetComponent<Animator> ().SetBool ("animating", animating);
 	}
 
 	/// <summary>
