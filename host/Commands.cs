@@ -14,6 +14,7 @@ public class Commands
 {
 	const float frameTime = 1f / 30;
 	const float swipeLength = 300;
+	const int swipeFrames = 3;		// a finger's speed: 300 px in a tenth of a second
 
 	readonly TextWriter output;
 	readonly Queue<Action> queuedInput = new Queue<Action>();		// one entry per frame
@@ -65,11 +66,19 @@ public class Commands
 			}
 			Vector2 end = centre + direction * swipeLength;
 			queuedInput.Enqueue(() => Input.FeedTouch(TouchPhase.Began, centre));
-			queuedInput.Enqueue(() => Input.FeedTouch(TouchPhase.Moved, end));
+			for (int i = 1; i <= swipeFrames; i++) {
+				Vector2 position = centre + direction * (swipeLength * i / swipeFrames);
+				queuedInput.Enqueue(() => Input.FeedTouch(TouchPhase.Moved, position));
+			}
 			queuedInput.Enqueue(() => Input.FeedTouch(TouchPhase.Ended, end));
 			return true;
 		case "back":
 			queuedInput.Enqueue(() => Input.FeedKeyDown(KeyCode.Escape));
+			return true;
+		case "ad":
+			if (arg != "watch" && arg != "skip") return false;
+			UnityEngine.Advertisements.Advertisement.AutoResult = arg == "watch" ? UnityEngine.Advertisements.ShowResult.Finished : UnityEngine.Advertisements.ShowResult.Skipped;
+			ChartboostSDK.Chartboost.AutoComplete = arg == "watch";
 			return true;
 		case "press":
 			return arg != null && press(arg, rest);
@@ -108,11 +117,10 @@ public class Commands
 		output.WriteLine("== " + SceneBuilder.gameManager.GetComponent<Game>().gameState);
 	}
 
-	// An object whose Animator the game has set "onscreen" false has been animated off screen, with its texts
+	// An object animated off screen hides its texts
 	void printTexts(Transform t, string path)
 	{
-		Animator animator = t.GetComponent<Animator>();
-		if (!t.gameObject.activeSelf || animator != null && animator.IsParameterSet("onscreen") && !animator.GetBool("onscreen")) return;
+		if (offScreen(t)) return;
 		foreach (Text text in t.GetComponents<Text>())
 			if (text.enabled && visible(text.text) != "") output.WriteLine(path + ": " + visible(text.text).Replace("\n", "\\n"));
 		for (int i = 0; i < t.childCount; i++) printTexts(t.GetChild(i), path + "/" + t.GetChild(i).name);
@@ -125,23 +133,32 @@ public class Commands
 		return Regex.Replace(text, "</?(b|i|size|color)(=[^>]*)?>", "");
 	}
 
-	// What a button's onClick or an animation event would call: TypeName.Method with at most one argument;
-	// TypeName#n picks the n-th active one (from 0, in the order they were made), e.g. one of several panels
+	// A tap on a button the player can see: TypeName.Method with at most one argument, a public method of a component on
+	// the Canvas while it is on screen; where the host built the handler's button, a click on that button, refused while
+	// the button is hidden, off screen or not interactable. TypeName#n picks the n-th one on screen (from 0, in the order
+	// they were made), e.g. one of several panels
 	bool press(string target, string arg)
 	{
 		int dot = target.LastIndexOf('.'), hash = target.IndexOf('#'), nth = 0;
 		string typeName = dot > 0 ? target.Substring(0, dot) : target, methodName = target.Substring(dot + 1);
 		if (hash > 0 && hash < dot && int.TryParse(target.Substring(hash + 1, dot - hash - 1), out nth)) typeName = target.Substring(0, hash);
-		Type type = new[] { typeof(Game).Assembly, typeof(Engine).Assembly, typeof(Commands).Assembly }
-			.Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null && typeof(Component).IsAssignableFrom(t));
-		Component component = type == null ? null : (Component)UnityEngine.Object.FindObjectsOfType(type).ElementAtOrDefault(nth);
-		if (component == null && type != null && nth == 0)
-			component = new[] { SceneBuilder.gameManager, SceneBuilder.canvas }.SelectMany(g => g.GetComponentsInChildren<Component>(true)).FirstOrDefault(type.IsInstanceOfType);
-		MethodInfo method = component == null ? null : type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
-			.Where(m => m.Name == methodName && m.GetParameters().Count(p => !p.HasDefaultValue) <= (arg == null ? 0 : 1) && m.GetParameters().Length >= (arg == null ? 0 : 1))
+		Type type = typeof(Game).Assembly.GetType(typeName);
+		Component component = type == null || !typeof(Component).IsAssignableFrom(type) ? null
+			: UnityEngine.Object.FindObjectsOfType(type).Cast<Component>().Where(onScreen).ElementAtOrDefault(nth);
+		MethodInfo method = component == null ? null : type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
+			.Where(m => m.DeclaringType.Assembly == type.Assembly && m.Name == methodName
+				&& m.GetParameters().Count(p => !p.HasDefaultValue) <= (arg == null ? 0 : 1) && m.GetParameters().Length >= (arg == null ? 0 : 1))
 			.OrderBy(m => m.GetParameters().Length).FirstOrDefault();
 		if (method == null) {
-			output.WriteLine("error: " + (component == null ? "no component " + typeName : "no method " + target));
+			output.WriteLine("error: " + (component == null ? "no " + typeName + " on screen" : "no method " + target));
+			return true;
+		}
+		UIButtonHandler[] buttons = SceneBuilder.canvas.GetComponentsInChildren<UIButtonHandler>(true)
+			.Where(b => b.target == component && b.method == methodName).ToArray();
+		if (buttons.Length > 0) {
+			Button button = buttons.Where(b => b.argument == arg && shown(b.transform)).Select(b => b.GetComponent<Button>()).FirstOrDefault(b => b.interactable);
+			if (button == null) output.WriteLine("error: the button of " + target + (arg == null ? "" : " " + arg) + " is not on screen");
+			else invoke(button.onClick.Invoke);
 			return true;
 		}
 		object[] args;
@@ -152,11 +169,38 @@ public class Commands
 			output.WriteLine("error: '" + arg + "' is not a " + method.GetParameters()[0].ParameterType.Name);
 			return true;
 		}
+		invoke(() => method.Invoke(component, args));
+		return true;
+	}
+
+	static void invoke(Action call)
+	{
 		try {
-			method.Invoke(component, args);
+			call();
 		} catch (TargetInvocationException e) {
 			Debug.LogError(e.InnerException.ToString());
 		}
+	}
+
+	// On the Canvas and shown; a screen only while its root panel is
+	static bool onScreen(Component component)
+	{
+		GameObject root = component.transform.parent == SceneBuilder.canvas.transform ? SceneBuilder.RootPanel(component) : null;
+		return shown(component.transform) && (root == null || shown(root.transform));
+	}
+
+	// It and its parents up to the Canvas shown, by the rule the screen read-out uses
+	static bool shown(Transform t)
+	{
+		for (; t != SceneBuilder.canvas.transform; t = t.parent)
+			if (t == null || offScreen(t)) return false;
 		return true;
+	}
+
+	// Inactive, or animated off screen: an object whose Animator the game has set "onscreen" false
+	static bool offScreen(Transform t)
+	{
+		Animator animator = t.GetComponent<Animator>();
+		return !t.gameObject.activeSelf || animator != null && animator.IsParameterSet("onscreen") && !animator.GetBool("onscreen");
 	}
 }

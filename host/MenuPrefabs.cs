@@ -21,6 +21,19 @@ public static class MenuPrefabs
 
 		game.gameUI_trainScreen.prefab_train_screen_panel_1 = trainPanel();
 
+		// The Store: its offers inside activeUI, each other state's panel with its caption
+		GameUI_Store store = game.gameUI_store;
+		store.storeUI = root(store, "storeUI");
+		store.activeUI = Engine.CreateChild(store.storeUI, "activeUI", typeof(RectTransform));
+		store.coinMultiplierButton = offer(store.activeUI, "coinMultiplierButton", store, "OnCoinMultiplierButtonPressed", "TitleText", "PriceText", "SubtitleText");
+		store.disableAdsButton = offer(store.activeUI, "disableAdsButton", store, "OnDisableAdsButtonPressed", "TitleText", "PriceText", "SubtitleText");
+		store.restorePurchasesButton = offer(store.activeUI, "restorePurchasesButton", store, "OnRestorePurchasesButtonPressed", "TitleText", "SubtitleText");
+		store.storeRestorePurchasesButton = store.restorePurchasesButton.gameObject;
+		store.refreshingUI = caption(store.storeUI, "refreshingUI", "CoinStore.Refreshing");
+		store.offlineUI = caption(store.storeUI, "offlineUI", "CoinStore.Offline");
+		store.purchasingUI = caption(store.storeUI, "purchasingUI", "CoinStore.Purchasing");
+		store.restoringUI = caption(store.storeUI, "restoringUI", "Store.Restoring");
+
 		GameUI_GroundTypesScreen groundTypes = game.gameUI_groundTypesScreen;
 		groundTypes.groundTypesScreenUI = root(groundTypes, "groundTypesScreenUI");
 		groundTypes.prefab_ground_type_panel = panel("prefab_ground_type_panel", 120, "nameText", "statusText", "costText");
@@ -54,6 +67,9 @@ public static class MenuPrefabs
 
 		GameUI_Album album = game.gameUI_album;
 		album.albumUI = root(album, "albumUI");
+		// The album camera's view is one passenger (one world unit) wide on the 9:16 screen
+		album.albumCamera = Engine.CreateChild(album.gameObject, "albumCamera", typeof(Camera));
+		album.albumCamera.GetComponent<Camera>().orthographicSize = 0.5f * 16 / 9;
 		album.albumCharacterNewText = Engine.CreateChild(album.albumUI, "albumCharacterNewText", typeof(RectTransform), typeof(Text)).GetComponent<Text>();
 		album.albumCharacterNewText.gameObject.AddComponent<UILocalizedText>().key = "Album.New";
 
@@ -100,6 +116,24 @@ public static class MenuPrefabs
 				go.GetComponent<ScrollRect>().content = Engine.CreateChild(go, "content", typeof(RectTransform)).GetComponent<RectTransform>();
 			field.SetValue(screen, type == typeof(GameObject) ? go : type == typeof(Transform) || type == typeof(RectTransform) ? go.transform : (object)go.GetComponent(type));
 		}
+	}
+
+	// A Store offer: a button that calls its handler, with the screen's "<button><suffix>" Text fields inside it
+	static Button offer(GameObject parent, string name, Component screen, string method, params string[] suffixes)
+	{
+		GameObject go = Engine.CreateChild(parent, name, typeof(RectTransform), typeof(Image), typeof(Button));
+		UIButtonHandler.Add(go, screen, method);
+		foreach (string suffix in suffixes)
+			screen.GetType().GetField(name + suffix).SetValue(screen, Engine.CreateChild(go, name + suffix, typeof(RectTransform), typeof(Text)).GetComponent<Text>());
+		return go.GetComponent<Button>();
+	}
+
+	// A panel with its fixed caption
+	static GameObject caption(GameObject parent, string name, string key)
+	{
+		GameObject go = Engine.CreateChild(parent, name, typeof(RectTransform));
+		Engine.CreateChild(go, "text", typeof(RectTransform), typeof(Text)).AddComponent<UILocalizedText>().key = key;
+		return go;
 	}
 
 	// A button panel (Image + Button) with a Text child per name

@@ -142,8 +142,7 @@ public static class SceneBuilder
 	{
 		FieldInfo[] fields = component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)
 			.Where(f => !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false)).ToArray();
-		FieldInfo root = !screens.Contains(component) ? null : fields.FirstOrDefault(f => f.FieldType == typeof(GameObject)
-			&& !f.Name.StartsWith("prefab") && (f.Name.EndsWith("UI") || f.Name.EndsWith("Background")));
+		FieldInfo root = !screens.Contains(component) ? null : rootField(fields);
 		FieldInfo[] animators = fields.Where(f => f.FieldType == typeof(Animator) && f.Name.EndsWith("Animator") && f.Name != "Animator").ToArray();
 		GameObject panel = component.gameObject, container = null;
 		foreach (FieldInfo field in fields.OrderBy(f => f != root)) {
@@ -169,6 +168,18 @@ public static class SceneBuilder
 					field.SetValue(component, Activator.CreateInstance(type, true));
 			}
 		}
+	}
+
+	// A screen's root panel: its first xxxUI or xxxBackground object
+	public static GameObject RootPanel(Component screen)
+	{
+		FieldInfo root = rootField(screen.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance));
+		return root == null ? null : (GameObject)root.GetValue(screen);
+	}
+
+	static FieldInfo rootField(FieldInfo[] fields)
+	{
+		return fields.FirstOrDefault(f => f.FieldType == typeof(GameObject) && !f.Name.StartsWith("prefab") && (f.Name.EndsWith("UI") || f.Name.EndsWith("Background")));
 	}
 
 	static UnityEngine.Object placeholder(Component owner, string name, Type type, bool ui, GameObject parent)

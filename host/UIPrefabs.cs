@@ -1,10 +1,12 @@
 // Host: plays the Unity engine's part by building the HUD, end-of-game and dialog UI (what their Unity prefabs and
-// scene objects hold): the dialog prefabs (one button, two buttons, rating), the text riser prefab, and the HUD and
-// end-screen widgets that must sit inside a panel or button so that hiding the parent hides them. Blank art; fixed
-// captions (rating dialog, buttons, the continue offers) come from localisation keys, as a localised-text component
-// would give them.
+// scene objects hold): the dialog prefabs (one button, two buttons, rating), the text riser prefab, and the HUD,
+// continue, end-screen and start-screen widgets that must sit inside a panel or button so that hiding the parent hides
+// them. Blank art; fixed captions (rating dialog, buttons, the continue offers) come from localisation keys, as a
+// localised-text component would give them; each button's onClick calls its handler, as set in the Inspector.
 using System;
+using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -31,9 +33,9 @@ public static class UIPrefabs
 
 		// HUD: the icon and the reverse bar belong to their buttons
 		GameUI_Game hud = game.gameUI_game;
-		hud.pauseButton = button(hud.gameObject, "pauseButton");
+		hud.pauseButton = button(hud.gameObject, "pauseButton", hud, "OnPauseButtonPressed");
 		hud.pauseButtonImage = hud.pauseButton.GetComponent<Image>();
-		hud.goButton = button(hud.gameObject, "goButton");
+		hud.goButton = button(hud.gameObject, "goButton", hud, "OnGoButtonPressed");
 		localized(hud.goButton, "label", "Game.GoButton");
 		hud.reverseBarImage = Engine.CreateChild(hud.goButton, "reverseBarImage", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
 		hud.reverseBarImage.type = Image.Type.Filled;
@@ -60,28 +62,39 @@ public static class UIPrefabs
 		end.unlockText = text(end.unlockAnimator.gameObject, "unlockText");
 		end.buttonsAnimator = panel(end, end.gameOverEndUI, "buttonsAnimator");
 		GameObject buttons = end.buttonsAnimator.gameObject;
-		labelled(buttons, "restartButton", "GameOverEnd.RestartButton");
-		GameObject albumButton = labelled(buttons, "albumButton", "GameOverEnd.AlbumButton");
+		labelled(buttons, "restartButton", "GameOverEnd.RestartButton", end, "OnRestartButtonPressed");
+		GameObject albumButton = labelled(buttons, "albumButton", "GameOverEnd.AlbumButton", end, "OnAlbumButtonPressed");
 		end.albumBadge = widget(albumButton, "albumBadge");
 		end.albumBadgeText = text(end.albumBadge, "albumBadgeText");
-		end.freeGiftButton = labelled(buttons, "freeGiftButton", "GameOverEnd.FreeGiftButton");
-		end.spinButton = labelled(buttons, "spinButton", "GameOverEnd.SpinButton");
-		end.leaderboardButton = labelled(buttons, "leaderboardButton", "GameOverEnd.LeaderboardButton");
-		end.achievementsButton = labelled(buttons, "achievementsButton", "GameOverEnd.AchievementsButton");
+		end.freeGiftButton = labelled(buttons, "freeGiftButton", "GameOverEnd.FreeGiftButton", end, "OnFreeGiftButtonPressed");
+		end.spinButton = labelled(buttons, "spinButton", "GameOverEnd.SpinButton", end, "OnSpinButtonPressed");
+		end.leaderboardButton = labelled(buttons, "leaderboardButton", "GameOverEnd.LeaderboardButton", end, "OnLeaderboardButtonPressed");
+		end.achievementsButton = labelled(buttons, "achievementsButton", "GameOverEnd.AchievementsButton", end, "OnAchievementsButtonPressed");
 
-		// Continue screen: the offers that have no text of their own get their fixed captions
+		// Continue screen: the offers that have no text of their own get their fixed captions; the coins offer's
+		// price is the label of its button
 		GameUI_GameOverContinue offers = game.gameUI_gameOverContinue;
+		offers.continueSkipButton = button(offers.gameObject, "continueSkipButton", offers, "OnContinueSkipButtonPressed");
 		offers.continueTextAnimator = panel(offers, offers.gameObject, "continueTextAnimator");
 		localized(offers.continueTextAnimator.gameObject, "text", "GameOverContinue.ContinueText");
 		offers.continueAdAnimator = panel(offers, offers.gameObject, "continueAdAnimator");
-		labelled(offers.continueAdAnimator.gameObject, "adButton", "GameOverContinue.AdButton");
+		labelled(offers.continueAdAnimator.gameObject, "adButton", "GameOverContinue.AdButton", offers, "OnContinueAdButtonPressed");
+		offers.continueCoinsAnimator = panel(offers, offers.gameObject, "continueCoinsAnimator");
+		offers.continueCoinsText = text(offers.continueCoinsAnimator.gameObject, "continueCoinsText");
+		GameObject coinsButton = button(offers.continueCoinsAnimator.gameObject, "continueCoinsButton", offers, "OnContinueCoinsButtonPressed");
+		offers.continueCoinsButtonText = text(coinsButton, "continueCoinsButtonText");
 		offers.continueAdsDisabledAnimator = panel(offers, offers.gameObject, "continueAdsDisabledAnimator");
-		labelled(offers.continueAdsDisabledAnimator.gameObject, "freeButton", "GameOverContinue.FreeButton");
+		labelled(offers.continueAdsDisabledAnimator.gameObject, "freeButton", "GameOverContinue.FreeButton", offers, "OnContinueAdsDisabledButtonPressed");
+
+		// Start screen: the skip button, shown after three failed tutorials, inside the screen's root
+		GameUI_StartScreen start = game.gameUI_startScreen;
+		start.startScreenUI = widget(start.gameObject, "startScreenUI");
+		start.skipTutorialButtonUI = labelled(start.startScreenUI, "skipTutorialButtonUI", "StartScreen.SkipTutorialButton", start, "OnSkipTutorialButtonPressed");
 	}
 
-	static GameObject labelled(GameObject parent, string name, string key)
+	static GameObject labelled(GameObject parent, string name, string key, Component target, string method, string argument = null)
 	{
-		GameObject go = button(parent, name);
+		GameObject go = button(parent, name, target, method, argument);
 		localized(go, "label", key);
 		return go;
 	}
@@ -94,10 +107,10 @@ public static class UIPrefabs
 		dialog.backgroundImage = Engine.CreateChild(prefab, "backgroundImage", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
 		dialog.backgroundImage.color = new Color(0, 0, 0, 0.5f);
 		dialog.bodyText = text(prefab, "bodyText");
-		dialog.button1 = button(prefab, "button1").GetComponent<Button>();
+		dialog.button1 = button(prefab, "button1", dialog, "OnButton1Pressed").GetComponent<Button>();
 		dialog.button1Text = text(dialog.button1.gameObject, "button1Text");
 		if (twoButtons) {
-			dialog.button2 = button(prefab, "button2").GetComponent<Button>();
+			dialog.button2 = button(prefab, "button2", dialog, "OnButton2Pressed").GetComponent<Button>();
 			dialog.button2Text = text(dialog.button2.gameObject, "button2Text");
 		}
 		return prefab;
@@ -109,14 +122,15 @@ public static class UIPrefabs
 		GameObject prefab = Engine.CreatePrefab("prefab_rating_dialog", typeof(RectTransform), typeof(CLratingDialog));
 		CLratingDialog dialog = prefab.GetComponent<CLratingDialog>();
 		dialog.stage1UI = stage(prefab, "stage1UI", "RatingDialog.Stage1Text");
-		for (int i = 1; i <= 5; i++) labelled(dialog.stage1UI, "star" + i + "Button", "RatingDialog.Star" + i);
+		for (int i = 1; i <= 5; i++)
+			labelled(dialog.stage1UI, "star" + i + "Button", "RatingDialog.Star" + i, dialog, "OnRatingButtonPressed", i.ToString());
 		dialog.stage2UI_12star = stage(prefab, "stage2UI_12star", "RatingDialog.FeedbackText");
-		labelled(dialog.stage2UI_12star, "feedbackAcceptButton", "RatingDialog.FeedbackAccept");
-		labelled(dialog.stage2UI_12star, "feedbackDeclineButton", "RatingDialog.FeedbackDecline");
+		labelled(dialog.stage2UI_12star, "feedbackAcceptButton", "RatingDialog.FeedbackAccept", dialog, "OnFeedbackAcceptButtonPressed");
+		labelled(dialog.stage2UI_12star, "feedbackDeclineButton", "RatingDialog.FeedbackDecline", dialog, "OnFeedbackDeclineButtonPressed");
 		dialog.stage2UI_3star = stage(prefab, "stage2UI_3star", "RatingDialog.ThanksText");
 		dialog.stage2UI_45star = stage(prefab, "stage2UI_45star", "RatingDialog.RateText");
-		labelled(dialog.stage2UI_45star, "rateAcceptButton", "RatingDialog.RateAccept");
-		labelled(dialog.stage2UI_45star, "rateDeclineButton", "RatingDialog.RateDecline");
+		labelled(dialog.stage2UI_45star, "rateAcceptButton", "RatingDialog.RateAccept", dialog, "OnRateAcceptButtonPressed");
+		labelled(dialog.stage2UI_45star, "rateDeclineButton", "RatingDialog.RateDecline", dialog, "OnRateDeclineButtonPressed");
 		return prefab;
 	}
 
@@ -150,9 +164,12 @@ public static class UIPrefabs
 		return go;
 	}
 
-	static GameObject button(GameObject parent, string name)
+	// A button whose onClick calls target.method(argument)
+	static GameObject button(GameObject parent, string name, Component target, string method, string argument = null)
 	{
-		return widget(parent, name, typeof(Image), typeof(Button));
+		GameObject go = widget(parent, name, typeof(Image), typeof(Button));
+		UIButtonHandler.Add(go, target, method, argument);
+		return go;
 	}
 
 	static Text text(GameObject parent, string name)
@@ -162,13 +179,53 @@ public static class UIPrefabs
 }
 
 // Host: stands in for a localised-text component on a prefab's fixed caption: the Text shows the key's text in the
-// current language whenever it is enabled.
+// current language while it is enabled, and again whenever the language changes.
 public class UILocalizedText : MonoBehaviour
 {
 	public string key;
 
 	void OnEnable()
 	{
-		GetComponent<Text>().text = SmartLocalization.LanguageManager.Instance.GetTextValue(key);
+		SmartLocalization.LanguageManager.Instance.OnChangeLanguage += onChangeLanguage;
+		onChangeLanguage(SmartLocalization.LanguageManager.Instance);
+	}
+
+	void OnDisable()
+	{
+		SmartLocalization.LanguageManager.Instance.OnChangeLanguage -= onChangeLanguage;
+	}
+
+	void onChangeLanguage(SmartLocalization.LanguageManager languageManager)
+	{
+		GetComponent<Text>().text = languageManager.GetTextValue(key);
+	}
+}
+
+// Host: stands in for a button's onClick call set in the Inspector: a click calls the target's handler, with its one
+// argument if it has one. Instantiate carries it to the copy, pointing at the copy's component.
+public class UIButtonHandler : MonoBehaviour
+{
+	public Component target;
+	public string method;
+	public string argument;
+
+	public static void Add(GameObject button, Component target, string method, string argument = null)
+	{
+		UIButtonHandler handler = button.AddComponent<UIButtonHandler>();
+		handler.target = target;
+		handler.method = method;
+		handler.argument = argument;
+	}
+
+	void Awake()
+	{
+		GetComponent<Button>().onClick.AddListener(call);
+	}
+
+	void call()
+	{
+		MethodInfo handler = target.GetType().GetMethod(method);
+		handler.Invoke(target, argument == null ? null
+			: new[] { Convert.ChangeType(argument, handler.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) });
 	}
 }

@@ -39,13 +39,10 @@ static class HostRun
 		UnityEngine.PlayerPrefs.Save();
 	}
 
-	// A step that sets both ad networks' answer to the videos that follow: watched to the end, or skipped
-	public static Action AdResult(bool finished)
+	// The player's answer to the videos that follow: watched to the end, or closed early
+	public static string AdResult(bool finished)
 	{
-		return () => {
-			UnityEngine.Advertisements.Advertisement.AutoResult = finished ? UnityEngine.Advertisements.ShowResult.Finished : UnityEngine.Advertisements.ShowResult.Skipped;
-			ChartboostSDK.Chartboost.AutoComplete = finished;
-		};
+		return finished ? "ad watch" : "ad skip";
 	}
 
 	// The text printed after the last "> <command>" echo that matches the command

@@ -97,13 +97,14 @@ public class HudTests
 		HostRun.Prepare(prefs, sd => sd.RecordTutorialSkipped());
 		string[] screens = screensOf(play(prefs, run, "seconds 3", "press GameUI_GameOverContinue.OnContinueCoinsButtonPressed", "seconds 1", "screen",
 			"press GameUI_CoinStore.OnCloseButtonPressed", "seconds 1", "online off", "press GameUI_GameOverContinue.OnContinueAdButtonPressed",
-			"seconds 3", "screen", "press CLdialog.OnButton1Pressed", "seconds 1", "screen", "seconds 11", "screen"));
+			"seconds 3", "screen", "press CLdialog.OnButton1Pressed", "seconds 1", "screen", "back", "frames 2", "screen", "seconds 11", "screen"));
 		Assert.Contains("GameUI_CoinStore/coinStoreUI/subtitleText: You need $85 more", screens[0]);
 		Assert.Contains("bodyText: No videos available", screens[1]);
 		Assert.Contains("continueCountdownText: 10", screens[1]);
 		Assert.Contains("continueCountdownText: 9", screens[2]);
 		Assert.DoesNotContain("bodyText", screens[2]);
-		Assert.Contains("== GameOver_End", screens[3]);
+						Assert.Contains("continueCountdownText: 7", screens[3]);
+		Assert.Contains("== GameOver_End", screens[4]);
 	}
 
 	// The back key answers the "did not finish" dialog
@@ -112,19 +113,22 @@ public class HudTests
 	{
 		string prefs = HostRun.NewPrefs();
 		HostRun.Prepare(prefs, sd => sd.RecordTutorialSkipped());
-		string[] screens = screensOf(play(prefs, run, "seconds 3", HostRun.AdResult(false),
-			"press GameUI_GameOverContinue.OnContinueAdButtonPressed", "seconds 1", "screen", "back", "seconds 1", "screen"));
+		string output = play(prefs, run, "seconds 3", HostRun.AdResult(false), "press GameUI_GameOverContinue.OnContinueAdsDisabledButtonPressed",
+			"press GameUI_GameOverContinue.OnContinueAdButtonPressed", "seconds 1", "screen", "back", "seconds 1", "screen");
+		string[] screens = screensOf(output);
+		Assert.Contains("error: the button of GameUI_GameOverContinue.OnContinueAdsDisabledButtonPressed is not on screen", output);
 		Assert.Contains("bodyText: The video did not finish, so there is no reward.", screens[0]);
 		Assert.Contains("== GameOver_End", screens[1]);
 
-		// Disable-ads bought in the store: a free continue replaces both offers
+		// Disable-ads bought in the store: a free continue replaces both offers; in French, the language chosen earlier
 		prefs = HostRun.NewPrefs();
-		HostRun.Prepare(prefs, sd => sd.RecordTutorialSkipped());
+		HostRun.Prepare(prefs, sd => { sd.RecordTutorialSkipped(); PlayerPrefs.SetString("Language", "fr"); });
 		play(prefs, "seconds 10", "press GameUI_StartScreen.OnSettingsButtonPressed", "seconds 1", "press GameUI_Settings.OnDisableAdsButtonPressed",
 			"press CLdialog.OnButton2Pressed", "seconds 2", (Action)UnityEngine.Purchasing.UnityPurchasing.ApproveNextPurchase, "press GameUI_Store.OnDisableAdsButtonPressed", "seconds 1");
 		string[] free = screensOf(play(prefs, run, "seconds 3", "screen", "press GameUI_GameOverContinue.OnContinueAdsDisabledButtonPressed", "seconds 1", "screen"));
-		Assert.Contains("continueAdsDisabledAnimator/freeButton/label: Continue for free", free[0]);
-		Assert.DoesNotContain("Watch a video", free[0]);
+		Assert.Contains("continueTextAnimator/text: Continuer ?", free[0]);
+		Assert.Contains("continueAdsDisabledAnimator/freeButton/label: Continuer gratuitement", free[0]);
+		Assert.DoesNotContain("Regarder une vidéo", free[0]);
 		Assert.DoesNotContain("continueCoinsText", free[0]);
 		Assert.Contains("== Playing", free[1]);
 	}

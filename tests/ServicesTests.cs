@@ -50,7 +50,8 @@ public class ServicesTests
 			"press GameUI_Settings.OnDisableAdsButtonPressed", "seconds 1", "press CLdialog.OnButton2Pressed", "seconds 2", "screen",
 			"press GameUI_Store.OnCoinMultiplierButtonPressed", "seconds 1", "screen", "press CLdialog.OnButton1Pressed",
 			approve, "press GameUI_Store.OnCoinMultiplierButtonPressed", "seconds 1", "screen", "press CLdialog.OnButton1Pressed",
-			approve, "press GameUI_Store.OnDisableAdsButtonPressed", "seconds 1", "screen");
+			approve, "press GameUI_Store.OnDisableAdsButtonPressed", "seconds 1", "screen", "press CLdialog.OnButton1Pressed", "online off", "seconds 2",
+			"screen", "press GameUI_Store.OnCoinMultiplierButtonPressed", "press CLsaveData.SetCoinTriplerOwned true");
 		string[] screens = HostRun.Screens(output);
 		Assert.Contains("coinMultiplierButtonTitleText: Coin Doubler\n", screens[1]);
 		Assert.Contains("coinMultiplierButtonPriceText: $1.99\n", screens[1]);
@@ -62,6 +63,11 @@ public class ServicesTests
 		Assert.Contains("coinMultiplierButtonTitleText: Coin Tripler\n", screens[3]);
 		Assert.Contains("coinMultiplierButtonPriceText: $2.99\n", screens[3]);
 		Assert.Contains("disableAdsButtonPriceText: Owned\n", screens[4]);
+		Assert.Contains("offlineUI/text: The store is offline. Please check your connection.\n", screens[5]);
+		Assert.DoesNotContain("PriceText", screens[5]);
+		Assert.Contains("error: the button of GameUI_Store.OnCoinMultiplierButtonPressed is not on screen\n", screens[5]);
+		Assert.Contains("error: no CLsaveData on screen\n", screens[5]);
+		Assert.False(CLsaveData.GetInstance().coinTriplerOwned);
 		Assert.True(CLsaveData.GetInstance().coinDoublerOwned && CLsaveData.GetInstance().disableAdsOwned);
 		Assert.False(CLsaveData.GetInstance().adsEnabled);
 	}
@@ -162,7 +168,7 @@ public class ServicesTests
 		});
 		int sale = 0;
 		string output = HostRun.Play(prefs, "seconds 10", (Action)(() => sale = CLsaveData.GetInstance().GetNextSaleStartTime()),
-			"press CLdialog.OnButton1Pressed", "seconds 1", "press CLdialog.OnButton1Pressed",
+			"press CLdialog.OnButton1Pressed", "seconds 3", "press CLdialog.OnButton1Pressed",
 			openSettings, "seconds 1", "press GameUI_Settings.OnNotificationsButtonPressed",
 			"back", "seconds 2", "state");
 		Assert.Contains("Notifications registered: Badge, Sound, Alert", output);

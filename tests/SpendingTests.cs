@@ -180,7 +180,7 @@ public class SpendingTests
 	public void TheAlbumShowsThePassengersMetNewOnesFirstWithTheirCounts()
 	{
 		string output = HostRun.Play(prepared(sd => {
-				foreach (int id in new[] { 2, 5, 11 }) sd.IncrementPassengerTimesPickedUp(id);
+				foreach (int id in new[] { 2, 5, 0 }) sd.IncrementPassengerTimesPickedUp(id);
 				sd.IncrementPassengerTimesDroppedOff(2);
 				sd.IncrementPassengerTimesDroppedOff(5);
 				sd.SetSeenCharacterInAlbum(5);
@@ -192,7 +192,7 @@ public class SpendingTests
 		Assert.Contains("albumCharacterNewText: New!\n", first);
 		Assert.Contains("albumCharacterDetailsText: Dropped off 1 times\n", first);
 		string swiped = screenAfter(output, "swipe left");
-		Assert.Contains("albumCharacterDetailsText: Picked up 1 times\n", swiped);
+		Assert.Contains("albumCharacterNameText: Businessman\nGameUI_Album/albumUI/albumCharacterDetailsText: Picked up 1 times\n", swiped);
 		Assert.DoesNotContain("albumCharacterNewText", swiped);
 		string end = screenAfter(output, "back");
 		Assert.Contains("== GameOver_End\n", end);

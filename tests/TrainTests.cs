@@ -56,7 +56,7 @@ public class TrainTests
 			"seconds 0.4", "swipe up", "seconds 3.8", "swipe right", "seconds 0.4", "swipe up", "seconds 3", "swipe left", "seconds 0.5",
 			"swipe up", "seconds 18", "screen", "press GameUI_GameOverContinue.OnContinueCoinsButtonPressed", "seconds 4", "screen",
 			"press GameUI_Game.OnGoButtonPressed", "seconds 10", "screen", "press GameUI_GameOverContinue.OnContinueAdButtonPressed",
-			"seconds 4", "press GameUI_Game.OnGoButtonPressed", "seconds 2", "swipe right", "seconds 1", "swipe up", "seconds 12", "screen");
+			"seconds 4", "press GameUI_Game.OnGoButtonPressed", "seconds 2", "swipe right", "seconds 1", "swipe up", "seconds 12.2", "screen");
 		string[] screens = output.Split("> screen");
 		Assert.Contains("continueCoinsText: Continue for 100 coins?", screens[1]);
 		Assert.Contains("Continue_1 {Continue Outcome=Coins}", output);
@@ -83,13 +83,18 @@ public class TrainTests
 		Assert.Contains("LIVE2_TutorialEnd_Completed", output);
 		Assert.Contains("== StartScreen", screens[6]);
 
-		// A fresh player crashes three times: each fail asks again, then the skip button shows
+		// A fresh player crashes three times: each fail asks again, then the skip button shows and skips to a normal run
 		prefs = HostRun.NewPrefs();
 		string fail = "tap|seconds 8|swipe left|seconds 14|screen|press CLdialog.OnButton1Pressed|seconds 2";
-		output = HostRun.Play(prefs, ("seconds 10|" + fail + "|" + fail + "|" + fail).Split('|'));
-		Assert.Contains("Let's try that again", output.Split("> screen")[3]);
+		output = HostRun.Play(prefs, ("seconds 10|" + fail + "|" + fail + "|" + fail
+			+ "|screen|press GameUI_StartScreen.OnSkipTutorialButtonPressed|seconds 10|tap|seconds 2|state").Split('|'));
+		screens = output.Split("> screen");
+		Assert.Contains("Let's try that again", screens[3]);
 		Assert.Equal(3, output.Split("LIVE2_TutorialStart").Length - 1);
 		Assert.Equal(3, output.Split("LIVE2_TutorialEnd_Crashed").Length - 1);
-		Assert.True(Object.FindObjectsOfType<GameUI_StartScreen>()[0].skipTutorialButtonUI.activeSelf);
+		Assert.Contains("startScreenUI/skipTutorialButtonUI/label: Skip tutorial", screens[4]);
+		Assert.Contains("LIVE2_TutorialSkipped {Tutorial Fails=3", output);
+		Assert.Contains("== Playing", HostRun.After(output, "state"));
+		Assert.False(Game.GetInstance().isTutorial);
 	}
 }
