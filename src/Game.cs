@@ -3433,11 +3433,11 @@ public class Game : MonoBehaviour
 
 	private void perfSettingsSetAndSave(int frameRate, bool halfRes, int qualityLevel, bool antialiasing)
 	{
-		_perfSettingsSet (frameRate, halfRes, qualityLevel, antialiasing);
-
 		CLsaveData saveData = CLsaveData.GetInstance ();
 		saveData.SetPerfSettings (frameRate, halfRes, qualityLevel, antialiasing);
 		saveData.Save ();
+
+		PerfSettingsSetFromSaveData ();
 	}
 
 	public void PerfSettingsSetFromSaveData()

@@ -37,6 +37,7 @@ public class ServicesTests
 			"press GameUI_Settings.OnGPGSSignInOutButtonPressed", "frames 1", "screen");
 		string[] screens = HostRun.Screens(output);
 		Assert.DoesNotContain("Social: signed in", screens[0]);
+		Assert.Contains("SET TO 30FPS, FULL RES, QUALITY 0 AA False\n", screens[0]);
 		foreach (string text in new[] { "Controls: Turn Buttons", "Battery Saver: On", "Mute: Yes", "Disable Ads: No", "Notifications: Off", "GPGSSignInOutButtonText: Sign In" })
 			Assert.Contains(text + "\n", screens[1]);
 		Assert.Contains("Social: signed in", screens[1]);
