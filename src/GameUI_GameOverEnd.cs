@@ -39,6 +39,10 @@ public class GameUI_GameOverEnd : MonoBehaviour {
 	public AudioClip newBestSound;
 	public AudioClip unlockSound;
 
+	// The end-of-run ad needs at least these seconds and skipped continue ads since the last ad shown.
+	public int endGameAdMinSecondsSinceLastAd = 300;
+	public int endGameAdMinSkipsSinceLastAd = 2;
+
 	// Taken at the first Show of a game, before Game.HandleGameOver updates the save data.
 	private bool showDoneThisGame;
 	private bool isNewBest;
@@ -99,6 +103,9 @@ public class GameUI_GameOverEnd : MonoBehaviour {
 				if (CLsaveData.GetInstance().currentLongTermUnlockID != unlockIDAtShow && GameManager.GetInstance().longTermObjectives.GetObjectiveFromUnlockID (unlockIDAtShow) != null) {
 					unlockedID = unlockIDAtShow;
 				}
+				// A new best counts for the friends' scores reload; the end-of-run ad comes before the panels.
+				GameManager.GetInstance().ConsiderReloadingFriendsScores ();
+				tryToShowEndGameAd ();
 			}
 
 			float SHOW_GAME_OVER_TEXT_TIME = 0.1f;
@@ -309,6 +316,24 @@ public class GameUI_GameOverEnd : MonoBehaviour {
 		if (panelAnimator.GetBool ("onscreen")) {
 			Game.GetInstance().uiAudioSource.PlayOneShot (disappearSound);
 			panelAnimator.SetBool ("onscreen", false);
+		}
+	}
+
+	/// <summary>
+	/// The compulsory ad, outside the tutorial with ads enabled and once the player has gone long enough
+	/// without one; with no video ready or an ad in progress nothing is shown and the screen goes on.
+	/// </summary>
+	private void tryToShowEndGameAd () {
+		CLsaveData saveData = CLsaveData.GetInstance ();
+		CLadManager adManager = GameManager.GetInstance().GetComponent<CLadManager>();
+		if (Game.GetInstance().isTutorial || !saveData.adsEnabled || adManager.IsAdInProgress ()
+			|| CLutil.GetCurrentTimestamp () - saveData.lastAdShownTime < endGameAdMinSecondsSinceLastAd
+			|| saveData.numAdSkipsSinceLastAdShown < endGameAdMinSkipsSinceLastAd) {
+			return;
+		}
+		if (adManager.ShowAd (CLadManager.e_adLocation.EndGame, null, null, null)) {
+			GameManager.GetInstance().GetComponent<CLanalytics>().RecordAdView (CLanalytics.AdViewReason.Compulsory);
+			saveData.RecordAdShown ();
 		}
 	}
 

@@ -128,18 +128,32 @@ public class ServicesTests
 		Assert.Single(Regex.Matches(output, "LIVE2_AdView {Ad View Reason=Continue}"));
 		Assert.Contains("Analytics: LIVE2_Continue_1 {Continue Outcome=WatchAd}", output);
 		Assert.Contains("== Playing", HostRun.After(output, "state"));
+
+		// Two continue offers let go since the last ad: a run's end shows the compulsory ad, the next run's end does not.
+		HostRun.Prepare(prefs = HostRun.NewPrefs(), sd => { sd.RecordTutorialSkipped(); sd.RecordAdSkipped(); sd.RecordAdSkipped(); });
+		output = HostRun.Play(prefs, "seconds 10", "swipe up", "seconds 40", "press GameUI_GameOverEnd.OnRestartButtonPressed", "seconds 10",
+			"press CLdialog.OnButton1Pressed", "seconds 3", "press CLdialog.OnButton1Pressed", "seconds 3", "swipe up", "seconds 40", "state");
+		Assert.Contains("== GameOver_End", HostRun.After(output, "state"));
+		Assert.Single(Regex.Matches(output, "LIVE2_AdView {Ad View Reason=Compulsory}"));
+		// With ads disabled no run's end shows one.
+		HostRun.Prepare(prefs = HostRun.NewPrefs(), sd => { sd.RecordTutorialSkipped(); sd.RecordAdSkipped(); sd.RecordAdSkipped(); sd.SetAdsEnabled(false); });
+		output = HostRun.Play(prefs, "seconds 10", "swipe up", "seconds 40", "state");
+		Assert.Contains("== GameOver_End", HostRun.After(output, "state"));
+		Assert.DoesNotContain("LIVE2_AdView", output);
 	}
 
-	// Friends are on the service before the game starts; the run goes straight ahead until the ground blocks it.
+	// Friends are on the service before the game starts; the run, started over two minutes after sign-in, goes straight ahead
+	// until the ground blocks it, and its end (a new best) reloads the friends' scores.
 	[Fact]
 	public void ARunPostsItsScoreAndAchievementsAndPassesFriendsScores()
 	{
 		string prefs = HostRun.NewPrefs();
 		HostRun.Prepare(prefs, sd => sd.RecordTutorialSkipped());
 		string output = HostRun.Play(prefs, (Action)(() => { Social.AddFriendScore("ann", "Ann", 12); Social.AddFriendScore("bob", "Bob", 90); }),
-			"seconds 10", "swipe up", "seconds 40", "state", "press GameUI_GameOverEnd.OnLeaderboardButtonPressed",
+			"seconds 130", "swipe up", "seconds 40", "state", "press GameUI_GameOverEnd.OnLeaderboardButtonPressed",
 			"press GameUI_GameOverEnd.OnAchievementsButtonPressed");
 		Assert.Contains("Loaded 2 of approx 2 scores", output);
+		Assert.Contains("Reloading friends scores", output);
 		Assert.Contains("== GameOver_End", HostRun.After(output, "state"));
 		Assert.Contains("Social: score YOUR_LEADERBOARD_ID_BEST_DISTANCE 40\nPost Score to GPGS: success=True", output);
 		Assert.Contains("Social: leaderboard YOUR_LEADERBOARD_ID_BEST_DISTANCE: 1. Bob 90, 2. Player 40, 3. Ann 12", output);
