@@ -52,6 +52,7 @@ public static class SceneBuilder
 		foreach (string[] pair in colliding)
 			Physics.IgnoreLayerCollision(LayerMask.NameToLayer(pair[0]), LayerMask.NameToLayer(pair[1]), false);
 		PlayerPrefs.FilePath = prefsFile;
+		Application.persistentDataPath = Path.GetDirectoryName(prefsFile);
 		loadAnimationEvents();
 
 		// 2. Game Manager and the Canvas with one object per screen, both inactive until everything is wired

@@ -21,6 +21,9 @@ namespace UnityEngine
 		public static int targetFrameRate { get; set; }
 		public static NetworkReachability internetReachability { get { return s_reachability; } }
 
+		// Host: the app's files folder, set by the host.
+		public static string persistentDataPath { get; set; }
+
 		// Set by Quit(); the host stops when it sees it.
 		public static bool isQuitRequested { get; private set; }
 

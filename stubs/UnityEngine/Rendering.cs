@@ -10,6 +10,9 @@ namespace UnityEngine
 		public float fieldOfView { get; set; } = 60f;
 		public float orthographicSize { get; set; } = 5f;
 
+		// Null = the screen.
+		public RenderTexture targetTexture { get; set; }
+
 		// Screen width over height.
 		public float aspect { get { return Screen.width / (float)Screen.height; } }
 
@@ -20,6 +23,12 @@ namespace UnityEngine
 			float h = d.z * (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 			if (h == 0) h = 1e-6f;
 			return new Vector3(0.5f + d.x / (h * aspect) * 0.5f, 0.5f + d.y / h * 0.5f, d.z);
+		}
+
+		// Clears the target to black and draws nothing on it.
+		public void Render()
+		{
+			if (targetTexture != null) Array.Clear(targetTexture.pixels);
 		}
 	}
 
