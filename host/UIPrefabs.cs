@@ -68,6 +68,7 @@ public static class UIPrefabs
 		end.spinButton = labelled(buttons, "spinButton", "GameOverEnd.SpinButton");
 		end.leaderboardButton = labelled(buttons, "leaderboardButton", "GameOverEnd.LeaderboardButton");
 		end.achievementsButton = labelled(buttons, "achievementsButton", "GameOverEnd.AchievementsButton");
+		end.shareButton = labelled(buttons, "shareButton", "GameOverEnd.ShareButton");
 
 		// Continue screen: the offers that have no text of their own get their fixed captions
 		GameUI_GameOverContinue offers = game.gameUI_gameOverContinue;

@@ -33,6 +33,7 @@ public class GameUI_GameOverEnd : MonoBehaviour {
 	public Text albumBadgeText;
 	public GameObject leaderboardButton;
 	public GameObject achievementsButton;
+	public GameObject shareButton;
 
 	public AudioClip appearSound;
 	public AudioClip disappearSound;
@@ -261,12 +262,27 @@ public class GameUI_GameOverEnd : MonoBehaviour {
 		}
 	}
 
+	public void OnShareButtonPressed () {
+		if (canPressButton () && isShareAvailable ()) {
+			Game.GetInstance().PlayDefaultButtonSound ();
+			GameManager.GetInstance().GetComponent<ScreenShot>().Share ();
+		}
+	}
+
 	private bool isFreeGiftAvailable () {
 		return CLsaveData.GetInstance().GetTimeToFreeGift () == 0 || GameManager.GetInstance().alwaysGetFreeGift;
 	}
 
 	private bool isSpinAvailable () {
 		return CLsaveData.GetInstance().spinsRemaining > 0 || GameManager.GetInstance().alwaysGetFreeSpin;
+	}
+
+	/// <summary>
+	/// The screenshot camera and score text are set at the crash for such a run.
+	/// </summary>
+	private bool isShareAvailable () {
+		Game game = Game.GetInstance ();
+		return GameManager.GetInstance().enableScreenShotSharing && !game.isTutorial && game.distanceTravelledThisGame >= game.screenshotMinScore;
 	}
 
 	private void setButtons () {
@@ -278,6 +294,7 @@ public class GameUI_GameOverEnd : MonoBehaviour {
 		albumBadgeText.text = (numUnseen > 0) ? numUnseen.ToString () : string.Empty;
 		leaderboardButton.SetActive (gameCenterMan.AreLeaderboardsAvailable ());
 		achievementsButton.SetActive (gameCenterMan.AreAchievementsAvailable ());
+		shareButton.SetActive (isShareAvailable ());
 	}
 
 	private void resetPanels () {

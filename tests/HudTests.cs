@@ -152,6 +152,32 @@ public class HudTests
 		Assert.DoesNotContain("distanceText", screens[3]);
 	}
 
+	// A run past 50 offers Share: the share sheet gets the score text, the share URL and the picture, which the next game
+	// drops; a run of 10 offers no Share
+	[Fact]
+	public void ShareSendsTheRunsPictureAndTheNextGameDropsIt()
+	{
+		string prefs = HostRun.NewPrefs();
+		string picture = Path.Combine(Path.GetDirectoryName(prefs), "screenshot.png");
+		File.Delete(picture);
+		HostRun.Prepare(prefs, sd => sd.RecordTutorialSkipped());
+		bool shared = false;
+		string output = play(prefs, run, "seconds 17", "screen", "press GameUI_GameOverEnd.OnShareButtonPressed", (Action)(() => shared = File.Exists(picture)),
+			"press GameUI_GameOverEnd.OnRestartButtonPressed", "seconds 10");
+		Assert.Contains("buttonsAnimator/shareButton/label: Share\n", output);
+		Assert.Contains("text \"I went 105! http://www.game-share.example\", file file://" + picture + "\n", output);
+		Assert.True(shared);
+		Assert.False(File.Exists(picture));
+
+		prefs = HostRun.NewPrefs();
+		HostRun.Prepare(prefs, sd => sd.RecordTutorialSkipped());
+		string shortRun = HostRun.After(play(prefs, "seconds 10", "tap", "seconds 7.4", "swipe right", "seconds 0.5", "swipe down", "seconds 0.7",
+			"swipe left", "seconds 8", "screen"), "screen");
+		Assert.Contains("distanceResultText: Distance: 10\n", shortRun);
+		Assert.Contains("restartButton", shortRun);
+		Assert.DoesNotContain("shareButton", shortRun);
+	}
+
 	// After a first game; the back key is used up (not quitting) while the second dialog is still being written out
 	[Fact]
 	public void StartScreenButtonsTutorialBlocksStartingUntilDismissed()
