@@ -70,6 +70,7 @@ public static class UIPrefabs
 		end.spinButton = labelled(buttons, "spinButton", "GameOverEnd.SpinButton", end, "OnSpinButtonPressed");
 		end.leaderboardButton = labelled(buttons, "leaderboardButton", "GameOverEnd.LeaderboardButton", end, "OnLeaderboardButtonPressed");
 		end.achievementsButton = labelled(buttons, "achievementsButton", "GameOverEnd.AchievementsButton", end, "OnAchievementsButtonPressed");
+		end.shareButton = labelled(buttons, "shareButton", "GameOverEnd.ShareButton", end, "OnShareButtonPressed");
 
 		// Continue screen: the offers that have no text of their own get their fixed captions; the coins offer's
 		// price is the label of its button
