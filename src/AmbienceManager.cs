@@ -24,9 +24,9 @@ public class AmbienceManager : MonoBehaviour
 
 	void Update()
 	{
-		// Fading stops once timeSinceVolumeSet passes fadeTime; a fade-out clears the clip when
-		// volume reaches zero.
-		if( timeSinceVolumeSet <= fadeTime && source.clip != null )
+		// Fading stops once timeSinceVolumeSet passes fadeTime and the target volume is applied; a
+		// fade-out clears the clip when volume reaches zero.
+		if( ( timeSinceVolumeSet <= fadeTime || source.volume != targetVolume ) && source.clip != null )
 		{
 			float volume = CLutil.MapRange_clamp( timeSinceVolumeSet, 0.0f, fadeTime, oldVolume, targetVolume );
 			source.volume = volume;
@@ -47,11 +47,12 @@ public class AmbienceManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Starting the clip already playing does nothing, so repeated calls do not restart the fade.
+	/// Starting the clip already playing does nothing, so repeated calls do not restart the fade;
+	/// while it fades out it starts again.
 	/// </summary>
 	public void StartAmbience( AudioClip clip )
 	{
-		if( source.clip != clip )
+		if( source.clip != clip || targetVolume == 0.0f )
 		{
 			if( source.clip != null )
 			{

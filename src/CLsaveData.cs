@@ -1268,7 +1268,7 @@ public class CLsaveData : MonoBehaviour
 	public void SetTemporaryCoinMultiplier(int multiplier, int seconds)
 	{
 		int currentTimestamp = CLutil.GetCurrentTimestamp();
-		if (temporaryCoinMultiplierActive)
+		if (GetTemporaryCoinMultiplierTimeLeft() > 0)
 		{
 			// A weaker multiplier never replaces or extends a stronger active one.
 			if (temporaryCoinMultiplierMultiple > multiplier)

@@ -3256,8 +3256,7 @@ public class Game : MonoBehaviour
 			perfCheckUpdate ();
 			break;
 		case LoadingState.WaitForMinimumTime:
-			// Compares against a fixed 0.5 s rather than minLoadingTime.
-			if (loadingTimeSinceStart > 0.5f)
+			if (loadingTimeSinceStart > minLoadingTime)
 			{
 				SetGameState (e_gameState.StartScreen);
 				setLoadingState (LoadingState.Idle);

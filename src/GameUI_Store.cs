@@ -47,9 +47,7 @@ public class GameUI_Store : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Only changed through setState, which also swaps the visible sub-panel and resets nothing
-	/// else; stateAge is reset by the caller of setState indirectly through the debounce checks
-	/// below.
+	/// Only changed through setState, which also swaps the visible sub-panel and resets stateAge.
 	/// </summary>
 	private State state;
 	/// <summary>
@@ -74,8 +72,6 @@ public class GameUI_Store : MonoBehaviour
 	{
 		// Initialise State
 		state = State.NotInitialised;
-		// Only reset here, so after the first transition every later debounce compares against
-		// time since _Start, not since the last state change.
 		stateAge = 0.0f;
 		
 		// Update UI
@@ -354,6 +350,7 @@ public class GameUI_Store : MonoBehaviour
 		}
 
 		state = newState;
+		stateAge = 0.0f;
 		
 		// Update UI
 

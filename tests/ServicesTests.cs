@@ -49,7 +49,7 @@ public class ServicesTests
 	{
 		string output = HostRun.Play(HostRun.NewPrefs(), "seconds 10", openSettings, "seconds 1",
 			"press GameUI_Settings.OnDisableAdsButtonPressed", "seconds 1", "press CLdialog.OnButton2Pressed", "seconds 2", "screen",
-			"press GameUI_Store.OnCoinMultiplierButtonPressed", "seconds 1", "screen", "press CLdialog.OnButton1Pressed",
+			"press GameUI_Store.OnCoinMultiplierButtonPressed", "frames 3", "screen", "seconds 1", "screen", "press CLdialog.OnButton1Pressed",
 			approve, "press GameUI_Store.OnCoinMultiplierButtonPressed", "seconds 1", "screen", "press CLdialog.OnButton1Pressed",
 			approve, "press GameUI_Store.OnDisableAdsButtonPressed", "seconds 1", "screen", "press CLdialog.OnButton1Pressed", "online off", "seconds 2",
 			"screen", "press GameUI_Store.OnCoinMultiplierButtonPressed", "press CLsaveData.SetCoinTriplerOwned true");
@@ -58,16 +58,19 @@ public class ServicesTests
 		Assert.Contains("coinMultiplierButtonPriceText: $1.99\n", screens[1]);
 		Assert.Contains("disableAdsButtonPriceText: $3.49\n", screens[1]);
 		Assert.Contains("Purchase declined (unpaid): com.example.trainsgame.coindoubler", screens[1]);
-		Assert.Contains("bodyText: Purchase Failed. Please try again later.\n", screens[2]);
-		Assert.Contains("coinMultiplierButtonPriceText: $1.99\n", screens[2]);
-		Assert.Contains("bodyText: Purchase complete!\n", screens[3]);
-		Assert.Contains("coinMultiplierButtonTitleText: Coin Tripler\n", screens[3]);
-		Assert.Contains("coinMultiplierButtonPriceText: $2.99\n", screens[3]);
-		Assert.Contains("disableAdsButtonPriceText: Owned\n", screens[4]);
-		Assert.Contains("offlineUI/text: The store is offline. Please check your connection.\n", screens[5]);
-		Assert.DoesNotContain("PriceText", screens[5]);
-		Assert.Contains("error: the button of GameUI_Store.OnCoinMultiplierButtonPressed is not on screen\n", screens[5]);
-		Assert.Contains("error: no CLsaveData on screen\n", screens[5]);
+		// The answer came on the next frame, yet the purchasing panel holds for its half second before the result
+		Assert.Contains("purchasingUI/text: Purchasing...\n", screens[2]);
+		Assert.DoesNotContain("bodyText", screens[2]);
+		Assert.Contains("bodyText: Purchase Failed. Please try again later.\n", screens[3]);
+		Assert.Contains("coinMultiplierButtonPriceText: $1.99\n", screens[3]);
+		Assert.Contains("bodyText: Purchase complete!\n", screens[4]);
+		Assert.Contains("coinMultiplierButtonTitleText: Coin Tripler\n", screens[4]);
+		Assert.Contains("coinMultiplierButtonPriceText: $2.99\n", screens[4]);
+		Assert.Contains("disableAdsButtonPriceText: Owned\n", screens[5]);
+		Assert.Contains("offlineUI/text: The store is offline. Please check your connection.\n", screens[6]);
+		Assert.DoesNotContain("PriceText", screens[6]);
+		Assert.Contains("error: the button of GameUI_Store.OnCoinMultiplierButtonPressed is not on screen\n", screens[6]);
+		Assert.Contains("error: no CLsaveData on screen\n", screens[6]);
 		Assert.False(CLsaveData.GetInstance().coinTriplerOwned);
 		Assert.True(CLsaveData.GetInstance().coinDoublerOwned && CLsaveData.GetInstance().disableAdsOwned);
 		Assert.False(CLsaveData.GetInstance().adsEnabled);

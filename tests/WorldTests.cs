@@ -26,10 +26,27 @@ public class WorldTests
 		Assert.Contains("Chose next ground type 0", output);
 		Assert.Matches(@"distanceText: [1-9]\n", output.Split("> screen")[1]);
 		Assert.Contains("distanceText: 105", HostRun.After(output, "screen"));
-		// Ambience, lighting and tiles have no text: read off the scene
-		Assert.Contains(Game.GetInstance().ambienceManagers, a => a.GetClip() != null && a.GetClip().name == "Alpine Ambience");
+		// Ambience, lighting and tiles have no text: read off the scene (the Ice ambience has faded out, the Alpine one in)
+		Assert.Equal(new[] { "Alpine Ambience" }, Game.GetInstance().ambienceManagers.Where(a => a.GetClip() != null).Select(a => a.GetClip().name));
+		Assert.Contains(Game.GetInstance().ambienceManagers, a => a.GetClip() != null && a.GetComponent<AudioSource>().volume == 1);
 		Assert.Equal(0.62f, RenderSettings.ambientLight.r, 3);
 		Assert.DoesNotContain(Object.FindObjectsOfType<Ground>(), g => g.transform.position.z < 0);
+	}
+
+	// No route turns back onto a ground type within the second its ambience fades out, as a double crossing could
+	// at speed: the ambience manager is asked for it again as Game asks on such a crossing.
+	[Fact]
+	public void AmbienceAskedForAgainWhileFadingOutFadesBackIn()
+	{
+		AmbienceManager ambience = null;
+		AudioClip clip = null;
+		HostRun.Play(HostRun.NewPrefs(), "seconds 10", (System.Action)(() => {
+			ambience = Game.GetInstance().ambienceManagers.First(a => a.GetClip() != null);
+			clip = ambience.GetClip();
+			ambience.StopAmbience();
+		}), "seconds 0.5", (System.Action)(() => ambience.StartAmbience(clip)), "seconds 2");
+		Assert.Same(clip, ambience.GetClip());
+		Assert.Equal(1, ambience.GetComponent<AudioSource>().volume);
 	}
 
 	[Fact]
