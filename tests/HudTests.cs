@@ -1,4 +1,4 @@
-// Jobs of the HUD, the continue and end screens, and the dialogs, played through the host as a player would.
+// The HUD, the continue and end screens, and the dialogs, played through the host as a player would.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Xunit;
 
-// Spending coins and what earns them (issue 7): trains, refuel and repair, the coin store, ground types, unlocks,
+// Spending coins and what earns them: trains, refuel and repair, the coin store, ground types, unlocks,
 // free gift and prize spin, album, sales. Saves start past the tutorial, with one finished run.
 public class SpendingTests
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Issue 5: the train on the laid track. Normal runs after a skipped tutorial; the tile layout follows from the engine's
+// The train on the laid track. Normal runs after a skipped tutorial; the tile layout follows from the engine's
 // seeded Random, so the swipe times fit the first tiles of that layout.
 public class TrainTests
 {

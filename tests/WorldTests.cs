@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 4: steering the buffer over the ground, and the props on the ground. Normal runs after a skipped tutorial;
+// Steering the buffer over the ground, and the props on the ground. Normal runs after a skipped tutorial;
 // the tile layout follows from the engine's seeded Random, so the swipe times fit the first tiles of that layout.
 public class WorldTests
 {
