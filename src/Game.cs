@@ -1066,10 +1066,8 @@ public class Game : MonoBehaviour
 						break;
 					}
 					// A turn that the ground allows may sit a full unit past the segment end
-					// before blocking; otherwise the buffer stops at half a unit. This local value
-					// shadows the serialized turnThreshold field, which sets the auto-extend point
-					// instead.
-					float turnThreshold = canBufferTurn ? 1.0f : 0.5f;
+					// before blocking; otherwise the buffer stops at half a unit.
+					float maxPastEnd = canBufferTurn ? 1.0f : 0.5f;
 					
 					// Update buffer movement
 					float bufferAndBaseSpeed = GetBufferAndBaseTrainSpeed();
@@ -1098,7 +1096,7 @@ public class Game : MonoBehaviour
 					if (!isBufferBlockedByObject)
 					{
 						float deltaBufAndBaseDist = GameManager.GetInstance().GetGameDeltaTime() * bufferAndBaseSpeed;
-						distMoved = trackList.MoveBufferForward (deltaBufAndBaseDist, turnThreshold);
+						distMoved = trackList.MoveBufferForward (deltaBufAndBaseDist, maxPastEnd);
 						
 						float deltaBufExtraDist = deltaBufAndBaseDist - distMoved;
 						
@@ -1146,12 +1144,12 @@ public class Game : MonoBehaviour
 									// each extension.
 									if (deltaBufExtraDist > 0.0f)
 									{
-										float extraDistMoved = trackList.MoveBufferForward(deltaBufExtraDist, turnThreshold);
+										float extraDistMoved = trackList.MoveBufferForward(deltaBufExtraDist, maxPastEnd);
 									}
 									isBufferBlockedByGround = false;
 								}
 							}
-							else if (passDist >= turnThreshold)
+							else if (passDist >= maxPastEnd)
 							{
 								isBufferBlockedByGround = true;
 							}
@@ -1277,9 +1275,7 @@ public class Game : MonoBehaviour
 
 				// Only update game logic once the track has reached far enough, or the train is past the starting point
 				const float startingMinTrainUpdateZ = 13;
-				float trackZ_ = trackList.GetTrackEndZ ();
-				float minTrainUpdateZ = startingMinTrainUpdateZ;
-				if (trackZ_ >= minTrainUpdateZ ||
+				if (trackList.GetTrackEndZ () >= startingMinTrainUpdateZ ||
 				    this.train.GetFrontZ() > 0.1f)
 				{
 					if (this.train.trainState == Train.e_trainState.Reversing)
@@ -1357,11 +1353,11 @@ public class Game : MonoBehaviour
 				setActiveCamera ();
 				
 				// Generate more track as we go
-				float lastGroundZ = trackList.GetTrackEndZ ();
+				float trackEndZ = trackList.GetTrackEndZ ();
 				Vector3 nextGroundPos = groundList.GetNextGroundPos ();
 				// New ground is added while the track end is within 40 units of the next ground
 				// slot; otherwise old track and ground are trimmed.
-				if (lastGroundZ > nextGroundPos.z - 40)	// per model depth
+				if (trackEndZ > nextGroundPos.z - 40)	// per model depth
 				{
 					// Ground z halved gives a rail index. Example: z 40 gives 20.
 					int prevRailsIndex = (int)nextGroundPos.z >> 1;	// Divide by 2 before shifting
@@ -1411,7 +1407,7 @@ public class Game : MonoBehaviour
 				}
 				else
 				{
-					float lastFunnelZ = groundList.GetLastFunnelZBefore (lastGroundZ);
+					float lastFunnelZ = groundList.GetLastFunnelZBefore (trackEndZ);
 
 					float trainZ = train.GetFrontZ ();
 					// Removal stays behind both the last funnel and the train, with a 30 unit
@@ -2205,7 +2201,7 @@ public class Game : MonoBehaviour
 		SetNextGameState (e_gameState.Loading);
 	}
 
-	private void triggerPlane(float lastY)
+	private void triggerPlane(float trackZ)
 	{
 		int personalBest = CLsaveData.GetInstance().bestScore;
 
@@ -2215,7 +2211,7 @@ public class Game : MonoBehaviour
 			float margin = 10;
 			// The record banner spawns once, 10 units before the z of the best score (best * 2),
 			// within a window of one 2-unit track step.
-			if (lastY >= triggerZ - margin && lastY < triggerZ - margin + 2 && this.plane == null)
+			if (trackZ >= triggerZ - margin && trackZ < triggerZ - margin + 2 && this.plane == null)
 			{
 				this.plane = Instantiate (prefab_plane, new Vector3 (0, 0, triggerZ), Quaternion.identity) as GameObject;
 				this.plane.transform.parent = dynamicObjectParent;
@@ -2578,12 +2574,12 @@ public class Game : MonoBehaviour
 
 			currentCharacterGroup.RemoveBubble ();
 
-			// Increase train target distance behind, up to one restock's worth
-			float minTargetDistance_hitPickup = trainTargetDistanceBehind_maxPickup.ValueForInput (distanceTravelledThisGame);
+			// Increase train target distance behind
+			float maxTargetDistance_hitPickup = trainTargetDistanceBehind_maxPickup.ValueForInput (distanceTravelledThisGame);
 			// A pickup widens the target gap by the configured step, up to the pickup maximum.
-			if (trainTargetDistanceBehind_base < minTargetDistance_hitPickup)
+			if (trainTargetDistanceBehind_base < maxTargetDistance_hitPickup)
 			{
-				trainTargetDistanceBehind_base = Mathf.Min (trainTargetDistanceBehind_base + trainTargetDistanceBehind_increaseOnPickup.ValueForInput (distanceTravelledThisGame), minTargetDistance_hitPickup);
+				trainTargetDistanceBehind_base = Mathf.Min (trainTargetDistanceBehind_base + trainTargetDistanceBehind_increaseOnPickup.ValueForInput (distanceTravelledThisGame), maxTargetDistance_hitPickup);
 			}
 		}
 
@@ -2689,10 +2685,10 @@ public class Game : MonoBehaviour
 			Debug.Log ("currentDropoff has no bubbleLocation");
 		}
 
-		float minTargetDistance_hitDropoff = trainTargetDistanceBehind_maxDropoff.ValueForInput (distanceTravelledThisGame);
-		if (trainTargetDistanceBehind_base < minTargetDistance_hitDropoff)
+		float maxTargetDistance_hitDropoff = trainTargetDistanceBehind_maxDropoff.ValueForInput (distanceTravelledThisGame);
+		if (trainTargetDistanceBehind_base < maxTargetDistance_hitDropoff)
 		{
-			trainTargetDistanceBehind_base = Mathf.Min (trainTargetDistanceBehind_base + trainTargetDistanceBehind_increaseOnDropoff.ValueForInput (distanceTravelledThisGame), minTargetDistance_hitDropoff);
+			trainTargetDistanceBehind_base = Mathf.Min (trainTargetDistanceBehind_base + trainTargetDistanceBehind_increaseOnDropoff.ValueForInput (distanceTravelledThisGame), maxTargetDistance_hitDropoff);
 		}
 
 		return false;
@@ -2933,8 +2929,8 @@ public class Game : MonoBehaviour
 
 		// The camera sits camDist along a 45-degree downward ray from the follow point, yawed by
 		// followRot.
-		Vector3 newPos = new Vector3 (Mathf.Sin(followRot * Mathf.Deg2Rad), -1, Mathf.Cos(followRot * Mathf.Deg2Rad));
-		cam_.transform.position = followPos - camDist * newPos;
+		Vector3 viewDir = new Vector3 (Mathf.Sin(followRot * Mathf.Deg2Rad), -1, Mathf.Cos(followRot * Mathf.Deg2Rad));
+		cam_.transform.position = followPos - camDist * viewDir;
 		
 		Vector3 lookAtPos = followPos;
 		if (followTypeToUse != e_followType.Train_XZ2 &&
@@ -3310,8 +3306,8 @@ public class Game : MonoBehaviour
 	
 	private void perfCheckEnd()
 	{
-		int bestFullRes60Stage = -1;
-		int bestHalfRes30Stage = -1;
+		int best60Stage = -1;
+		int best30Stage = -1;
 		int bestFallbackStage = -1;
 		float bestFallbackFps = 0;
 		
@@ -3341,17 +3337,17 @@ public class Game : MonoBehaviour
 			if (fps >= (59 - 4))
 			{
 				// If multiple hit this point, we should use the FIRST of them, which would be the best at max quality
-				if (bestFullRes60Stage < 0)
+				if (best60Stage < 0)
 				{
-					bestFullRes60Stage = i;
+					best60Stage = i;
 				}
 			}
 			if (!perfSettings[i].only60 && fps >= (29 - 1))
 			{
 				// If multiple hit this point, we should use the FIRST of them, which would be the best at max quality
-				if (bestHalfRes30Stage < 0)
+				if (best30Stage < 0)
 				{
-					bestHalfRes30Stage = i;
+					best30Stage = i;
 				}
 			}
 			// Otherwise, fall back on just getting the best one that ran the fastest
@@ -3363,15 +3359,15 @@ public class Game : MonoBehaviour
 		}
 		
 		bool useValues = false;
-		if (bestFullRes60Stage >= 0)
+		if (best60Stage >= 0)
 		{
-			PerfSettings bestSettings = perfSettings [bestFullRes60Stage];
+			PerfSettings bestSettings = perfSettings [best60Stage];
 			perfSettingsSetAndSave (60, halfRes, bestSettings.qualityLevel, bestSettings.antialiasing);
 			useValues = true;
 		}
-		else if (bestHalfRes30Stage >= 0)
+		else if (best30Stage >= 0)
 		{
-			PerfSettings bestSettings = perfSettings [bestHalfRes30Stage];
+			PerfSettings bestSettings = perfSettings [best30Stage];
 			perfSettingsSetAndSave (30, halfRes, bestSettings.qualityLevel, bestSettings.antialiasing);
 			useValues = true;
 		}
@@ -3401,8 +3397,7 @@ public class Game : MonoBehaviour
 		if (perfCheckCount > 0)
 		{
 			PerfResults results = perfResults [perfCheckStage];
-			// Stages switch on the tick where the 20th sample fills, so the measurement straddles
-			// the settings change.
+			// Stages switch on the tick where the 20th sample fills.
 			results.perfCheckTimes [perfCheckCount - 1] = delta;
 			
 			// Have to get this many samples
