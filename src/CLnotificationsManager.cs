@@ -54,7 +54,7 @@ public class CLnotificationsManager : MonoBehaviour
 		}
 
 		// 9999999 means no sale is scheduled.
-		seconds = saveData.GetNextSaleStartTime();
+		seconds = saveData.GetTimeToNextSale();
 		if (seconds < 9999999)
 		{
 			schedule(seconds, LanguageManager.Instance.GetTextValue("Notifications.Sale"));

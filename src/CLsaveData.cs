@@ -213,16 +213,16 @@ public class CLsaveData : MonoBehaviour
             case AchievementTypes.e_achievement.FullyUpgradedTrains5:
             case AchievementTypes.e_achievement.FullyUpgradedTrains10:
                 // Find out how many owned trains are max level
-                int num = 0;
+                int numFullyUpgradedTrains = 0;
                 foreach (OwnedTrain train in ownedTrains)
                 {
                     // A train counts as fully upgraded once it can take no more carriages.
                     if (!train.CanAddCarriage())
                     {
-                        num++;
+                        numFullyUpgradedTrains++;
                     }
                 }
-                return num;
+                return numFullyUpgradedTrains;
 
             case AchievementTypes.e_achievement.TotalPassengersDroppedOff50:
             case AchievementTypes.e_achievement.TotalPassengersDroppedOff500:
@@ -235,17 +235,17 @@ public class CLsaveData : MonoBehaviour
             case AchievementTypes.e_achievement.TotalDifferentPassengersDroppedOff25:
             case AchievementTypes.e_achievement.TotalDifferentPassengersDroppedOff50:
                 CharacterTypes characterTypes = GameManager.GetInstance().characterTypes;
-                int num2 = 0;
+                int numDifferentPassengersDroppedOff = 0;
                 // Passenger IDs are indexes into the characterTypes array, so only IDs below its
                 // length are counted here.
                 for (int i = 0; i < characterTypes.characterTypes.Length; i++)
                 {
                     if (GetPassengerTimesDroppedOff(i) > 0)
                     {
-                        num2++;
+                        numDifferentPassengersDroppedOff++;
                     }
                 }
-                return num2;
+                return numDifferentPassengersDroppedOff;
 
             case AchievementTypes.e_achievement.GiftsOpened25:
             case AchievementTypes.e_achievement.GiftsOpened250:
@@ -581,7 +581,7 @@ public class CLsaveData : MonoBehaviour
 	}
 
 	/// <summary>
-	/// GetControlMethod
+	/// e_controlMethod
 	/// </summary>
 	public enum e_controlMethod
 	{
@@ -1735,7 +1735,7 @@ public class CLsaveData : MonoBehaviour
         currentTrain.lastJourneyEndTimestamp = CLutil.GetCurrentTimestamp();
         // This sets the distance so that the fuel percentage reads val. Example: with 1000 before
         // refuel, val 30 gives 700 travelled.
-        currentTrain.totalDistanceTravelledSinceRefuel = Mathf.RoundToInt(currentTrain.trainType.distanceBeforeRefuel * (100 - val) / (float)100);
+        currentTrain.totalDistanceTravelledSinceRefuel = Mathf.RoundToInt(currentTrain.trainType.distanceBeforeRefuel * (100 - val) / 100f);
     }
     	
 	/// <summary>
@@ -1750,7 +1750,7 @@ public class CLsaveData : MonoBehaviour
 		currentTrain.lastJourneyEndTimestamp = CLutil.GetCurrentTimestamp();
 		// This works like the fuel setter. The timestamp is reset as well so that the free-repair
 		// timer does not instantly restore the train.
-		currentTrain.totalDistanceTravelledSinceRepair = Mathf.RoundToInt(currentTrain.trainType.distanceBeforeRepair * (100 - val) / (float)100);
+		currentTrain.totalDistanceTravelledSinceRepair = Mathf.RoundToInt(currentTrain.trainType.distanceBeforeRepair * (100 - val) / 100f);
 	}
 	
 	/// <summary>
@@ -1764,17 +1764,16 @@ public class CLsaveData : MonoBehaviour
 	}
     
     /// <summary>
-    /// GetNextSaleStartTime
+    /// GetTimeToNextSale
     /// </summary>
     /// <returns></returns>
-    public int GetNextSaleStartTime()
+    public int GetTimeToNextSale()
     {
     	int minTimeUntilSaleStarts = 9999999;
     	int currentTimestamp = CLutil.GetCurrentTimestamp();
     	foreach (SaleDetails sale in scheduledSales)
     	{
-    	    int startTime = sale.startTime;
-    	    int timeUntilSaleStarts = startTime - currentTimestamp;
+    	    int timeUntilSaleStarts = sale.startTime - currentTimestamp;
     	    // Only sales starting in the future count. When none do, the 9999999 sentinel is
     	    // returned.
     	    if (timeUntilSaleStarts > 0 && timeUntilSaleStarts < minTimeUntilSaleStarts)
@@ -1801,14 +1800,12 @@ public class CLsaveData : MonoBehaviour
         bestSaleDetails.flashSale = false;
         foreach (SaleDetails sale in scheduledSales)
 		{
-		    int startTime = sale.startTime;
 		    // Started sales whose end time has passed give a negative remaining time and never
 		    // beat 0, so expired entries are skipped without being removed.
-		    if (currentTimestamp >= startTime)
+		    if (currentTimestamp >= sale.startTime)
 		    {
 		    	// It is currently active
-		    	int endTime = sale.endTime;
-		    	int timeRemaining = endTime - currentTimestamp;
+		    	int timeRemaining = sale.endTime - currentTimestamp;
 		    	if (timeRemaining > maxTimeRemaining)
 		    	{
 		    		maxTimeRemaining = timeRemaining;
@@ -2664,8 +2661,7 @@ public class CLsaveData : MonoBehaviour
 		string ret = "v0";
 		foreach (KeyValuePair<int, bool> kvp in longTermUnlocks)
 		{
-			int unlockID = kvp.Key;
-			ret += "|" + unlockID + "," + (kvp.Value ? "1" : "0");
+			ret += "|" + kvp.Key + "," + (kvp.Value ? "1" : "0");
 		}
 		ret += "|x";
 		return ret;
@@ -2924,8 +2920,8 @@ public class CLsaveData : MonoBehaviour
 			{
 				return false;
 			}
-			int lastJourneyEndTimestamp;
-			if (!int.TryParse(subParts[1], out lastJourneyEndTimestamp))
+			int unusedField;
+			if (!int.TryParse(subParts[1], out unusedField))
 			{
 				return false;
 			}
@@ -3103,8 +3099,8 @@ public class CLsaveData : MonoBehaviour
 			{
 				return false;
 			}
-			int backgroundIdx;
-			if (!int.TryParse(subParts[0], out backgroundIdx))
+			int tipID;
+			if (!int.TryParse(subParts[0], out tipID))
 			{
 				return false;
 			}
@@ -3113,7 +3109,7 @@ public class CLsaveData : MonoBehaviour
 			{
 				return false;
 			}
-			lastSeenTipTimes[backgroundIdx] = lastSeenTime;
+			lastSeenTipTimes[tipID] = lastSeenTime;
 		}
 		return true;
 	}

@@ -185,7 +185,7 @@ public class ServicesTests
 			sd.RecordCollectFreeGift();
 		});
 		int sale = 0;
-		string output = HostRun.Play(prefs, "seconds 10", (Action)(() => sale = CLsaveData.GetInstance().GetNextSaleStartTime()),
+		string output = HostRun.Play(prefs, "seconds 10", (Action)(() => sale = CLsaveData.GetInstance().GetTimeToNextSale()),
 			"press CLdialog.OnButton1Pressed", "seconds 3", "press CLdialog.OnButton1Pressed",
 			openSettings, "seconds 1", "press GameUI_Settings.OnNotificationsButtonPressed",
 			"back", "seconds 2", "state");
