@@ -51,13 +51,13 @@ public class GameUI_GameOverContinue : MonoBehaviour {
 		if(!Game.GetInstance().currentStateIsExiting)
 		{
 			// Each threshold is offset from the previous one so panels appear in sequence: text at
-			// 1.6s, ad panel at 1.9s, coins at 2.0s, skip button after 2.6s of state age.
+			// 1.9s, ad panel at 2.0s, coins at 2.1s, skip button after 2.6s of state age.
 			float SHOW_GAME_OVER_TEXT_TIME = 0.1f;
-			float SHOW_CONTINUE_TEXT_TIME = SHOW_GAME_OVER_TEXT_TIME + 1.5f;
-			float SHOW_CONTINUE_AD_BUTTON_TIME = SHOW_CONTINUE_TEXT_TIME + 0.3f;
+			float HIDE_GAME_OVER_TEXT_TIME = SHOW_GAME_OVER_TEXT_TIME + 1.5f;
+			float SHOW_CONTINUE_TEXT_TIME = HIDE_GAME_OVER_TEXT_TIME + 0.3f;
+			float SHOW_CONTINUE_AD_BUTTON_TIME = SHOW_CONTINUE_TEXT_TIME + 0.1f;
 			float SHOW_CONTINUE_COINS_BUTTON_TIME = SHOW_CONTINUE_AD_BUTTON_TIME + 0.1f;
-			float SHOW_CONTINUE_BUTTONS_END_TIME = SHOW_CONTINUE_COINS_BUTTON_TIME + 0.1f;
-			float SKIP_BUTTON_DELAY_TIME = SHOW_CONTINUE_BUTTONS_END_TIME + 0.5f;
+			float SKIP_BUTTON_DELAY_TIME = SHOW_CONTINUE_COINS_BUTTON_TIME + 0.5f;
 
 			// Game Over text
 			if(Game.GetInstance().gameStateAgeCrossedThreshold(SHOW_GAME_OVER_TEXT_TIME)) {
@@ -65,18 +65,18 @@ public class GameUI_GameOverContinue : MonoBehaviour {
 				Game.GetInstance().gameOverHaveSeenGameOverText = true;
 			}
 
-			if(Game.GetInstance().gameStateAgeCrossedThreshold(SHOW_CONTINUE_TEXT_TIME)) {
+			if(Game.GetInstance().gameStateAgeCrossedThreshold(HIDE_GAME_OVER_TEXT_TIME)) {
 				Game.GetInstance().gameUI_gameOverText.Hide();
 			}
 
-			if(Game.GetInstance().gameStateAgeCrossedThreshold(SHOW_CONTINUE_AD_BUTTON_TIME)) {
+			if(Game.GetInstance().gameStateAgeCrossedThreshold(SHOW_CONTINUE_TEXT_TIME)) {
 				Game.GetInstance().uiAudioSource.PlayOneShot(this.appearSound);
 				this.continueTextAnimator.SetBool("onscreen", true);
 			}
 
 			// The ad panel and the ads-disabled panel share this slot; only one is shown depending
 			// on whether ads were bought off.
-			if(Game.GetInstance().gameStateAgeCrossedThreshold(SHOW_CONTINUE_COINS_BUTTON_TIME))  {
+			if(Game.GetInstance().gameStateAgeCrossedThreshold(SHOW_CONTINUE_AD_BUTTON_TIME))  {
 				Game.GetInstance().uiAudioSource.PlayOneShot(this.appearSound);
 				if(CLsaveData.GetInstance().disableAdsOwned) {
 					this.continueAdsDisabledAnimator.SetBool("onscreen", true);
@@ -87,7 +87,7 @@ public class GameUI_GameOverContinue : MonoBehaviour {
 
 			// With ads bought off the coins panel is never shown, since the free continue replaces
 			// both paid options.
-			if(Game.GetInstance().gameStateAgeCrossedThreshold(SHOW_CONTINUE_BUTTONS_END_TIME)) {
+			if(Game.GetInstance().gameStateAgeCrossedThreshold(SHOW_CONTINUE_COINS_BUTTON_TIME)) {
 				if(!CLsaveData.GetInstance().disableAdsOwned) {
 					Game.GetInstance().uiAudioSource.PlayOneShot(this.appearSound);
 					string localizedString = SmartLocalization.LanguageManager.Instance.GetTextValue("GameOverContinue.ContinueCoinsTextFormat");
