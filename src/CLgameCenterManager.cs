@@ -203,7 +203,7 @@ public class CLgameCenterManager : MonoBehaviour
         {
             // Progress is a percentage clamped to 0–100. Value 250 with target 1000 sends 25, and
             // values past the target send 100.
-            float progress = 100.0f * Mathf.Clamp((float)currentValue / (float)def.targetValue, 0.0f, 1.0f);
+            float progress = 100.0f * Mathf.Clamp((float)currentValue / def.targetValue, 0.0f, 1.0f);
 
             //unncessary to check auth state in unity package:
             Social.ReportProgress(googleID, progress, (bool success) =>

@@ -164,8 +164,8 @@ public class FruityReel : MonoBehaviour
 		case State.WantToStop:
 			// Stops only when near a symbol boundary (within 0.2) and when the next symbol is the
 			// target. Otherwise it keeps spinning and tries again next frame.
-			float false_offset = Mathf.Abs(offset - Mathf.Floor(offset+0.5f));
-			if (stateAge >= 0 && false_offset < 0.2f)
+			float distanceToBoundary = Mathf.Abs(offset - Mathf.Floor(offset+0.5f));
+			if (stateAge >= 0 && distanceToBoundary < 0.2f)
 			{
 				stop_startOffset = offset;
 				stop_targetOffset = Mathf.Floor(offset+0.5f) + 1;
@@ -182,8 +182,8 @@ public class FruityReel : MonoBehaviour
 		case State.Stopping:
 			// Position is driven by easing over one second, so speed is ignored while in this
 			// state.
-			offset = CLutil.MapRange_clamp_easeOutElastic(stateAge, 0f, 1f, stop_startOffset, stop_targetOffset, 0.3f);
-			if (stateAge >= 1.0f)
+			offset = CLutil.MapRange_clamp_easeOutElastic(stateAge, 0f, reelStopTime, stop_startOffset, stop_targetOffset, 0.3f);
+			if (stateAge >= reelStopTime)
 			{
 				speed = 0f;
 				StartState(State.Stopped);

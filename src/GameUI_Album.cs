@@ -84,16 +84,16 @@ public class GameUI_Album : MonoBehaviour
                 GameObject pref = characterTypes.GetCharacterPrefab(characterIndex);
                 Vector3 pos = new Vector3(displayOrdinal, -0.5f, 0);
 				Vector3 rot = new Vector3(0, -45.0f, 0);
-				int layerUl = LayerMask.NameToLayer("3D UI");
-				GameObject gameObject = Instantiate(pref, pos, Quaternion.Euler(rot)) as GameObject;
-				gameObject.transform.SetParent( albumContents.transform, false);
-				gameObject.layer = layerUl;
-				for (int j=0; j<gameObject.transform.childCount; j++)
+				int layerUI = LayerMask.NameToLayer("3D UI");
+				GameObject characterObject = Instantiate(pref, pos, Quaternion.Euler(rot)) as GameObject;
+				characterObject.transform.SetParent( albumContents.transform, false);
+				characterObject.layer = layerUI;
+				for (int j=0; j<characterObject.transform.childCount; j++)
 				{
-					gameObject.transform.GetChild(j).gameObject.layer = layerUl;
+					characterObject.transform.GetChild(j).gameObject.layer = layerUI;
 				}
 
-				RotateAndBounce rotateAndBounce = gameObject.AddComponent<RotateAndBounce>();
+				RotateAndBounce rotateAndBounce = characterObject.AddComponent<RotateAndBounce>();
 				rotateAndBounce.bounceAmount = 0;
 
 				// Counts collected characters for the subtitle; new ones are always collected.
@@ -122,24 +122,24 @@ public class GameUI_Album : MonoBehaviour
 				GameObject pref = characterTypes.GetCharacterPrefab(characterIndex);
 				Vector3 pos = new Vector3(displayOrdinal, -0.5f, 0);
 				Vector3 rot = new Vector3(0, -45.0f, 0);
-				int layerUl = LayerMask.NameToLayer("3D UI");
-				GameObject gameObject = Instantiate(pref, pos, Quaternion.Euler(rot)) as GameObject;
-				gameObject.transform.SetParent(albumContents.transform, false);
-				gameObject.layer = layerUl;
-				for (int j=0; j<gameObject.transform.childCount; j++)
+				int layerUI = LayerMask.NameToLayer("3D UI");
+				GameObject characterObject = Instantiate(pref, pos, Quaternion.Euler(rot)) as GameObject;
+				characterObject.transform.SetParent(albumContents.transform, false);
+				characterObject.layer = layerUI;
+				for (int j=0; j<characterObject.transform.childCount; j++)
 				{
-					gameObject.transform.GetChild(j).gameObject.layer = layerUl;
+					characterObject.transform.GetChild(j).gameObject.layer = layerUI;
 				}
 				
 				// Never dropped off: shown with the hidden material and not counted as collected.
 				if (timesDroppedOff <= 0) {
-					MeshRenderer meshRenderer = gameObject.GetComponent<MeshRenderer>();
+					MeshRenderer meshRenderer = characterObject.GetComponent<MeshRenderer>();
 					if (meshRenderer != null) {
 						meshRenderer.material = albumHiddenCharacterMaterial;
 					}
 				}
 				else {
-					RotateAndBounce rotateAndBounce = gameObject.AddComponent<RotateAndBounce>();
+					RotateAndBounce rotateAndBounce = characterObject.AddComponent<RotateAndBounce>();
 					rotateAndBounce.bounceAmount = 0;
 					numExistingCharacters ++;
 				}

@@ -373,16 +373,16 @@ public class GameUI_StartScreen : MonoBehaviour {
 	
 	private int getNumPurchasesAvailable () {
 		TrainTypes trainTypes = GameManager.GetInstance().trainTypes;
-		CLsaveData ownedTrains = CLsaveData.GetInstance();
+		CLsaveData saveData = CLsaveData.GetInstance();
 		
-		int moneyAvailable = ownedTrains.money;
+		int moneyAvailable = saveData.money;
 		bool canUpgradeTrain = false;
 		bool canBuyTrain = false;
 		
 		foreach (TrainTypes.TrainType trainType in trainTypes.trainTypes) {
 			// An owned train counts as upgradeable only if it is the current train, can take
 			// another carriage and the player can afford the carriage.
-			CLsaveData.OwnedTrain ownedTrain = ownedTrains.GetOwnedTrain (trainType);
+			CLsaveData.OwnedTrain ownedTrain = saveData.GetOwnedTrain (trainType);
 			if (ownedTrain != null) {
 				// Player already owns engine
 				if (ownedTrain.CanAddCarriage() && ownedTrain == CLsaveData.GetInstance().currentTrain && moneyAvailable >= trainType.extraCarriageCost) {

@@ -74,10 +74,9 @@ public class TrainCarriage : MonoBehaviour
 					Vector3 ourBoundsCenter = collider.bounds.center;
 					Vector2 ourBoundsCenter2 = new Vector2(ourBoundsCenter.x, ourBoundsCenter.z);
 					Vector2 ourForward = new Vector2(ourForwardVector.x, ourForwardVector.z);
-					// This is the buffer's collider, not ours, despite the name.
-					Collider myCollider = other.GetComponent<Collider>();
+					Collider bufferCollider = other.GetComponent<Collider>();
 					Vector3 theirForwardVector = other.gameObject.transform.forward;
-					Vector3 theirBoundsCenter = myCollider.bounds.center;
+					Vector3 theirBoundsCenter = bufferCollider.bounds.center;
 					Vector2 theirBoundsCenter2 = new Vector2(theirBoundsCenter.x, theirBoundsCenter.z);
 					Vector2 theirForward = new Vector2(theirForwardVector.x, theirForwardVector.z);
 					Vector2 ourToTheirBoundsCenter = theirBoundsCenter2 - ourBoundsCenter2;
